@@ -1,0 +1,67 @@
+using Assets.Scripts.Gameplay.Core;
+using UnityEngine.Events;
+
+namespace Assets.Scripts.Gameplay.UserProfile
+{
+	public struct EvBuyConsumableBundle
+	{
+		public readonly int bundleId;
+		public readonly PlayerDataUpdateReason reason;
+		public readonly PlayerDataUpdateLocation location;
+		public readonly UnityAction onBuyConsumable;
+
+		public EvBuyConsumableBundle (int bundleId, PlayerDataUpdateReason reason,
+			PlayerDataUpdateLocation location, UnityAction onBuyConsumable)
+		{
+			this.bundleId = bundleId;
+			this.reason = reason;
+			this.location = location;
+			this.onBuyConsumable = onBuyConsumable;
+		}
+	}
+	
+	public struct EvSpendConsumable
+	{
+		public readonly int count;
+		public readonly bool delayed;
+		public readonly PlayerDataUpdateReason reason;
+		public readonly PlayerDataUpdateLocation location;
+		public readonly ConsumableType type;
+		public readonly UnityAction onSpendConsumable;
+
+		public EvSpendConsumable (ConsumableType type, int count, bool delayed,
+			PlayerDataUpdateReason reason, PlayerDataUpdateLocation location, 
+			UnityAction onSpendConsumable)
+		{
+			this.type = type;
+			this.count = count;
+			this.delayed = delayed;
+			this.reason = reason;
+			this.location = location;
+			this.onSpendConsumable = onSpendConsumable;
+		}
+	}
+
+	public struct EvDelayedTransactionAdded
+	{
+		public readonly ConsumableType type;
+
+		public EvDelayedTransactionAdded (ConsumableType type)
+		{
+			this.type = type;
+		}
+	}
+
+	public struct EvRemoveDelayedTransaction
+	{
+		public readonly PlayerDataUpdateReason reason;
+		public readonly PlayerDataUpdateLocation location;
+
+		public EvRemoveDelayedTransaction (PlayerDataUpdateReason reason, 
+			PlayerDataUpdateLocation location)
+		{
+			this.reason = reason;
+			this.location = location;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Story.Dialogs
+{
+    public class DialogsCollection : MonoBehaviour
+    {
+        public byte lastUsedDialogId;
+        public DialogConfig[] dialogs;
+    }
+}

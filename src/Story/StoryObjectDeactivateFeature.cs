@@ -1,0 +1,23 @@
+using Assets.Scripts.Gameplay.CameraMotions;
+using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.Utils;
+using UnityEngine;
+
+namespace Assets.Scripts.Story
+{
+    public class StoryObjectDeactivateFeature : MonoBehaviour, IStoryObject
+    {
+        public void Activate(CmdShowStoryObject cmd, StoryLineState state)
+        {
+            EventManager.Broadcast(new EvDeactivateLevelFeatures());
+            cmd.MarkComplete();
+        }
+
+        public void Dispose() { }
+
+        public int StepsCount { get; private set; } = 0;
+
+        public CameraMarkerDesc InitialCameraPosition { get; private set; } = default;
+    }
+}

@@ -1,0 +1,46 @@
+/*
+ * A serializable width, height and depth triple that converts implicitly to and from Vector3,
+ * mapping width, height and depth to x, y and z. Conversions with Vector2 must be explicit:
+ * converting to Vector2 drops depth, and converting from Vector2 sets depth to 0.
+ */
+using System;
+using UnityEngine;
+
+
+namespace Assets.Scripts.Utils.Collections
+{
+    [Serializable]
+    public struct Size3 
+    {
+        public float width;
+        public float height;
+        public float depth;
+
+        public Size3(float width, float height, float depth)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+        }
+        
+        public static explicit operator Vector2(Size3 v)
+        {
+            return new Vector2(v.width, v.height);
+        }
+        
+        public static explicit operator Size3(Vector2 v)
+        {
+            return new Size3(v.x, v.y, 0);
+        }
+        
+        public static implicit operator Vector3(Size3 v)
+        {
+            return new Vector3(v.width, v.height, v.depth);
+        }
+
+        public static implicit operator Size3(Vector3 v)
+        {
+            return new Size3(v.x, v.y, v.z);
+        }
+    }
+}
