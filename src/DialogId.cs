@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Enums;
-using Assets.Scripts.UI.Windows.Dialog;
 
 namespace Assets.Scripts
 {

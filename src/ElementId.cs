@@ -1,10 +1,8 @@
 using Assets.Scripts.Gameplay.Core;
-using Assets.Scripts.UI.Windows.Dialog;
 using Assets.Scripts.Utils;
 using UnityEngine;
 using Assets.Scripts.Utils.Enums;
 using System;
-using Assets.Scripts.Gameplay.Location.StoryPoint;
 
 namespace Assets.Scripts
 {

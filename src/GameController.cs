@@ -515,7 +515,7 @@ namespace Assets.Scripts
                     var point = currentChapter.story.storyPoints[sp];
                     var marker = point.InitialCameraPosition;
 
-                    if (marker.MarkerId != CameraMarker.Invalid)
+                    if (marker.MarkerId != CameraMarkerID.None)
                     {
                         if (storyPoint.StoryPoint == StoryPointType.A) 
                         {

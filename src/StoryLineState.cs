@@ -14,7 +14,7 @@ namespace Assets.Scripts
         public int storyObjectStep;
         public bool shown;
 
-        public StoryLineState(ElementId storyPoint, int storyObjectIndex, int storyObjectStep, bool shown)
+        public StoryLineState(ElementId storyPoint, int storyObjectIndex, int storyObjectStep, bool shown = false)
         {
             this.storyPoint = storyPoint;
             this.storyObjectIndex = storyObjectIndex;

@@ -1,6 +1,4 @@
-using Assets.Scripts.Gameplay.Chapter;
 using Assets.Scripts.Gameplay.UserProfile;
-using Assets.Scripts.Gameplay.Core.UserProgress;
 
 namespace Assets.Scripts
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Gameplay.Core;
-using Assets.Scripts.Gameplay.Core.Eval;
-using Assets.Scripts.Gameplay.Meter;
 using Assets.Scripts.Gameplay.Tutorial;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.UI.Windows.SelectCase;

@@ -65,11 +65,11 @@ namespace Assets.Scripts.SceneLoading
         void Start()
         {
             DontDestroyOnLoad(gameObject);
-            if (overridenSceneForLoading != SceneName.Empty)
+            if (overridenSceneForLoading != SceneName.None)
             {
                 sceneForLoading = overridenSceneForLoading;
             }
-            if (sceneForLoading != SceneName.Empty) {
+            if (sceneForLoading != SceneName.None) {
                 process = Load(sceneForLoading);
                 LastLoadedScene = sceneForLoading;
             }

@@ -9,7 +9,7 @@ namespace Assets.Scripts.Story
 {
 	public class CmdShowStoryPoint : ICommand
 	{
-		private Executor.Executor executorOrNull;
+		private Executor executorOrNull;
 
 		private readonly ElementId id;
 		private readonly StoryPoint prefab;
@@ -22,7 +22,7 @@ namespace Assets.Scripts.Story
 			this.prefab = prefab;
 		}
 
-		public void Execute(Executor.Executor executor)
+		public void Execute(Executor executor)
 		{
 			executorOrNull = executor;
 			EventManager.Subscribe<EvStoryLinePromoted>(OnStoryLinePromoted);

@@ -12,7 +12,7 @@ namespace Assets.Scripts.Story
         public readonly StoryLineState state;
         public readonly bool completed;
 
-        public EvStoryObjectTriggered(StoryLineState state, bool completed)
+        public EvStoryObjectTriggered(StoryLineState state, bool completed = false)
         {
             this.state = state;
             this.completed = completed;

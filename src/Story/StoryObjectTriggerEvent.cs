@@ -22,7 +22,7 @@ namespace Assets.Scripts.Story
         public readonly StoryPointEvent storyEvent;
         public readonly bool completed;
 
-        public EvStoryEventTriggered(StoryPointEvent storyEvent, bool completed)
+        public EvStoryEventTriggered(StoryPointEvent storyEvent, bool completed = false)
         {
             this.storyEvent = storyEvent;
             this.completed = completed;

@@ -35,7 +35,7 @@ namespace Assets.Scripts.Story
 
 		private ElementId state;
 
-		private readonly Executor.Executor executor = new Executor.Executor("StoryPoint");
+		private readonly Executor executor = new Executor("StoryPoint");
 
 		private void OnEnable()
 		{

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.EasingFunction;
+using static Assets.Scripts.Utils.EasingFunction;
 using Assets.Scripts.Utils.Timers;
 using JetBrains.Annotations;
 using UnityEngine;

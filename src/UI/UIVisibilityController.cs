@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.AnimationState;
-using Assets.Scripts.Tutorial;
-using Assets.Scripts.UI.Fader;
 using Assets.Scripts.Utils;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -9,7 +9,7 @@ namespace Assets.Scripts.Utils
     {
         private const int byteValue = 0xFF;
         
-        public static int PackBytesToInt(byte byte3, byte byte2, byte byte1, byte byte0)
+        public static int PackBytesToInt(byte byte3, byte byte2, byte byte1, byte byte0 = 0)
         {
             return (byte3 << 3 * 8) | (byte2 << 2 * 8) | (byte1 << 1 * 8) | byte0 << 0 * 8;
         }

@@ -54,7 +54,7 @@ namespace Assets.Scripts.Utils
 	    /// Runs the Invoke the UnityEvent<> for this type
 	    /// </summary>
 	    /// <typeparam name="T"> T context is the context for what ever unity event this type of event is broadcast to</typeparam>
-	    public static void Broadcast<T>(T context) where T: struct
+	    public static void Broadcast<T>(T context = default(T)) where T: struct
 	    {
 			// With no subscribers for T, the broadcast is dropped silently.
 			if (eventDictionary.TryGetValue(typeof(T), out object existingEvent))

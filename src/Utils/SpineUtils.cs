@@ -11,9 +11,9 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.Utils
 {
-    public class SpineUtils
+    public static class SpineUtils
     {
-        public static void Play(SkeletonGraphic skeletonAnimation, string animation, bool loop)
+        public static void Play(this SkeletonGraphic skeletonAnimation, string animation, bool loop = false)
         {
             // Clearing the tracks and resetting to the setup pose stops bones keyed only by the
             // previous animation from keeping their old pose.
@@ -27,7 +27,7 @@ namespace Assets.Scripts.Utils
             skeletonAnimation.Update(0);
         }
 
-        public static void Play(SkeletonAnimation skeletonAnimation, string animation, bool loop)
+        public static void Play(this SkeletonAnimation skeletonAnimation, string animation, bool loop = false)
         {
             skeletonAnimation.AnimationState.ClearTracks();
             skeletonAnimation.Skeleton.SetToSetupPose();
@@ -37,7 +37,7 @@ namespace Assets.Scripts.Utils
             skeletonAnimation.Update(0);
         }
 
-        public static void SetAlphaToSlot(Skeleton skeleton, string slotName, float alpha)
+        public static void SetAlphaToSlot(this Skeleton skeleton, string slotName, float alpha)
         {
             var slot = skeleton.Slots.Find(x => x.Data.Name == slotName);
             if (slot != null)

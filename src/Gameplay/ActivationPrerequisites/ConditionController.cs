@@ -1,5 +1,4 @@
 using Assets.Scripts.Gameplay.ActivationPrerequisites.Conditions;
-using Assets.Scripts.Gameplay.Cheats;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.Core.Mechanics;
 using Assets.Scripts.Gameplay.Location.Pin;

@@ -92,4 +92,28 @@ namespace Assets.Scripts.Gameplay.Core
     {
         public bool active;
     }
+
+    public struct EvInitSharedConfig
+    {
+    }
+
+    public struct EvActivateLevel
+    {
+    }
+
+    public struct EvDeactivateLevel
+    {
+    }
+
+    public struct EvLevelDeactivated
+    {
+    }
+
+    public struct EvDeactivateLevelFeatures
+    {
+    }
+
+    public struct EvTileMatchingStarted
+    {
+    }
 }

@@ -33,4 +33,8 @@ namespace Assets.Scripts.Gameplay.Score
             this.combo = combo;
         }
     }
+
+    public struct EvComboIncreased
+    {
+    }
 }

@@ -156,7 +156,7 @@ namespace Assets.Scripts.Gameplay.Score
 
             PlayScoreEffect(ev.tiles.Item1, scoreDelta);
 
-            if (ev.reason == MatchReason.CombinationRules)
+            if (ev.reason == MatchReason.None)
             {
                 combo.OnMatchHappens();
             }

@@ -19,4 +19,11 @@ namespace Assets.Scripts.Gameplay.Tutorial
     public bool tutorialCompleted = true;
   }
 
+  public struct EvStartTutorial
+  {
+  }
+
+  public struct EvScreenTap
+  {
+  }
 }

@@ -7,7 +7,6 @@ using Assets.Scripts.UI;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Executor;
 using Assets.Scripts.Utils.Executor.Commands;
-using Assets.Scripts.Utils.Localization;
 using Assets.Scripts.Utils.Timers;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -186,7 +185,7 @@ namespace Assets.Scripts.Gameplay.Tutorial
                 rect.center = bounds.center + anchor.boundingAreaOffset;
             }
 
-            if (desc.arrowDir != ArrowDir.None)
+            if (desc.arrowDir != Direction.None)
             {
                 uiArrow.ShowArrow(desc.arrowDir, transform, rect);
             }

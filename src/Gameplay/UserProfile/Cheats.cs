@@ -231,7 +231,7 @@ namespace Assets.Scripts.Gameplay.UserProfile
         private bool purchaseStarted;
         private UnityEngine.Events.UnityAction onTransactionCompleted;
 
-        public ConsumableHelper(bool resetTransactionOnCompletion)
+        public ConsumableHelper(bool resetTransactionOnCompletion = true)
         {
             this.resetTransactionOnCompletion = resetTransactionOnCompletion;
         }
@@ -246,9 +246,9 @@ namespace Assets.Scripts.Gameplay.UserProfile
             }
         }
 
-        public void SpendConsumable(ConsumableType type, int count, bool delayed, PlayerDataUpdateReason reason, PlayerDataUpdateLocation location, UnityEngine.Events.UnityAction OnTransactionCompleted)
+        public void SpendConsumable(ConsumableType type, int count, bool delayed = false, PlayerDataUpdateReason reason = default, PlayerDataUpdateLocation location = default, UnityEngine.Events.UnityAction onSuccessCallback = null)
         {
-            if (TryStartTransaction(OnTransactionCompleted))
+            if (TryStartTransaction(onSuccessCallback))
             {
                 EventManager.Broadcast(new EvSpendConsumable(type, count, delayed, reason, location, () => OnTransactionStarted(delayed)));
                 TryResetTransaction();
@@ -303,7 +303,7 @@ namespace Assets.Scripts.Gameplay.UserProfile
             }
         }
 
-        public void AddConsumable(ConsumableType type, int count, bool delayed, PlayerDataUpdateReason reason, PlayerDataUpdateLocation location)
+        public void AddConsumable(ConsumableType type, int count, bool delayed = false, PlayerDataUpdateReason reason = default, PlayerDataUpdateLocation location = default)
         {
             EventManager.Broadcast(new EvAddConsumable(type, count, delayed, reason, location));
         }

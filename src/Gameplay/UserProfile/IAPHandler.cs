@@ -1,14 +1,8 @@
 using System;
-using Assets.Scripts.Gameplay.UI.Dialogs;
-using Assets.Scripts.Gameplay.UI.MainMenu;
-using Assets.Scripts.UI.Common;
-using Assets.Scripts.UI.Services.Factory;
-using Assets.Scripts.UI.Services.Notifications;
-using Assets.Scripts.UI.Services.Windows;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Diagnostics;
-using Newtonsoft.Json.Utilities;
+using Assets.Scripts.Utils.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;

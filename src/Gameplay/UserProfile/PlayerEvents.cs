@@ -29,9 +29,9 @@ namespace Assets.Scripts.Gameplay.UserProfile
 		public readonly ConsumableType type;
 		public readonly UnityAction onSpendConsumable;
 
-		public EvSpendConsumable (ConsumableType type, int count, bool delayed,
-			PlayerDataUpdateReason reason, PlayerDataUpdateLocation location, 
-			UnityAction onSpendConsumable)
+		public EvSpendConsumable (ConsumableType type, int count, bool delayed = false,
+			PlayerDataUpdateReason reason = default, PlayerDataUpdateLocation location = default, 
+			UnityAction onSpendConsumable = null)
 		{
 			this.type = type;
 			this.count = count;
@@ -63,5 +63,21 @@ namespace Assets.Scripts.Gameplay.UserProfile
 			this.reason = reason;
 			this.location = location;
 		}
+	}
+
+	public struct EvInitUserData
+	{
+	}
+
+	public struct EvApplyDelayedConsumableChanges
+	{
+	}
+
+	public struct EvConsumableChanged
+	{
+	}
+
+	public struct EvCheatsChanged
+	{
 	}
 }

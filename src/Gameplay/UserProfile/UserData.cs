@@ -1,9 +1,7 @@
-using Assets.Scripts.Gameplay.Common;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Diagnostics;
-using Assets.Scripts.Utils.Events;
 using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Core;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.LifeSystem;
 using Assets.Scripts.Utils;

@@ -13,7 +13,6 @@ using Assets.Scripts.Utils.Audio;
 using Assets.Scripts.Utils.Collections;
 using Assets.Scripts.Utils.Executor;
 using Assets.Scripts.Utils.Executor.Commands;
-using Assets.Scripts.Utils.Fsm;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Story.CutScenes;
 using Assets.Scripts.Gameplay.Core;

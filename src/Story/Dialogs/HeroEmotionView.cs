@@ -1,4 +1,4 @@
-using Newtonsoft.Json.Utilities;
+using Assets.Scripts.Utils.Collections;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

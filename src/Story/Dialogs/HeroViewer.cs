@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using Assets.Scripts.Utils.Timers;
 using ApplangaSDK.Unity;
 using Spine;
-using Spine.Unity.Examples;
 using Spine.Unity;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.Gameplay;
-using Assets.Scripts.Gameplay.Core.EventQueue;
 using Assets.Scripts.UI.Scroll;
 using Assets.Scripts.UI.Windows.Common;
 using Assets.Scripts.Utils;
@@ -150,5 +149,9 @@ namespace Assets.Scripts.UI.Windows
         {
             this.isEmpty = isEmpty;
         }
+    }
+
+    public struct EvCloseAllWindows
+    {
     }
 }

@@ -206,7 +206,7 @@ namespace Assets.Scripts.UI.Windows
 
         private static void InitHUD(Window window)
         {
-            if ((window.locationTopHUDAction != ToggleUIAction.Nothing) || (window.locationBottomHUDAction != ToggleUIAction.Nothing))
+            if ((window.locationTopHUDAction != ToggleUIAction.None) || (window.locationBottomHUDAction != ToggleUIAction.None))
             {
                 var prevState = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.LocationHUDTop));
                 var prevState2 = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.LocationHUDBottom));
@@ -218,7 +218,7 @@ namespace Assets.Scripts.UI.Windows
 
                 EventManager.Broadcast(new EvToggleUI(UIVisibilityGroup.GameHUD, false));
 
-                if (window.locationTopHUDAction != ToggleUIAction.Nothing)
+                if (window.locationTopHUDAction != ToggleUIAction.None)
                 {
                     EventManager.Broadcast(new EvToggleUI(UIVisibilityGroup.LocationHUDTop,
                             window.locationTopHUDAction == ToggleUIAction.Show,
@@ -228,7 +228,7 @@ namespace Assets.Scripts.UI.Windows
                         );
                 }
 
-                if (window.locationBottomHUDAction != ToggleUIAction.Nothing)
+                if (window.locationBottomHUDAction != ToggleUIAction.None)
                 {
                     EventManager.Broadcast(new EvToggleUI(UIVisibilityGroup.LocationHUDBottom,
                             window.locationBottomHUDAction == ToggleUIAction.Show,

@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using UnityEngine.Events;
-using Assets.Scripts.Events;
 
 namespace Assets.Scripts.Utils.Audio
 {

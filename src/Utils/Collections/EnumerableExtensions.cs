@@ -8,7 +8,8 @@ using System.Linq;
 using UnityEngine;
 
 
-namespace Assets.Scripts.Utils.Collections
+// In the enclosing namespace of all callers, so that Shuffle is found before System.Linq's own.
+namespace Assets.Scripts
 {
     public static class EnumerableExtensions
     {
@@ -22,6 +23,20 @@ namespace Assets.Scripts.Utils.Collections
 
                 buffer[j] = buffer[i];
             }
+        }
+
+        public static int IndexOf<T>(this IEnumerable<T> source, System.Func<T, bool> predicate)
+        {
+            int index = 0;
+            foreach (var item in source)
+            {
+                if (predicate(item))
+                {
+                    return index;
+                }
+                index++;
+            }
+            return -1;
         }
     }
 }

@@ -18,5 +18,15 @@ namespace Assets.Scripts.Utils.Collections
             source[index1] = source[index2];
             source[index2] = temp;
         }
+
+        public static bool AddDistinct<T>(this IList<T> source, T value)
+        {
+            if (source.Contains(value))
+            {
+                return false;
+            }
+            source.Add(value);
+            return true;
+        }
     }
 }

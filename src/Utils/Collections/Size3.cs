@@ -1,7 +1,7 @@
 /*
  * A serializable width, height and depth triple that converts implicitly to and from Vector3,
- * mapping width, height and depth to x, y and z. Conversions with Vector2 must be explicit:
- * converting to Vector2 drops depth, and converting from Vector2 sets depth to 0.
+ * mapping width, height and depth to x, y and z. Converting to Vector2 is implicit and drops
+ * depth; converting from Vector2 must be explicit and sets depth to 0.
  */
 using System;
 using UnityEngine;
@@ -23,7 +23,7 @@ namespace Assets.Scripts.Utils.Collections
             this.depth = depth;
         }
         
-        public static explicit operator Vector2(Size3 v)
+        public static implicit operator Vector2(Size3 v)
         {
             return new Vector2(v.width, v.height);
         }

@@ -1,7 +1,7 @@
 /*
  * The integer counterpart of Size3. Implicit conversions with VectorInt3 map width, height and
- * depth to x, y and z. Explicit conversions with VectorInt2 drop depth one way and set it to 0 the
- * other way.
+ * depth to x, y and z. Converting to VectorInt2 is implicit and drops depth; converting from
+ * VectorInt2 must be explicit and sets depth to 0.
  */
 using System;
 using UnityEngine;
@@ -23,7 +23,7 @@ namespace Assets.Scripts.Utils.Collections
             this.depth = depth;
         }
         
-        public static explicit operator VectorInt2(SizeInt3 v)
+        public static implicit operator VectorInt2(SizeInt3 v)
         {
             return new VectorInt2(v.width, v.height);
         }

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Utils.Collections
 {
     public static class Vector3Extensions
     {
-        public static Vector3 InverseScale(Vector3 vector, Vector3 scale)
+        public static Vector3 InverseScale(this Vector3 vector, Vector3 scale)
         {
             return new Vector3(vector.x / scale.x, vector.y / scale.y, vector.z / scale.z);
         }

@@ -61,12 +61,12 @@ namespace Assets.Scripts.Utils.Collections
             return new VectorInt2(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y));
         }
 
-        public static explicit operator VectorInt3(VectorInt2 v)
+        public static implicit operator VectorInt3(VectorInt2 v)
         {
             return new VectorInt3(v.x, v.y, 0);
         }
 
-        public static explicit operator VectorInt2(VectorInt3 v)
+        public static implicit operator VectorInt2(VectorInt3 v)
         {
             return new VectorInt2(v.x, v.y);
         }

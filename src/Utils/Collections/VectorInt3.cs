@@ -146,7 +146,7 @@ namespace Assets.Scripts.Utils.Collections
         public static VectorInt3 MaxValue => new VectorInt3(int.MaxValue, int.MaxValue, int.MaxValue);
         public static VectorInt3 MinValue => new VectorInt3(int.MinValue, int.MinValue, int.MinValue);
 
-        public static explicit operator Vector3(VectorInt3 v)
+        public static implicit operator Vector3(VectorInt3 v)
         {
             return new Vector3(v.x, v.y, v.z);
         }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.Utils.Enums
 {
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method)]
     public class EnumActionAttribute : PropertyAttribute
     {
         public Type enumType;

@@ -68,4 +68,17 @@ namespace Assets.Scripts.Utils.Enums
 
         const string ERROR_MSG = "Undefined Enum value {0} in {1}";
     }
+
+    public static class EnumExtensions
+    {
+        public static T Parse<T>(this string value) where T : struct
+        {
+            return EnumUtils.Parse<T>(value);
+        }
+
+        public static string ConvertIdToSentence<T>(this T value) where T : struct
+        {
+            return EnumUtils.ConvertIdToSentence(value);
+        }
+    }
 }

@@ -36,10 +36,10 @@ namespace Assets.Scripts.Utils.Timers
         }
 
         private readonly IDictionary<long, TimerActions>[] actionsQueues =
-            new IDictionary<long, TimerActions>[(int) TimerType.Num];
+            new IDictionary<long, TimerActions>[(int) TimerType.TimerMax];
 
-        private readonly UnityAction[] onUpdateActions = new UnityAction[(int) TimerType.Num];
-        private static readonly long[] times = new long[(int) TimerType.Num];
+        private readonly UnityAction[] onUpdateActions = new UnityAction[(int) TimerType.TimerMax];
+        private static readonly long[] times = new long[(int) TimerType.TimerMax];
 
         private bool pause;
         private long gameTimeDelta;

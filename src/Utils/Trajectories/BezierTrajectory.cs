@@ -10,7 +10,7 @@ namespace Assets.Scripts.Utils.Trajectories
 
         public BezierTrajectory(TimerType timerType, Transform transform,
             Vector3 mid, Vector3 destination, Vector3 targetScale, TrajectoryParameters trajectoryParameters,
-            int startDelay, UnityAction onComplete)
+            int startDelay = 0, UnityAction onComplete = null)
             : base(timerType, transform, destination, targetScale, trajectoryParameters, startDelay, onComplete)
         {
             this.mid = mid;

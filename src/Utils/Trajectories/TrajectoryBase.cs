@@ -7,7 +7,7 @@ namespace Assets.Scripts.Utils.Trajectories
     [System.Serializable]
     public struct TrajectoryParameters
     {
-        public TrajectoryParameters(int duration, EasingFunction.Ease positionEase, EasingFunction.Ease scaleEase)
+        public TrajectoryParameters(int duration, EasingFunction.Ease positionEase, EasingFunction.Ease scaleEase = EasingFunction.Ease.Linear)
         {
             this.duration = duration;
             this.positionEase = positionEase;

@@ -1,6 +1,4 @@
-using Assets.Scripts.BaseUI.Utility.Foucs;
 using Assets.Scripts.Gameplay.Tutorial;
-using Assets.Scripts.UI.Windows.Gameplay;
 using Assets.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,3 @@
-using Assets.Scripts.Gameplay.Cheats;
-using Assets.Scripts.Gameplay.Location.FakeAsyncLocation;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.UI.Windows.Cheats;
 using Assets.Scripts.Utils;

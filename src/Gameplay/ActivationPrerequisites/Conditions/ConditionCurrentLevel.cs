@@ -1,6 +1,4 @@
 using Assets.Scripts.Gameplay.Core;
-using Assets.Scripts.Gameplay.Location.Wires;
-using Assets.Scripts.UI.Windows.Gameplay;
 using Assets.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.Events;

@@ -13,7 +13,7 @@ namespace Assets.Scripts.Gameplay.CameraMotions.Commands
         readonly CameraMarkerDesc desc;
         Executor executor;
 
-        public CmdMoveCameraToMarker(CameraMarkerDesc desc, float unitPerSecondSpeed, Ease easingType) : base(unitPerSecondSpeed, easingType) { this.desc = desc; }
+        public CmdMoveCameraToMarker(CameraMarkerDesc desc, float unitPerSecondSpeed, Ease easingType = Ease.Linear) : base(unitPerSecondSpeed, easingType) { this.desc = desc; }
 
         protected override float Offset { get { return -5.12f * Camera.main.aspect * desc.pivot; } }
 

@@ -12,7 +12,7 @@ namespace Assets.Scripts.Gameplay.CameraMotions.Commands
         readonly int levelIndex;
         Executor executor;
 
-        public CmdMoveCameraToPin(int levelIndex, float unitPerSecondSpeed, Ease easingType) : base(unitPerSecondSpeed, easingType) {this.levelIndex = levelIndex; }
+        public CmdMoveCameraToPin(int levelIndex, float unitPerSecondSpeed = 2f, Ease easingType = Ease.Linear) : base(unitPerSecondSpeed, easingType) {this.levelIndex = levelIndex; }
         protected override float Offset { get { return 0f; } }
 
         protected override GameObject FindTarget()

@@ -1,15 +1,9 @@
 using Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers;
 using Assets.Scripts.Gameplay.Core.Field.SpecialTiles;
-using Assets.Scripts.Gameplay.Levels;
-using Assets.Scripts.Gameplay.Levels.Features;
 using Assets.Scripts.Story;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.Attributes;
 using Assets.Scripts.Utils.Collections;
-using Assets.Scripts.Utils.Pooling;
 using Assets.Scripts.Utils.Timers;
-using Assets.Scripts.Utils.Tutorial;
-using Assets.Scripts.Utils.Versioning;
 using JetBrains.Annotations;
 using UnityEngine;
 

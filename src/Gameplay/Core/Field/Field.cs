@@ -4,19 +4,16 @@ using System.Linq;
 using Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers;
 using Assets.Scripts.Gameplay.Core.Mechanics;
 using Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Controllers;
-using Assets.Scripts.Gameplay.Levels;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Story;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Audio;
 using Assets.Scripts.Utils.Collections;
-using Assets.Scripts.Utils.Extensions;
 using Assets.Scripts.Utils.Timers;
 using Assets.Scripts.Utils.Trajectories;
 using Assets.Scripts.Utils.Executor;
 using JetBrains.Annotations;
 using UnityEngine;
-using Assets.Scripts.Utils.Attributes;
 using Assets.Scripts.Gameplay.Core.Mechanics.FreeItem.Controllers;
 
 namespace Assets.Scripts.Gameplay.Core.Field

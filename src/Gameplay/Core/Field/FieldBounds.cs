@@ -1,5 +1,4 @@
 using Assets.Scripts.Utils.Collections;
-using Assets.Scripts.Utils.Extensions;
 using UnityEngine;
 
 namespace Assets.Scripts.Gameplay.Core.Field

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Gameplay.Levels;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Timers;
 using Assets.Scripts.Utils.Trajectories;

@@ -2,7 +2,7 @@ using System.Linq;
 using Assets.Scripts.Gameplay.Core.Mechanics;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Collections;
-using Assets.Scripts.Utils.EasingFunction;
+using static Assets.Scripts.Utils.EasingFunction;
 using Assets.Scripts.Utils.Timers;
 using Assets.Scripts.Utils.Trajectories;
 using JetBrains.Annotations;

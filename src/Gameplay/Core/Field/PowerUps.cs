@@ -1,5 +1,4 @@
 using Assets.Scripts.Gameplay.Core.Mechanics;
-using Assets.Scripts.Gameplay.Core.Mechanics.AutoSelect;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.UI.PowerUps;
 using Assets.Scripts.UI.Windows;

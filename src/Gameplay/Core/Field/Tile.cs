@@ -487,7 +487,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
         }
 
         public void MoveTo(TimerType timerType, Vector3 mid, Vector3 destination, Vector3 targetScale, TrajectoryParameters trajectoryParameters, int startDelay,
-                           [CanBeNull] Action onMove)
+                           [CanBeNull] Action onMove = null)
         {
             Selected = false;
             SetTopBlocked(false);
@@ -644,7 +644,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
             }
         }
 
-        public SkeletonAnimation PlaySpineEffect(GameObject effectPrefab, bool selfDestroy, bool onTop)
+        public SkeletonAnimation PlaySpineEffect(GameObject effectPrefab, bool selfDestroy = false, bool onTop = false)
         {
             var effect = Object.Instantiate(effectPrefab, transform);
 
@@ -672,7 +672,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
             return anim;
         }
 
-        public ParticleEffectPlayer PlayUnityEffect(ParticleSystem effectPrefab, bool selfDestroy, Action onCompleted)
+        public ParticleEffectPlayer PlayUnityEffect(ParticleSystem effectPrefab, bool selfDestroy = false, Action onCompleted = null)
         {
             var effect = gameObject.AddComponent<ParticleEffectPlayer>();
 

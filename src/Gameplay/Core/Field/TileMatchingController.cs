@@ -1,3 +1,4 @@
+using Assets.Scripts.Gameplay.Core.Field.SpecialTiles;
 using Assets.Scripts.Gameplay.Core.Mechanics;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Audio;

@@ -53,7 +53,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
       
         TileOption option;
 
-        if (pair.Item1.TileSuitType != TileSuitType.Regular)
+        if (pair.Item1.TileSuitType != TileSuitType.None)
         {
           var options = tileOptions.Where(t => t.suitType == pair.Item1.TileSuitType).ToArray();
           if (options.Any())

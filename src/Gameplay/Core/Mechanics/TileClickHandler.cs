@@ -1,5 +1,4 @@
 using Assets.Scripts.Gameplay.Core.Field;
-using Assets.Scripts.Gameplay.Core.Mechanics.ObstaclesLogic.Base;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Audio;
 using Assets.Scripts.Utils.Collections;

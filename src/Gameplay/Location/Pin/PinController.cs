@@ -1,12 +1,4 @@
-using Assets.Scripts.Gameplay.Executor.CommandsBarrier;
-using Assets.Scripts.Gameplay.Executor.Commands;
-using Assets.Scripts.Gameplay.LevelDefinition.LevelResults;
-using Assets.Scripts.Gameplay.Location.Pin.Commands;
-using Assets.Scripts.Gameplay.Progress;
-using Assets.Scripts.Gameplay.Unlocks;
 using Assets.Scripts.Gameplay.UserProfile;
-using Assets.Scripts.UI.Windows.MapWindow;
-using Assets.Scripts.UI.Windows.SkinUnlockWindow;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Executor;
 using Assets.Scripts.Utils.Executor.Commands;

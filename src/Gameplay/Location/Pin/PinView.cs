@@ -28,7 +28,7 @@ namespace Assets.Scripts.Gameplay.Location.Pin
 
         private void OnEnable()
         {
-            if (state == PinState.Nil)
+            if (state == PinState.None)
             {
                 return;
             }
@@ -54,7 +54,7 @@ namespace Assets.Scripts.Gameplay.Location.Pin
                 stars[i].gameObject.SetActive(i < starsCount);
             }
 
-            if (state == PinState.Nil || state == newState)
+            if (state == PinState.None || state == newState)
             {
                 InitView(newState);
             }

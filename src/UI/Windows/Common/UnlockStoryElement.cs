@@ -1,6 +1,4 @@
-using Assets.Scripts.Analytics.GameAnalytics;
 using Assets.Scripts.AnimationState;
-using Assets.Scripts.Audio;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.UI.Windows.UnlockChapter;

@@ -1,8 +1,6 @@
 using Assets.Scripts.AnimationState;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.UserProfile;
-using Assets.Scripts.UI.Fader;
-using Assets.Scripts.UI.Progress;
 using Assets.Scripts.UI.Windows.Error;
 using Assets.Scripts.Utils;
 using JetBrains.Annotations;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.UserProfile;
-using Assets.Scripts.Gameplay.UserProfile.Player;
 using Assets.Scripts.UI.Scroll;
 using Assets.Scripts.Utils;
 using JetBrains.Annotations;

@@ -1,7 +1,5 @@
-using Assets.Scripts.Gameplay.GameServer;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.Analytics;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Windows.Settings

@@ -11,7 +11,6 @@ using System.Text;
 using Assets.Scripts.Utils.Collections;
 using Assets.Scripts.Utils.Enums;
 using JetBrains.Annotations;
-using Newtonsoft.Json.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Math = System.Math;

@@ -8,7 +8,7 @@ namespace Assets.Scripts.Utils.Executor.Commands
     {
         private readonly T ev;
 
-        public CmdBroadcastEvent(T ev)
+        public CmdBroadcastEvent(T ev = default(T))
         {
             this.ev = ev;
         }

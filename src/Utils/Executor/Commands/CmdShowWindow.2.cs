@@ -15,7 +15,7 @@ namespace Assets.Scripts.Utils.Executor.Commands
 		private Executor executorOrNull;
 		private Window windowOrNull;
 		
-		public CmdShowWindow(WindowID id, bool waitWindowDestroyed)
+		public CmdShowWindow(WindowID id, bool waitWindowDestroyed = true)
 		{
 			this.id                  = id;
 			this.waitWindowDestroyed = waitWindowDestroyed;

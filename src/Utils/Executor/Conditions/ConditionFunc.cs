@@ -11,7 +11,7 @@ namespace Assets.Scripts.Utils.Executor.Conditions
 		private readonly Func<Boolean> checker;
 		private readonly bool invert;
 
-		public ConditionFunc(Func<Boolean> checker, bool invert)
+		public ConditionFunc(Func<Boolean> checker, bool invert = false)
 		{
 			this.checker = checker;
 			this.invert = invert;

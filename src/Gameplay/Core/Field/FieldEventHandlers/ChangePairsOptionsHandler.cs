@@ -31,9 +31,9 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
                 foreach (Tuple2<Tile, Tile> pair in pairs)
                 {
                     pair.Item1.Init(ev.tileOption, pair.Item1.TileSet);
-                    pair.Item1.PlaySpineEffect(GameplaySettings.Instance.lightEffectPrefab, loop: true, iterate: true);
+                    pair.Item1.PlaySpineEffect(GameplaySettings.Instance.lightEffectPrefab, true);
                     pair.Item2.Init(ev.tileOption, pair.Item1.TileSet);
-                    pair.Item2.PlaySpineEffect(GameplaySettings.Instance.lightEffectPrefab, loop: true, iterate: true);
+                    pair.Item2.PlaySpineEffect(GameplaySettings.Instance.lightEffectPrefab, true);
                 }
             }
         }

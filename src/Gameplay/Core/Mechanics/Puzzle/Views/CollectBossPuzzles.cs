@@ -3,7 +3,6 @@ using Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Controllers;
 using Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Audio;
-using Assets.Scripts.Utils.Linq;
 using JetBrains.Annotations;
 using TMPro;
 using UnityEngine;

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Gameplay.ActivationPrerequisites
+{
+    public struct EvGameControllerInitialized
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
+{
+    public struct EvTimeBonusComplete
+    {
+    }
+}

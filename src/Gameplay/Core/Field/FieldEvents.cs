@@ -1,0 +1,22 @@
+namespace Assets.Scripts.Gameplay.Core.Field
+{
+    public struct EvShowTiles
+    {
+    }
+
+    public struct EvFieldInstantiated
+    {
+    }
+
+    public struct EvDeactivateField
+    {
+    }
+
+    public struct EvFieldIsEmpty
+    {
+    }
+
+    public struct EvMoveFieldLevelFeature
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
+{
+    public struct EvTileFreezed
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Gameplay.Core.Mechanics
+{
+    public struct EvMechanicControllerInstantiated
+    {
+    }
+}

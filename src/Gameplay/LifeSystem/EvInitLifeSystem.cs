@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Gameplay.LifeSystem
+{
+    public struct EvInitLifeSystem
+    {
+    }
+}

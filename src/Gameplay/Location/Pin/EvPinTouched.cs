@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Gameplay.Location.Pin
+{
+    public struct EvPinTouched
+    {
+    }
+}

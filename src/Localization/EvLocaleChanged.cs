@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Localization
+{
+	public struct EvLocaleChanged
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Story.Dialogs
+{
+    public struct EvHideDialogBackground
+    {
+    }
+}

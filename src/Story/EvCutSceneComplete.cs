@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Story
+{
+    public struct EvCutSceneComplete
+    {
+    }
+}

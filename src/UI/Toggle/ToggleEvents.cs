@@ -1,0 +1,10 @@
+namespace Assets.Scripts.UI.Toggle
+{
+    public struct EvToggleSelectCase
+    {
+    }
+
+    public struct EvReturnToCase
+    {
+    }
+}

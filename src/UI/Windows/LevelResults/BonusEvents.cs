@@ -1,0 +1,10 @@
+namespace Assets.Scripts.UI.Windows.LevelResults
+{
+    public struct EvBonusAnimationComplete
+    {
+    }
+
+    public struct EvSpeedUpBonusEffect
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.UI.Windows.MysteryBox
+{
+    public struct EvMysteryBoxChanged
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Utils.Audio
+{
+    public struct EvToggleMusic
+    {
+    }
+
+    public struct EvToggleSound
+    {
+    }
+}

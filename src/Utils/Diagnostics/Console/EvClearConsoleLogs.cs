@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Utils.Diagnostics.Console
+{
+	public struct EvClearConsoleLogs
+	{
+	}
+}

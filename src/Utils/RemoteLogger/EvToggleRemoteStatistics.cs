@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Utils.RemoteLogger
+{
+    public struct EvToggleRemoteStatistics
+    {
+    }
+}

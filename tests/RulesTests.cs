@@ -1,0 +1,73 @@
+using Assets.Scripts;
+using Assets.Scripts.Gameplay.ActivationPrerequisites;
+using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.Location.Pin;
+using Assets.Scripts.Gameplay.Tutorial;
+using Assets.Scripts.Utils;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public class RulesTests
+    {
+        [Theory]
+        [InlineData("A", "A")]
+        [InlineData("A & !B", "A B ! &")]
+        [InlineData("!(A | B) & C", "A B | ! C &")]
+        [InlineData("A | B & C", "A B C & |")]
+        public void InfixExpressionBecomesReversePolishNotation(string infix, string rpn)
+        {
+            Assert.Equal(rpn, ExpressionParsingUtils.InfixToReversePolishNotation(infix));
+        }
+
+        [Fact]
+        public void TutorialExpressionFollowsItsEvents()
+        {
+            EventManager.CleanUp();
+            var conditions = new[]
+            {
+                new ConditionDesc { conditionTag = "A", type = ConditionType.EventTrigger, eventId = EventTriggerId.ScreenTap },
+                new ConditionDesc { conditionTag = "B", type = ConditionType.EventTrigger, eventId = EventTriggerId.PinTouch }
+            };
+            var changes = 0;
+            var condition = ConditionController.CreateExpression("A & !B", conditions, () => changes++);
+
+            Assert.False(condition.Completed);
+            EventManager.Broadcast(new EvScreenTap());
+            Assert.True(condition.Completed);
+            EventManager.Broadcast(new EvPinTouched());
+            Assert.False(condition.Completed);
+            Assert.True(changes >= 2);
+            condition.Dispose();
+        }
+
+        [Fact]
+        public void ElementIdPacksItsPartsAndOrdersStoryPoints()
+        {
+            var level = new ElementId(CaseId.MOE, 1, 7);
+            Assert.Equal(CaseId.MOE, level.CaseId);
+            Assert.Equal(1, level.ChapterId);
+            Assert.Equal(7, level.Index);
+
+            var pointA = new ElementId(CaseId.MOE, 1, 7, StoryPointType.A);
+            var pointD = new ElementId(CaseId.MOE, 1, 7, StoryPointType.D);
+            var begin = new ElementId(CaseId.MOE, 1, 200, StoryPointType.ChapterBegin);
+            var end = new ElementId(CaseId.MOE, 1, 0, StoryPointType.ChapterEnd);
+            Assert.True(level < pointA);
+            Assert.True(pointA < pointD);
+            Assert.True(begin < pointA);
+            Assert.True(pointD < end);
+            Assert.True(begin == new ElementId(CaseId.MOE, 1, 0, StoryPointType.ChapterBegin));
+            Assert.True(new ElementId(CaseId.WDM, 2, 9) < level);
+        }
+
+        [Fact]
+        public void ChapterConsumableIsNamedAfterCaseAndChapter()
+        {
+            Assert.Equal(ConsumableType.CaseMOECh02, ConsumableSettings.GetChapterConsumableType(CaseId.MOE, 1));
+            Assert.Equal(ConsumableType.CaseWDMCh01, ConsumableSettings.GetChapterConsumableType(CaseId.WDM));
+        }
+    }
+}
