@@ -34,7 +34,6 @@ namespace DaltavikGames.Unity
         public class Bundle
         {
             public int Id { get; set; }
-            public string Name { get; set; }
             public List<Price> Prices { get; set; } = new List<Price>();
             public List<BundleItem> Items { get; set; } = new List<BundleItem>();
         }
