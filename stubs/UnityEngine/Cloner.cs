@@ -38,7 +38,7 @@ namespace UnityEngine
                     bool engine = IsEngineType(t);
                     foreach (var f in t.GetFields(Flags))
                     {
-                        if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || f.IsDefined(typeof(CompilerGeneratedAttribute)))
+                        if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !engine && f.IsDefined(typeof(CompilerGeneratedAttribute)))
                         {
                             continue;
                         }

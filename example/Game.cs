@@ -1,0 +1,58 @@
+// Does Unity's part at start: the save files, the scenes registered by name, the first scene.
+using System;
+using System.IO;
+using Assets.Scripts;
+using Assets.Scripts.SceneLoading;
+using DaltavikGames.Unity;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Example
+{
+    public static class Game
+    {
+        /// <summary>
+        /// Registers the scenes and loads the first one. With a save folder, PlayerPrefs and the SDK's
+        /// balances are kept there between runs; without one (tests) they stay in memory.
+        /// </summary>
+        public static void Boot(string saveFolder)
+        {
+            if (saveFolder != null)
+            {
+                Directory.CreateDirectory(saveFolder);
+                PlayerPrefs.FilePath = Path.Combine(saveFolder, "playerprefs.json");
+                Daltavik.StateFile = Path.Combine(saveFolder, "daltavik-state.json");
+            }
+
+            SceneManager.Register(SceneName.Preloader.ToString(), BuildPreloader);
+            SceneManager.Register(SceneName.SceneLoading.ToString(), BuildSceneLoading);
+            foreach (SceneName scene in Enum.GetValues(typeof(SceneName)))
+            {
+                if ((int) scene >= 10)
+                {
+                    var caseId = (CaseId) ((int) scene / 10 - 1);
+                    var chapterIndex = (byte) ((int) scene % 10);
+                    SceneManager.Register(scene.ToString(), () => Chapter.Build(caseId, chapterIndex));
+                }
+            }
+            SceneManager.LoadScene(SceneName.Preloader.ToString());
+        }
+
+        static void BuildPreloader()
+        {
+            var sdk = Prefab.Create<Daltavik>("DaltavikSDK");
+            Prefab.SceneObject<DaltavikSDKInitializer>("DaltavikSDKInitializer").sdkPrefab = sdk;
+            var application = Prefab.SceneObject<ApplicationController>("ApplicationController");
+            application.prefabs = Managers.Build();
+            application.sceneDependedPrefabs = new GameObject[0];
+            Prefab.SceneObject<SceneLoader>("SceneLoader");
+            Prefab.Activate();
+        }
+
+        static void BuildSceneLoading()
+        {
+            Prefab.SceneObject<SceneLoader>("SceneLoader");
+            Prefab.Activate();
+        }
+    }
+}

@@ -1,0 +1,216 @@
+// The player's input, one command a line, and what the player would see on screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.Core.Field;
+using Assets.Scripts.Gameplay.Location;
+using Assets.Scripts.Gameplay.Location.Pin;
+using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Windows;
+using Assets.Scripts.Utils;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Example
+{
+    public static class Player
+    {
+        public const string Help =
+            "commands: tap NAME [N] (Nth of that name) | tap X,Y,Z (a tile) | key NAME (escape, back) | wait SECONDS | frames N | look | quit";
+
+        static string lastWindows = "";
+
+        /// <summary>Runs one command, lets a second of game time pass after taps and keys, and says what changed.</summary>
+        public static string Execute(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return "";
+            }
+            var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "tap":
+                    var result = Tap(arg);
+                    Wait(1f);
+                    return result + Changes();
+                case "key":
+                    Input.PressKey(arg.ToLowerInvariant() == "back" ? KeyCode.Escape : (KeyCode) Enum.Parse(typeof(KeyCode), arg, true));
+                    Wait(1f);
+                    return "key " + arg + Changes();
+                case "wait":
+                    Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                    return "waited " + arg + " s" + Changes();
+                case "frames":
+                    EngineLoop.Run(int.Parse(arg));
+                    return "ran " + arg + " frames" + Changes();
+                case "look":
+                    return Look();
+                default:
+                    return Help;
+            }
+        }
+
+        public static void Wait(float seconds)
+        {
+            EngineLoop.RunSeconds(seconds);
+        }
+
+        /// <summary>Taps the active object of that name as a finger would: a button, a tile, a pin.</summary>
+        public static string Tap(string name)
+        {
+            var tile = Object.FindObjectsOfType<Tile>().FirstOrDefault(t => t.gameObject.activeInHierarchy && t.Alive && Cell(t) == name);
+            var words = name.Split(' ');
+            var nth = words.Length > 1 && int.TryParse(words[words.Length - 1], out var n) ? n : 0;
+            if (nth > 0)
+            {
+                name = string.Join(" ", words.Take(words.Length - 1));
+            }
+            var matches = Live().Where(t => string.Equals(t.name, name, StringComparison.OrdinalIgnoreCase)).ToList();
+            var target = tile != null ? tile.transform : nth > 0 ? matches.ElementAtOrDefault(nth - 1) : matches.LastOrDefault();
+            if (target == null)
+            {
+                return "nothing called " + name + " on screen";
+            }
+            var go = target.gameObject;
+            var raycaster = go.GetComponentInParent<GraphicRaycaster>();
+            if (raycaster != null && !raycaster.enabled)
+            {
+                return name + " does not respond";
+            }
+            var data = new PointerEventData(null);
+            var pin = go.GetComponentInParent<Pin>();
+            var touchHandler = Object.FindObjectOfType<PinsTouchHandler>();
+            if (pin != null && touchHandler != null && Camera.main != null)
+            {
+                data.position = Camera.main.WorldToScreenPoint(pin.transform.position);
+                touchHandler.OnPointerDown(data);
+                touchHandler.OnPointerUp(data);
+                return "tapped " + name;
+            }
+            var click = go.GetComponent<IPointerClickHandler>();
+            if (click != null)
+            {
+                click.OnPointerClick(data);
+                return "tapped " + name;
+            }
+            var down = go.GetComponent<IPointerDownHandler>();
+            var up = go.GetComponent<IPointerUpHandler>();
+            if (down != null || up != null)
+            {
+                down?.OnPointerDown(data);
+                up?.OnPointerUp(data);
+                return "tapped " + name;
+            }
+            return name + " can't be tapped";
+        }
+
+        /// <summary>What the player sees: open windows with their texts and buttons, the HUD, the location's pins or the level's tiles.</summary>
+        public static string Look()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("== screen ==");
+            text.Append(Windows());
+            var shown = Enum.GetValues(typeof(UIVisibilityGroup)).Cast<UIVisibilityGroup>()
+                .Where(g => g != UIVisibilityGroup.None && !EventManager.SyncBroadcast(new SyncUIVisibilityState(g)).allHidden);
+            text.AppendLine("HUD shown: " + string.Join(", ", shown));
+            text.AppendLine("balances: " + string.Join(", ", new[] { ConsumableType.Life, ConsumableType.Coins, ConsumableType.Keys }
+                .Select(c => c + " " + EventManager.SyncBroadcast(new SyncConsumable(c)).count)));
+            var tiles = Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy && t.Alive).ToArray();
+            if (tiles.Length > 0)
+            {
+                foreach (var tile in tiles.OrderBy(t => t.CellCoord.z).ThenBy(t => t.CellCoord.y).ThenBy(t => t.CellCoord.x))
+                {
+                    text.AppendLine(string.Format("tile {0} face {2} {3}", Cell(tile), tile.CellCoord,
+                        tile.TileOption != null ? tile.TypeId.ToString() : "?", tile.AvailableForMatch ? "free" : "blocked"));
+                }
+            }
+            else
+            {
+                foreach (var pin in Object.FindObjectsOfType<Pin>().OrderBy(p => p.name))
+                {
+                    text.AppendLine("pin " + pin.name + " " + pin.type + (pin.type == PinType.Level ? " level " + (pin.levelIndex + 1) : "") + " " + PinText(pin));
+                }
+            }
+            foreach (var label in Texts(Live().Where(t => t.GetComponentInParent<Window>() == null && t.GetComponentInParent<Pin>() == null)))
+            {
+                text.AppendLine("text " + label);
+            }
+            return text.ToString();
+        }
+
+        static string Windows()
+        {
+            var text = new StringBuilder();
+            foreach (var window in Object.FindObjectsOfType<Window>().Where(w => w.gameObject.activeInHierarchy))
+            {
+                var buttons = window.GetComponentsInChildren<Button>().Where(b => b.gameObject.activeInHierarchy).Select(b => b.name);
+                text.AppendLine("window " + window.id + (window.Opened ? "" : " (opening/closing)") + " buttons: " + string.Join(", ", buttons));
+                foreach (var label in Texts(window.GetComponentsInChildren<Transform>()))
+                {
+                    text.AppendLine("  " + label);
+                }
+            }
+            return text.ToString();
+        }
+
+        static string Changes()
+        {
+            var windows = Windows();
+            if (windows == lastWindows)
+            {
+                return "";
+            }
+            lastWindows = windows;
+            return "\n" + (windows.Length > 0 ? windows.TrimEnd() : "no window open");
+        }
+
+        /// <summary>A tile is named by its cell, "x,y,z", as the player taps it.</summary>
+        static string Cell(Tile tile)
+        {
+            return tile.CellCoord.x + "," + tile.CellCoord.y + "," + tile.CellCoord.z;
+        }
+
+        static string PinText(Pin pin)
+        {
+            var view = pin.GetComponentInChildren<PinView>();
+            if (view == null || !view.gameObject.activeInHierarchy)
+            {
+                return "(hidden)";
+            }
+            var animator = view.GetComponent<Animator>();
+            var state = animator.GetBool("Door") ? "door" : animator.GetBool("Unknown") ? "unknown" : animator.GetBool("Locked") ? "locked" : "unlocked";
+            var stars = view.stars.Count(s => s != null && s.gameObject.activeSelf);
+            return state + (stars > 0 ? " " + stars + " stars" : "");
+        }
+
+        static IEnumerable<string> Texts(IEnumerable<Transform> objects)
+        {
+            foreach (var t in objects)
+            {
+                if (!t.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                var label = t.GetComponent<Text>()?.text ?? t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TextMesh>()?.text;
+                if (!string.IsNullOrEmpty(label))
+                {
+                    yield return t.name + ": " + label;
+                }
+            }
+        }
+
+        static IEnumerable<Transform> Live()
+        {
+            return Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy);
+        }
+    }
+}
