@@ -1,0 +1,32 @@
+using Assets.Scripts.Utils;
+using DaltavikGames.Unity;
+using Example;
+using UnityEngine;
+
+namespace Tests
+{
+    /// <summary>Starts the game as the example does, with a fresh engine and in-memory saves unless a folder is given.</summary>
+    public static class Play
+    {
+        public static void Boot(string saveFolder = null)
+        {
+            EngineLoop.Reset();
+            EventManager.CleanUp();
+            PlayerPrefs.FilePath = null;
+            PlayerPrefs.DeleteAll();
+            Daltavik.StateFile = null;
+            Game.Boot(saveFolder);
+            Player.Wait(5f);
+        }
+
+        public static string Do(params string[] commands)
+        {
+            var output = "";
+            foreach (var command in commands)
+            {
+                output += Player.Execute(command) + "\n";
+            }
+            return output;
+        }
+    }
+}

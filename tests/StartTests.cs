@@ -1,0 +1,77 @@
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Gameplay.Location.Pin;
+using Assets.Scripts.UI.Windows;
+using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.Core.Mechanics;
+using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.Utils;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void GameStartsIntoChapterOneLocation()
+        {
+            Play.Boot();
+            var screen = Player.Look();
+            Assert.Contains("HUD shown: LocationHUDTop, LocationHUDBottom, LocationHUDScroll", screen);
+            Assert.Contains("balances: Life 5, Coins 200, Keys 3", screen);
+            Assert.Equal(25, Object.FindObjectsOfType<Pin>().Length);
+            Assert.Contains("pin Pin01 Level level 1 unlocked", screen);
+            Assert.Contains("pin Pin02 Level level 2 locked", screen);
+        }
+
+        [Fact]
+        public void LevelPinOpensPreLevelAndBackKeyClosesIt()
+        {
+            Play.Boot();
+            Assert.Contains("window PreLevel", Play.Do("tap Pin01"));
+            Assert.Contains("no window open", Play.Do("key back"));
+            Assert.DoesNotContain("window", Play.Do("tap Pin02") + Play.Do("look"));
+        }
+
+        [Fact]
+        public void PauseWindowStopsTheLevelTimer()
+        {
+            Play.Boot();
+            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
+            Assert.Contains("window Pause", Play.Do("key back"));
+            var paused = TimeLeft();
+            Play.Do("wait 5");
+            Assert.Equal(paused, TimeLeft());
+            Assert.Contains("no window open", Play.Do("tap Close"));
+            Play.Do("wait 5");
+            Assert.True(TimeLeft() < paused);
+        }
+
+        static int TimeLeft()
+        {
+            return EventManager.SyncBroadcast(new SyncLevelTime()).timeLeft;
+        }
+
+        [Fact]
+        public void SecondRunFindsSavedProgressAndSettings()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + System.Guid.NewGuid().ToString("N"));
+            Play.Boot(folder);
+            Play.Do("tap OpenSettings", "tap ToggleMusic", "tap Close", "tap Pin01", "tap StartLevel", "wait 3", "key back",
+                "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
+            var lives = Lives();
+            Assert.Equal(4, lives);
+            Play.Boot(folder);
+            Assert.Equal(lives, Lives());
+            Assert.Equal(1, PlayerPrefs.GetInt("MusicEnabled"));
+            Directory.Delete(folder, true);
+        }
+
+        static int Lives()
+        {
+            return EventManager.SyncBroadcast(new SyncConsumable(ConsumableType.Life)).count;
+        }
+    }
+}
