@@ -23,7 +23,6 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -61,8 +60,12 @@ namespace Example
                 new[] { TileType.Locked, TileType.Flower, TileType.Freezing, TileType.Rabbit, TileType.TimerBonus, TileType.Hidden }
                     .Select(t => new SpecialTileScoreBonus { type = t, scoreBonus = 100 }).ToArray();
             Prefab.SceneObject<ContentLoader>("ContentLoader");
-            Prefab.SceneObject<TutorialController>("TutorialController").GetComponent<TutorialViewWrapper>().viewPrefab = TutorialView();
-            Populate(data["unlocks"], Prefab.SceneObject<ContentUnlockController>("ContentUnlockController"));
+            var tutorial = Prefab.SceneObject<TutorialController>("TutorialController").GetComponent<TutorialViewWrapper>();
+            tutorial.viewPrefab = TutorialView();
+            tutorial.view = tutorial.viewPrefab.GetComponent<TutorialView>();
+            var unlocks = Prefab.SceneObject<ContentUnlockController>("ContentUnlockController");
+            Populate(data["unlocks"], unlocks);
+            Story.Build(model, tutorial, unlocks);
             Prefab.Activate();
         }
 
@@ -94,6 +97,10 @@ namespace Example
                 level.tileSetPrefab = tileSet;
                 level.fieldGenerationSettings = generation;
                 Populate(json, level);
+                if (json["tileSet"] != null)
+                {
+                    Populate(json["tileSet"], level.tileSetPrefab = Prefab.Create<TileSetSettings>($"TileSet{i + 1:D2}"));
+                }
                 foreach (var tile in level.layout)
                 {
                     tile.predefinedInfos = tile.predefinedInfos ?? new PredefinedTileInfo[0];
@@ -116,7 +123,8 @@ namespace Example
         /// <summary>The goal panel of a collect level: its view component, letter slots or puzzle pieces.</summary>
         static GameObject FeatureUI(LevelType type, JObject json)
         {
-            var view = type == LevelType.CollectLetters ? typeof(CollectLetters)
+            var view = json["view"] != null ? typeof(CollectPuzzle).Assembly.GetType(typeof(CollectPuzzle).Namespace + "." + json["view"])
+                : type == LevelType.CollectLetters ? typeof(CollectLetters)
                 : type == LevelType.CollectNumbers ? typeof(CollectNumbers) : typeof(CollectPuzzle);
             var ui = Prefab.Create(type.ToString(), typeof(RectTransform), typeof(GridLayoutGroup), view);
             var component = ui.GetComponent<CollectPuzzleBase>();
@@ -128,6 +136,7 @@ namespace Example
             {
                 Prefab.Child(ui, "Piece" + (i + 1), typeof(Image), typeof(PuzzleElement));
             }
+            LevelHud.BossView(component);
             return Prefab.Done(ui.transform).gameObject;
         }
 
@@ -233,7 +242,8 @@ namespace Example
                 .AddState("Play", 0.5f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
                 .AddTransition(null, "Play", false, If("Play")).AddTransition("Play", "Wait", true);
             view.uiArrow = Prefab.Child<TutorialArrow>(view.gameObject, "Arrow");
-            view.fader = Prefab.Child<TutorialFader>(view.gameObject, "Fader");
+            view.fader = Story.Fader(view.gameObject);
+            Story.Visible(view.gameObject, Assets.Scripts.UI.UIVisibilityGroup.TutorialView, true);
             view.tapHandler = Prefab.Button(view.gameObject, "OnScreenTap", view.OnScreenTap).gameObject;
             return Prefab.Done(view).gameObject;
         }

@@ -26,6 +26,7 @@ namespace Example
 
             SceneManager.Register(SceneName.Preloader.ToString(), BuildPreloader);
             SceneManager.Register(SceneName.SceneLoading.ToString(), BuildSceneLoading);
+            SceneManager.Register(SceneName.HeroViewer.ToString(), HeroViewerScene.Build);
             foreach (SceneName scene in Enum.GetValues(typeof(SceneName)))
             {
                 if ((int) scene >= 10)

@@ -64,7 +64,7 @@ namespace Example
                 Localization(),
                 Audio<SoundManager, ExternalSoundsLoader>("SoundManager", m => m.sounds = Values<Sound>().Select(id => new SoundDesc { id = id, clip = Clip(id) }).ToArray()),
                 Audio<MusicManager, ExternalMusicLoader>("MusicManager", m => m.themes = Values<MusicTheme>()
-                    .Select(id => new MusicManager.MusicThemeDesc { id = id, clips = new[] { Clip(id) }, loop = true }).ToArray()),
+                    .Select(id => new MusicManager.MusicThemeDesc { id = id, clips = new[] { Clip(id + "1"), Clip(id + "2") }, loop = true }).ToArray()),
                 Prefab.Create("UserProfile", typeof(UserProfile)),
                 Prefab.Create("LifeSystem", typeof(LifeSystem)),
                 Prefab.Create("AnalyticsController", typeof(AnalyticsController)),
@@ -181,7 +181,9 @@ namespace Example
                 .AddState("Idle", 1f, true)
                 .AddState("Hidden", 1f, true, ScriptableObject.CreateInstance<HiddenTileEffect>())
                 .AddTransition("Idle", "Hidden", false, new AnimatorCondition(AnimatorConditionMode.If, "Hidden"))
-                .AddTransition("Hidden", "Idle", false, new AnimatorCondition(AnimatorConditionMode.IfNot, "Hidden"));
+                .AddTransition("Hidden", "Idle", false, new AnimatorCondition(AnimatorConditionMode.IfNot, "Hidden"))
+                .AddState("Shake", 0.5f, false).AddTransition("Idle", "Shake", false, new AnimatorCondition(AnimatorConditionMode.If, "Shake"))
+                .AddTransition("Shake", "Idle", true);
             tile.specialTileDesc = new[] { TileType.Locked, TileType.Flower, TileType.Freezing, TileType.Rabbit, TileType.TimerBonus }
                 .Select(t => new SpecialTileViewDesc { type = t, overlayIcon = Art(t + "Icon"), showCounter = t == TileType.Locked }).ToArray();
             return Prefab.Done(tile);
@@ -278,6 +280,7 @@ namespace Example
         {
             var manager = Prefab.Create<WindowsManager>("WindowsManager");
             manager.windows = Windows.BuildAll();
+            Prefab.Add(manager.gameObject, typeof(Assets.Scripts.UI.Toggle.SelectCaseToggle));
             return manager.gameObject;
         }
 
@@ -402,6 +405,7 @@ namespace Example
             ShowText(combo.comboMultiplierChanged, Prefab.Child<Text>(combo.gameObject, "Combo"));
             Anchor(combo.gameObject, TutorialAnchorId.ComboBar, null);
             Opens(hud, hud, WindowID.Pause, Sound.GameHUDPauseButton);
+            LevelHud.AddPowerUps(hud);
             return hud;
         }
 

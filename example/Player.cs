@@ -9,6 +9,8 @@ using Assets.Scripts.Gameplay.Core.Field;
 using Assets.Scripts.Gameplay.Location;
 using Assets.Scripts.Gameplay.Location.Pin;
 using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.Localization;
+using Assets.Scripts.SceneLoading;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
@@ -23,7 +25,7 @@ namespace Example
     public static class Player
     {
         public const string Help =
-            "commands: tap NAME [N] (Nth of that name) | tap X,Y,Z (a tile) | key NAME (escape, back) | wait SECONDS | frames N | look | quit";
+            "commands: tap NAME [N] (Nth of that name) | tap X,Y,Z (a tile) | key NAME (escape, back) | wait SECONDS | frames N | scene NAME | look | quit";
 
         static string lastWindows = "";
 
@@ -52,6 +54,10 @@ namespace Example
                 case "frames":
                     EngineLoop.Run(int.Parse(arg));
                     return "ran " + arg + " frames" + Changes();
+                case "scene":
+                    SceneLoader.StartLoadScene((SceneName) Enum.Parse(typeof(SceneName), arg, true));
+                    Wait(3f);
+                    return "loaded scene " + arg + Changes();
                 case "look":
                     return Look();
                 default:
@@ -82,7 +88,7 @@ namespace Example
             }
             var go = target.gameObject;
             var raycaster = go.GetComponentInParent<GraphicRaycaster>();
-            if (raycaster != null && !raycaster.enabled)
+            if (raycaster != null && !raycaster.enabled || go.GetComponentInParent<UIVisibilityController>()?.GetComponent<Animator>().GetBool("Hidden") == true)
             {
                 return name + " does not respond";
             }
@@ -100,6 +106,11 @@ namespace Example
             if (click != null)
             {
                 click.OnPointerClick(data);
+                if (tile != null)
+                {
+                    EngineLoop.Run(1);
+                    return "tapped " + name + (tile.animator.GetCurrentAnimatorStateInfo(0).IsName("Shake") ? ": the tile shakes" : tile.Selected ? ": selected" : "");
+                }
                 return "tapped " + name;
             }
             var down = go.GetComponent<IPointerDownHandler>();
@@ -118,20 +129,23 @@ namespace Example
         {
             var text = new StringBuilder();
             text.AppendLine("== screen ==");
-            text.Append(Windows());
+            lastWindows = Windows();
+            text.Append(lastWindows);
             var shown = Enum.GetValues(typeof(UIVisibilityGroup)).Cast<UIVisibilityGroup>()
                 .Where(g => g != UIVisibilityGroup.None && !EventManager.SyncBroadcast(new SyncUIVisibilityState(g)).allHidden);
             text.AppendLine("HUD shown: " + string.Join(", ", shown));
             text.AppendLine("balances: " + string.Join(", ", new[] { ConsumableType.Life, ConsumableType.Coins, ConsumableType.Keys }
                 .Select(c => c + " " + EventManager.SyncBroadcast(new SyncConsumable(c)).count)));
+            text.AppendLine("language: " + Object.FindObjectOfType<LocalizationService>()?.CurrentLocale);
             var tiles = Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy && t.Alive).ToArray();
             if (tiles.Length > 0)
             {
                 foreach (var tile in tiles.OrderBy(t => t.CellCoord.z).ThenBy(t => t.CellCoord.y).ThenBy(t => t.CellCoord.x))
                 {
-                    text.AppendLine(string.Format("tile {0} face {2} {3}", Cell(tile), tile.CellCoord,
-                        tile.TileOption != null ? tile.TypeId.ToString() : "?", tile.AvailableForMatch ? "free" : "blocked"));
+                    text.AppendLine(string.Format("tile {0} face {2} {3}{4}", Cell(tile), tile.CellCoord,
+                        tile.TileOption != null && !tile.Hidden ? tile.TypeId.ToString() : "?", tile.AvailableForMatch ? "free" : "blocked", TileMarks(tile)));
                 }
+                text.Append(LevelHud.Goal());
             }
             else
             {
@@ -140,7 +154,8 @@ namespace Example
                     text.AppendLine("pin " + pin.name + " " + pin.type + (pin.type == PinType.Level ? " level " + (pin.levelIndex + 1) : "") + " " + PinText(pin));
                 }
             }
-            foreach (var label in Texts(Live().Where(t => t.GetComponentInParent<Window>() == null && t.GetComponentInParent<Pin>() == null)))
+            foreach (var label in Texts(Live().Where(t => t.GetComponentInParent<Window>() == null && t.GetComponentInParent<Pin>() == null && t.GetComponentInParent<Tile>() == null
+                && t.GetComponentInParent<UIVisibilityController>()?.GetComponent<Animator>().GetBool("Hidden") != true)))
             {
                 text.AppendLine("text " + label);
             }
@@ -154,11 +169,16 @@ namespace Example
             {
                 var buttons = window.GetComponentsInChildren<Button>().Where(b => b.gameObject.activeInHierarchy).Select(b => b.name);
                 text.AppendLine("window " + window.id + (window.Opened ? "" : " (opening/closing)") + " buttons: " + string.Join(", ", buttons));
+                if (window.GetComponent<Animator>().GetInteger("Stars") > 0)
+                {
+                    text.AppendLine("  stars: " + window.GetComponent<Animator>().GetInteger("Stars"));
+                }
                 foreach (var label in Texts(window.GetComponentsInChildren<Transform>()))
                 {
                     text.AppendLine("  " + label);
                 }
             }
+            text.Append(Story.Screen());
             return text.ToString();
         }
 
@@ -179,6 +199,22 @@ namespace Example
             return tile.CellCoord.x + "," + tile.CellCoord.y + "," + tile.CellCoord.z;
         }
 
+        /// <summary>What marks a tile: its special icon and counter, and the looks its animator is set to.</summary>
+        static string TileMarks(Tile tile)
+        {
+            var marks = new List<string>();
+            if (tile.overlayIcon.gameObject.activeSelf && tile.overlayIcon.sprite != null)
+            {
+                marks.Add(tile.overlayIcon.sprite.name);
+            }
+            if (tile.textCounter.activeSelf)
+            {
+                marks.Add("counter " + tile.textCounter.GetComponent<TMP_Text>().text);
+            }
+            marks.AddRange(new[] { "Selected", "Hint", "HighlightBlocked", "Frozen", "Hidden" }.Where(tile.animator.GetBool));
+            return marks.Count > 0 ? " " + string.Join(" ", marks).ToLowerInvariant() : "";
+        }
+
         static string PinText(Pin pin)
         {
             var view = pin.GetComponentInChildren<PinView>();
@@ -192,7 +228,16 @@ namespace Example
             return state + (stars > 0 ? " " + stars + " stars" : "");
         }
 
-        static IEnumerable<string> Texts(IEnumerable<Transform> objects)
+        /// <summary>The text id behind a text that has no translation, so the reader can tell texts apart.</summary>
+        static string TextId(Transform t)
+        {
+            var dialogText = Object.FindObjectsOfType<Assets.Scripts.Story.Dialogs.DialogTextFadeEffect>().FirstOrDefault(e => e.text == t.GetComponent<Text>());
+            return dialogText != null
+                ? (string) typeof(Assets.Scripts.Story.Dialogs.DialogTextFadeEffect).GetField("currentTextId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialogText)
+                : t.GetComponent<LocalizedText>()?.key;
+        }
+
+        internal static IEnumerable<string> Texts(IEnumerable<Transform> objects)
         {
             foreach (var t in objects)
             {
@@ -200,10 +245,15 @@ namespace Example
                 {
                     continue;
                 }
+                var graphic = t.GetComponent<UnityEngine.UI.Graphic>();
+                if (graphic != null && !graphic.enabled)
+                {
+                    continue;
+                }
                 var label = t.GetComponent<Text>()?.text ?? t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TextMesh>()?.text;
                 if (!string.IsNullOrEmpty(label))
                 {
-                    yield return t.name + ": " + label;
+                    yield return t.name + ": " + label + (label == "NO TRANSLATION" ? " [" + TextId(t) + "]" : "");
                 }
             }
         }

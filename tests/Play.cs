@@ -1,3 +1,5 @@
+using System.Reflection;
+using Assets.Scripts.SceneLoading;
 using Assets.Scripts.Utils;
 using DaltavikGames.Unity;
 using Example;
@@ -15,8 +17,13 @@ namespace Tests
             PlayerPrefs.FilePath = null;
             PlayerPrefs.DeleteAll();
             Daltavik.StateFile = null;
+            // As in a fresh run: SceneLoader's static scene choice unset, Random at its first seed, no windows seen yet.
+            typeof(SceneLoader).GetField("sceneForLoading", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, SceneName.None);
+            Random.InitState(0);
+            typeof(Player).GetField("lastWindows", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
             Game.Boot(saveFolder);
             Player.Wait(5f);
+            Player.Look();
         }
 
         public static string Do(params string[] commands)

@@ -1,6 +1,8 @@
 using Assets.Scripts;
 using Assets.Scripts.Gameplay.ActivationPrerequisites;
 using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.Core.Field;
+using Assets.Scripts.Utils.Collections;
 using Assets.Scripts.Gameplay.Location.Pin;
 using Assets.Scripts.Gameplay.Tutorial;
 using Assets.Scripts.Utils;
@@ -61,6 +63,37 @@ namespace Tests
             Assert.True(pointD < end);
             Assert.True(begin == new ElementId(CaseId.MOE, 1, 0, StoryPointType.ChapterBegin));
             Assert.True(new ElementId(CaseId.WDM, 2, 9) < level);
+        }
+
+        [Fact]
+        public void GridFreesATileOnlyWithNothingOnTopAndASideOpen()
+        {
+            UnityEngine.EngineLoop.Reset();
+            var grid = new Grid(new SizeInt3(3, 2, 2), Tile.tileSize);
+            Tile Place(int x, int y, int z)
+            {
+                var tile = new UnityEngine.GameObject("Tile").AddComponent<Tile>();
+                tile.CellCoord = new VectorInt3(x, y, z);
+                grid.AddToCells(tile);
+                return tile;
+            }
+            var left = Place(1, 0, 0);
+            var middle = Place(3, 0, 0);
+            var right = Place(5, 0, 0);
+            var lonely = Place(1, 2, 0);
+            var top = Place(5, 2, 1);
+
+            Assert.True(grid.CanGetTile(left));
+            Assert.False(grid.CanGetTile(middle));
+            Assert.True(grid.CanGetTile(right));
+            Assert.True(grid.CanGetTile(lonely));
+            Assert.True(grid.CanGetTile(top));
+
+            grid.RemoveFromCells(left);
+            Assert.True(grid.CanGetTile(middle));
+            var onMiddle = Place(3, 0, 1);
+            Assert.False(grid.CanGetTile(middle));
+            Assert.True(grid.CanGetTile(onMiddle));
         }
 
         [Fact]

@@ -235,36 +235,51 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>No audio device: what starts playing is printed ("audio SOURCE plays CLIP"); a blank clip lasts ClipLength seconds.</summary>
     public class AudioSource : Behaviour
     {
+        const float ClipLength = 10f;
         public AudioClip clip;
         public bool mute;
         public bool loop;
         public float volume = 1f;
         [NonSerialized] bool playing;
+        [NonSerialized] double end;
 
         public bool isPlaying
         {
-            get { return playing; }
+            get { return playing && (loop || Time.timeValue < end); }
         }
 
         public void Play()
         {
-            playing = true;
+            PlayDelayed(0f);
         }
 
         public void PlayDelayed(float delay)
         {
             playing = true;
+            end = Time.timeValue + delay + ClipLength;
+            Heard(clip, loop ? " (loop)" : "");
         }
 
         public void PlayOneShot(AudioClip oneShot)
         {
+            Heard(oneShot, "");
         }
 
         public void Stop()
         {
+            if (isPlaying)
+            {
+                Debug.Log("audio " + name + " stops " + (clip != null ? clip.name : "nothing"));
+            }
             playing = false;
+        }
+
+        void Heard(AudioClip played, string how)
+        {
+            Debug.Log("audio " + name + " plays " + (played != null ? played.name : "nothing") + how + (mute || volume <= 0f ? " (silent)" : ""));
         }
     }
 

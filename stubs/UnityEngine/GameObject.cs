@@ -97,16 +97,21 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
+        // Types whose required components are being added: two scripts that require each other are both added once.
+        static readonly HashSet<Type> requiring = new HashSet<Type>();
+
         internal Component AddComponent(Type type)
         {
+            requiring.Add(type);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 var t = req.m_Type0;
-                if (t != null && !t.IsAbstract && GetComponent(t) == null)
+                if (t != null && !t.IsAbstract && !requiring.Contains(t) && GetComponent(t) == null)
                 {
                     AddComponent(t);
                 }
             }
+            requiring.Remove(type);
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (type == typeof(RectTransform) && !(transformValue is RectTransform))

@@ -179,7 +179,10 @@ namespace Assets.Scripts.Gameplay.Tutorial
     {
       LogUtils.LogTraceTeal($"Tutorial step {stepIndex} dectivated ");
       if (desc.isKeyStep)
+      {
         EventManager.Broadcast(new EvPromoteTutorialStep(stepIndex + 1));
+        EventManager.Broadcast(new EvTutorialPromoted(stepIndex + 1, EventManager.SyncBroadcast(new SyncTutorialCompleted()).tutorialCompleted));
+      }
       EventManager.Broadcast(new EvToggleMode(Mode.ButtonBackLocked, false));
     }
   }

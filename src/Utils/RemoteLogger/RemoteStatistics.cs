@@ -195,9 +195,8 @@ namespace Assets.Scripts.Utils.RemoteLogger
             // Field 1 of every record is elapsed time, which is 0 for the start record.
             sb.Append("&p_").Append(index).Append("_1=").Append(0);
             sb.Append("&p_").Append(index).Append("_2=").Append("Start");
-            // Zero-based ids are shifted to one-based; for the case id, the byte value plus one is
-            // cast back to CaseId and that enum value's text is appended.
-            sb.Append("&p_").Append(index).Append("_3=").Append((CaseId) (((byte) ev.id.CaseId) + 1));
+            // Zero-based ids are shifted to one-based.
+            sb.Append("&p_").Append(index).Append("_3=").Append(((byte) ev.id.CaseId) + 1);
             sb.Append("&p_").Append(index).Append("_4=").Append((ev.id.ChapterId + 1));
             sb.Append("&p_").Append(index).Append("_5=").Append((ev.id.Index + 1));
             sb.Append("&p_").Append(index).Append("_6=").Append(ev.timeToCompleteInSeconds);

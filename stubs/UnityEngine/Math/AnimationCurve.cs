@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AnimationCurve (engine API, own code): Hermite keys, clamped outside.
+// Stand-in for UnityEngine's AnimationCurve (engine API, own code): Hermite keys, clamped outside; one key is a constant.
 using System;
 
 namespace UnityEngine
@@ -45,6 +45,10 @@ namespace UnityEngine
             if (n == 0)
             {
                 return 0f;
+            }
+            if (n == 1)
+            {
+                return m_Keys[0].value;
             }
             if (time <= m_Keys[0].time)
             {

@@ -19,7 +19,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 		public int pairingIndex;
 		PairingState state;
 
-		public TileType TileType { get; set; }
+		public TileType TileType { get; set; } = TileType.Basic;
 
 		public bool IsNew => state == PairingState.New;
 		public bool IsOrigin { get; set; }

@@ -1,0 +1,258 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.Core.Mechanics;
+using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.Utils;
+using Example;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Lives, coins and keys, shops, purchases, the mystery box, cases and chapters.</summary>
+    public class EconomyTests
+    {
+        static readonly string[] ExitLevel = { "key back", "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3" };
+
+        static readonly string[] WinLevelOne =
+        {
+            "tap Pin01", "tap StartLevel", "wait 3", "tap 3,0,1", "tap 3,2,1", "tap 5,0,0", "tap 5,2,0",
+            "tap 1,0,0", "tap 3,2,0", "tap 1,2,0", "tap 3,0,0", "wait 10", "tap Close", "wait 3"
+        };
+
+        [Fact]
+        public void FailedStartSpendsALifeThatRefillsForTimeWhileClosed()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            Play.Boot(folder);
+            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
+            Assert.Equal(5, Count(ConsumableType.Life));
+            Play.Do(ExitLevel);
+            Assert.Equal(4, Count(ConsumableType.Life));
+            Assert.Contains("text LifeTimer: 04:", Player.Look());
+
+            // Five minutes pass while the game is closed.
+            var stateFile = Path.Combine(folder, "daltavik-state.json");
+            var state = JObject.Parse(File.ReadAllText(stateFile));
+            var userData = JObject.Parse((string) state["privateGameState"]);
+            userData["LifeTimerSavedTime"] = (long) userData["LifeTimerSavedTime"] - 301 * 1000;
+            state["privateGameState"] = userData.ToString();
+            File.WriteAllText(stateFile, state.ToString());
+
+            Play.Boot(folder);
+            Assert.Equal(5, Count(ConsumableType.Life));
+            Assert.DoesNotContain("LifeTimer", Player.Look());
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void WithNoLivesTheLevelDoesNotStartAndRefillLivesSellsFive()
+        {
+            Play.Boot();
+            Daltavik().Inventory.Subtract(Id(ConsumableType.Life), 5, "test", "test");
+            var output = Play.Do("tap Pin01", "tap StartLevel");
+            Assert.Contains("window PreLevel", output);
+            Assert.Contains("window RefillLives buttons: BuyBundle, Close", output);
+            Assert.Contains("bundlePriceForBaseCurrency: 100", output);
+            Assert.Contains("pin Pin01", Player.Look());
+
+            Play.Do("tap BuyBundle");
+            Assert.Equal(5, Count(ConsumableType.Life));
+            Assert.Equal(100, Count(ConsumableType.Coins));
+        }
+
+        [Fact]
+        public void KeysUnlockAChapterAndMissingKeysAreBoughtWithCoins()
+        {
+            Play.Boot();
+            Assert.Contains("window UnlockChapter", Play.Do("tap DoorNext"));
+            Play.Do("tap TryUnlockChapter", "wait 5");
+            Assert.Equal(1, Chapter());
+            Assert.Equal(0, Count(ConsumableType.Keys));
+            SkipStory();
+
+            Play.Do("tap DoorNext");
+            SkipStory();
+            var output = Play.Do("tap TryUnlockChapter");
+            Assert.Contains("window NotEnoughKeysWindow buttons: Buy, Close", output);
+            Assert.Contains("updatePrice: 100", output);
+            Play.Do("tap Buy");
+            Assert.Equal(100, Count(ConsumableType.Coins));
+            Assert.Equal(5, Count(ConsumableType.Keys));
+            Play.Do("tap TryUnlockChapter");
+            SkipStory();
+            Play.Do("wait 5");
+            Assert.Equal(2, Chapter());
+            Assert.Equal(0, Count(ConsumableType.Keys));
+
+            if (Player.Look().Contains("window SelectCase"))
+            {
+                Play.Do("tap Close");   // the chapter's story may already show the next case
+            }
+            Play.Do("tap DoorToNextCase");
+            Assert.Contains("window SelectCase", Player.Look());
+        }
+
+        [Fact]
+        public void TileSetShopSellsPiecesAndTheBoughtSetCanBeChosen()
+        {
+            Play.Boot();
+            Assert.Contains("tileSetPrice: 200", Play.Do("tap OpenTileSetsShop"));
+            Play.Do("tap OnUnlockButtonClick 1");
+            Assert.Equal(0, Count(ConsumableType.Coins));
+            Assert.Equal(10, Count(ConsumableType.TileSet02));
+            Play.Do("tap OnSelectButtonClick");
+            Assert.Equal(ConsumableType.TileSet02, EventManager.SyncBroadcast(new SyncCurrentTileSetType()).tileSetType);
+        }
+
+        [Fact]
+        public void TooFewCoinsOpenNoCoinsAndSpendNothing()
+        {
+            Play.Boot();
+            Play.Do("tap OpenTileSetsShop");
+            Assert.Contains("window NoCoins buttons: OpenInAppShop, Close", Play.Do("tap OnUnlockButtonClick 2"));
+            Assert.Equal(200, Count(ConsumableType.Coins));
+            Assert.Equal(0, Count(ConsumableType.TileSet03));
+        }
+
+        [Fact]
+        public void OutOfTimeSellsMoreTimeForCoins()
+        {
+            Play.Boot();
+            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
+            Assert.Contains("window OutOfTime buttons: RefillTimer, GiveUp", Play.Do("wait 100"));
+            Assert.Contains("no window open", Play.Do("tap RefillTimer"));
+            Assert.Equal(170, Count(ConsumableType.Coins));
+            Assert.InRange(EventManager.SyncBroadcast(new SyncLevelTime()).timeLeft, 25000, 30000);
+        }
+
+        [Fact]
+        public void InAppShopListsPackagesAndTheDeclinedPurchaseGrantsNothing()
+        {
+            Play.Boot();
+            Play.Do("tap OpenInAppShop");
+            var screen = Player.Look();
+            Assert.Contains("inAppTitle: coins_pack_small", screen);
+            Assert.Contains("inAppContent: 3000", screen);
+            Play.Do("tap OnBuyButtonClick 1", "wait 1");
+            Assert.Equal(200, Count(ConsumableType.Coins));
+        }
+
+        [Fact]
+        public void PaidInAppPurchaseGrantsThePackage()
+        {
+            Play.Boot();
+            UnityPurchasing.TestPaid = true;
+            try
+            {
+                Play.Do("tap OpenInAppShop", "tap OnBuyButtonClick 1", "wait 1");
+            }
+            finally
+            {
+                UnityPurchasing.TestPaid = false;
+            }
+            Assert.Equal(700, Count(ConsumableType.Coins));
+        }
+
+        [Fact]
+        public void MysteryBoxOpensFreeThenForCoinsAndTakeRewardAppliesIt()
+        {
+            Play.Boot();
+            var output = Play.Do(WinLevelOne);
+            Assert.Contains("window MysteryBox buttons: Box1, Box2, Box3", output);
+            Assert.Equal(5, Count(ConsumableType.Life));
+
+            Assert.Contains("coinsPrice: 20", Play.Do("tap Box1"));
+            Assert.Equal(200, Count(ConsumableType.Coins));
+            Assert.Contains("coinsPrice: 50", Play.Do("tap Box2"));
+            Play.Do("tap Box3");
+            Assert.Equal(130, Count(ConsumableType.Coins));
+            var profile = UnityEngine.Object.FindObjectOfType<UserProfile>();
+            var rewards = profile.UserData.DelayedTransactions.ToArray();
+            Assert.Equal(3, rewards.Length);
+
+            Play.Do("tap TakeReward", "wait 3");
+            Assert.Empty(profile.UserData.DelayedTransactions);
+            Assert.Equal(130 + rewards.Where(r => r.type == ConsumableType.Coins).Sum(r => r.count), Count(ConsumableType.Coins));
+        }
+
+        [Fact]
+        public void RewardsAreChosenByWeight()
+        {
+            UnityEngine.Random.InitState(1);
+            var rewards = new[] { new RewardDesc { type = ConsumableType.Coins, weight = 1, count = 25 }, new RewardDesc { type = ConsumableType.Keys, weight = 3, count = 1 } };
+            var keys = Enumerable.Range(0, 1000).Count(i => RewardSelector.SelectReward(rewards).type == ConsumableType.Keys);
+            Assert.InRange(keys, 700, 800);
+        }
+
+        [Fact]
+        public void DoorsSwitchChaptersAndTheLastSceneIsRemembered()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            Play.Boot(folder);
+            Play.Do("tap DoorNext", "tap TryUnlockChapter", "wait 5");
+            Assert.Equal(1, Chapter());
+            SkipStory();
+            Play.Do("tap DoorPrevious");
+            SkipStory();
+            Play.Do("wait 5");
+            Assert.Equal(0, Chapter());
+            Assert.DoesNotContain("window UnlockChapter", Play.Do("tap DoorNext", "wait 5"));
+            Assert.Equal(1, Chapter());
+
+            Play.Boot(folder);
+            Assert.Equal(1, Chapter());
+            Assert.Contains("pin DoorPrevious", Player.Look());
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void SelectCaseWindowOpensAndPlayReturnsToTheCase()
+        {
+            Play.Boot();
+            Assert.Contains("window SelectCase buttons: OnPlayButtonClick, Close", Play.Do("tap OpenSelectCase"));
+            Assert.Contains("no window open", Play.Do("tap OnPlayButtonClick 1"));
+            Assert.Equal(CaseId.WDM, EventManager.SyncBroadcast(new SyncCurrentChapter()).caseId);
+        }
+
+        /// <summary>Taps through the story dialogs and tutorial steps a chapter may show when entered or left.</summary>
+        static void SkipStory()
+        {
+            for (var i = 0; i < 20; i++)
+            {
+                var screen = Player.Look();
+                var tap = screen.Contains("buttons: OnDialogTap") ? "OnDialogTap" : screen.Contains("buttons: OnScreenTap") ? "OnScreenTap" : null;
+                if (tap == null)
+                {
+                    return;
+                }
+                Play.Do("tap " + tap, "wait 1");
+            }
+        }
+
+        static int Count(ConsumableType type)
+        {
+            return EventManager.SyncBroadcast(new SyncConsumable(type)).count;
+        }
+
+        static int Id(ConsumableType type)
+        {
+            return EventManager.SyncBroadcast(new SyncConsumableId(type)).consumableId;
+        }
+
+        static DaltavikGames.Unity.PlayerData Daltavik()
+        {
+            return DaltavikGames.Unity.Daltavik.PlayerData;
+        }
+
+        static int Chapter()
+        {
+            return EventManager.SyncBroadcast(new SyncCurrentChapter()).chapterId;
+        }
+    }
+}

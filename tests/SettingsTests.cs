@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.Localization;
+using Assets.Scripts.Utils;
+using Assets.Scripts.Utils.RemoteLogger;
+using Example;
+using UnityEngine;
+using Xunit;
+using DebugConsole = Assets.Scripts.Utils.Diagnostics.Console.Console;
+
+namespace Tests
+{
+    public class SettingsTests
+    {
+        /// <summary>Runs the commands and returns the log lines they printed (what the player hears and the analytics stand-ins).</summary>
+        static string Heard(params string[] commands)
+        {
+            var log = new List<string>();
+            Application.RegisterLogCallback((message, stack, type) => log.Add(message));
+            try
+            {
+                Play.Do(commands);
+            }
+            finally
+            {
+                Application.RegisterLogCallback(null);
+            }
+            return string.Join("\n", log);
+        }
+
+        static string NewFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+        }
+
+        [Fact]
+        public void SettingsKeepMusicSoundAndLanguageBetweenRuns()
+        {
+            var folder = NewFolder();
+            Play.Boot(folder);
+            var localeChanges = 0;
+            EventManager.Subscribe<EvLocaleChanged>(ev => localeChanges++);
+            var screen = Play.Do("tap OpenSettings");
+            Assert.Contains("MusicOn: on", screen);
+            Assert.Contains("updateVersion: Version 1.0.0", screen);
+            Assert.Contains("updateDaltavikId: UserId: " + EventManager.SyncBroadcast(new SyncUserID()).userId, screen);
+            screen = Play.Do("tap ToggleMusic", "tap ToggleSound", "tap SetLocaleDe", "look");
+            Assert.Contains("MusicOff: off", screen);
+            Assert.Contains("SoundOff: off", screen);
+            Assert.Contains("language: de", screen);
+            Assert.Equal(1, localeChanges);
+
+            Play.Boot(folder);
+            screen = Play.Do("tap OpenSettings", "look");
+            Assert.Contains("MusicOff: off", screen);
+            Assert.Contains("SoundOff: off", screen);
+            Assert.Contains("language: de", screen);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void MusicFadesToTheLevelThemeAndMovesToItsNextClip()
+        {
+            Play.Boot();
+            var heard = Heard("tap Pin01", "tap StartLevel", "wait 5");
+            Assert.Contains("audio SoundManager(Clone) plays LevelPinActive", heard);
+            Assert.Contains("audio MusicManager(Clone) stops Location1\naudio MusicManager(Clone) plays LevelPlayfulMystery1", heard);
+            Assert.Contains("audio MusicManager(Clone) plays LevelPlayfulMystery2", Heard("wait 10"));
+        }
+
+        [Fact]
+        public void SoundOffPlaysNoEffectsAndMusicOffPlaysSilent()
+        {
+            Play.Boot();
+            Play.Do("tap OpenSettings", "tap ToggleSound", "tap ToggleMusic", "tap Close");
+            var heard = Heard("tap Pin01", "tap StartLevel", "wait 5");
+            Assert.DoesNotContain("SoundManager(Clone) plays", heard);
+            Assert.Contains("audio MusicManager(Clone) plays LevelPlayfulMystery1 (silent)", heard);
+        }
+
+        [Fact]
+        public void LevelAndPurchaseEventsReachTheAnalytics()
+        {
+            Play.Boot();
+            var heard = Heard("tap Pin01", "tap StartLevel", "wait 3", "key back", "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
+            Assert.Contains("Daltavik.TrackLevelStartEvent level=WDM-1", heard);
+            Assert.Contains("Answers.LogLevelStart level=WDM-001", heard);
+            Assert.Contains("Analytics.CustomEvent LevelStarted {case=WDM, chapter=0, index=0", heard);
+            Assert.Contains("Daltavik.TrackLevelFailedEvent level=WDM-1", heard);
+            Assert.Contains("Analytics.CustomEvent LevelFailed", heard);
+            Assert.Contains("Answers.LogLevelEnd level=WDM-001 score=0 success=False", heard);
+            Assert.Contains("Analytics.CustomEvent ConsumableSpent {type=Life, count=1", heard);
+
+            heard = Heard("tap OpenInAppShop", "tap OnBuyButtonClick 1", "wait 1");
+            Assert.Contains("Daltavik.TrackIAPFailedEvent product=coins_pack_small", heard);
+            Assert.Contains("Answers.LogPurchase item=coins_pack_small", heard);
+        }
+
+        [Fact]
+        public void RemoteStatisticsAreOffByDefaultAndSendTheLevelWhenSwitchedOn()
+        {
+            Play.Boot();
+            Assert.DoesNotContain("Remote logger Enabled", Heard("tap Pin01", "tap StartLevel", "wait 3"));
+
+            var port = FreePort();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                var request = listener.GetContextAsync();
+                var folder = NewFolder();
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "playerprefs.json"), "{\"ints\":{\"remoteLogger\":1}}");
+                Play.Boot(folder);
+                UnityEngine.Object.FindObjectOfType<RemoteStatistics>().googleScriptUrl = "http://127.0.0.1:" + port + "/statistics";
+                Play.Do("tap Pin01", "tap StartLevel", "wait 3", "key back", "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
+
+                Assert.True(request.Wait(TimeSpan.FromSeconds(20)));
+                var query = request.Result.Request.Url.Query;
+                request.Result.Response.Close();
+                Assert.StartsWith("?deviceId=" + EventManager.SyncBroadcast(new SyncUserID()).userId, query);
+                Assert.Contains("&p_1_2=Start&p_1_3=1&p_1_4=1&p_1_5=1&", query);
+                Assert.Contains("&p_2_2=Complete&p_2_3=False", query);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        static int FreePort()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var port = ((IPEndPoint) socket.LocalEndpoint).Port;
+            socket.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void HeroViewerBrowsesHeroesPosesAndEmotions()
+        {
+            Play.Boot();
+            Play.Do("scene HeroViewer");
+            Assert.Contains("text HeroAnimation: poirot_idle1\n", Player.Look());
+            var screen = Play.Do("tap SwitchEmotion", "look");
+            Assert.Matches("text HeroEmotion: (Happy1|Sad1)", screen);
+            Assert.Contains("text HeroAnimation: poirot_idle2\n", Play.Do("tap SwitchPose", "wait 2", "look"));
+            Assert.Contains("text HeroAnimation: teri_idle1\n", Play.Do("tap SwitchToNextCharacter", "look"));
+            Assert.Contains("text HeroAnimation: gordon_idle1\n", Play.Do("tap SwitchToNextCharacter", "look"));
+            Assert.Contains("text HeroAnimation: teri_idle1\n", Play.Do("tap SwitchToPreviousCharacter", "look"));
+        }
+
+        [Fact]
+        public void CheatsAndConsoleRemoveThemselves()
+        {
+            Play.Boot();
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Cheats(Clone)");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Cheats>());
+            Assert.Null(UnityEngine.Object.FindObjectOfType<DebugConsole>());
+        }
+    }
+}
