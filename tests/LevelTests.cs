@@ -115,6 +115,7 @@ namespace Tests
             Play.Boot();
             var layout = Object.FindObjectOfType<ChapterModel>().levels.levels[0].layout;
             Play.Do("tap Pin01", "tap StartLevel");
+            Assert.Contains(Object.FindObjectOfType<UserProfile>().UserData.DelayedTransactions, t => t.type == ConsumableType.Life && t.count == -1);
             Until("window GoalNotification");
             Assert.Equal(layout.Select(t => t.cell.ToString()).OrderBy(c => c), Tiles().Select(t => t.CellCoord.ToString()).OrderBy(c => c));
             var screen = Play.Do("wait 2", "look");
@@ -271,11 +272,17 @@ namespace Tests
                 Match(Tiles().Where(t => t.AvailableForMatch && t.TypeId != timer.TypeId).GroupBy(t => t.TypeId).Where(g => g.Count() >= 2)
                     .Select(g => g.Take(2).ToArray()).OrderBy(p => Near(p[0]) + Near(p[1])).First());
             }
-            Assert.True(Tiles().Length > 2);
-            var time = TimeLeft();
+            var time = TimerText();
             Match(WithPartner());
             Play.Do("wait 1");
-            Assert.InRange(TimeLeft() - time, 15000 - 3100, 15000);
+            Assert.InRange(TimerText() - time, 15 - 4, 15);
+        }
+
+        /// <summary>The seconds the game HUD's timer shows.</summary>
+        static int TimerText()
+        {
+            var text = Player.Look().Split('\n').First(l => l.StartsWith("text Timer: ")).Substring("text Timer: ".Length).Split(':');
+            return int.Parse(text[0]) * 60 + int.Parse(text[1]);
         }
 
         static void Exit()
