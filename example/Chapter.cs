@@ -18,7 +18,6 @@ using Assets.Scripts.Gameplay.Tutorial;
 using Assets.Scripts.SceneLoading;
 using Assets.Scripts.Story;
 using Assets.Scripts.Story.Dialogs;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -42,7 +41,7 @@ namespace Example
             var model = Prefab.SceneObject<ChapterModel>("ChapterModel");
             model.caseIndex = caseId;
             model.chapterIndex = chapterIndex;
-            Populate(data["model"], model);
+            Prefab.Populate(data["model"], model);
             model.story = Prefab.Child<StoryCollection>(model.gameObject, "Story");
             model.dialogs = Prefab.Child<DialogsCollection>(model.gameObject, "Dialogs");
             model.levels = Prefab.Child<LevelsCollection>(model.gameObject, "Levels");
@@ -64,7 +63,7 @@ namespace Example
             tutorial.viewPrefab = TutorialView();
             tutorial.view = tutorial.viewPrefab.GetComponent<TutorialView>();
             var unlocks = Prefab.SceneObject<ContentUnlockController>("ContentUnlockController");
-            Populate(data["unlocks"], unlocks);
+            Prefab.Populate(data["unlocks"], unlocks);
             Story.Build(model, tutorial, unlocks);
             Prefab.Activate();
         }
@@ -76,30 +75,22 @@ namespace Example
             return root["chapters"].Cast<JObject>().First(c => c["scenes"].Values<string>().Contains(scene));
         }
 
-        static void Populate(JToken json, object target)
-        {
-            if (json != null)
-            {
-                JsonConvert.PopulateObject(json.ToString(), target);
-            }
-        }
-
         /// <summary>Level prefabs with the fields a designer entered; tile set weights and generation settings shared.</summary>
         static Level[] Levels(JObject data)
         {
             var tileSet = Prefab.Create<TileSetSettings>("TileSet");
-            Populate(data["tileSet"], tileSet);
+            Prefab.Populate(data["tileSet"], tileSet);
             var generation = Prefab.Create<FieldGenerationSettings>("FieldGeneration");
-            Populate(data["fieldGeneration"], generation);
+            Prefab.Populate(data["fieldGeneration"], generation);
             return data["levels"].Select((json, i) =>
             {
                 var level = Prefab.Create<Level>($"Level{i + 1:D2}");
                 level.tileSetPrefab = tileSet;
                 level.fieldGenerationSettings = generation;
-                Populate(json, level);
+                Prefab.Populate(json, level);
                 if (json["tileSet"] != null)
                 {
-                    Populate(json["tileSet"], level.tileSetPrefab = Prefab.Create<TileSetSettings>($"TileSet{i + 1:D2}"));
+                    Prefab.Populate(json["tileSet"], level.tileSetPrefab = Prefab.Create<TileSetSettings>($"TileSet{i + 1:D2}"));
                 }
                 foreach (var tile in level.layout)
                 {
@@ -109,7 +100,7 @@ namespace Example
                 {
                     var item = Prefab.Child<ClueItem>(level.gameObject, "ClueItem" + (n + 1));
                     item.target = Prefab.Child<ClueTarget>(level.gameObject, "ClueTarget" + (n + 1));
-                    Populate(clue, item);
+                    Prefab.Populate(clue, item);
                     return (FieldObject) item;
                 }).ToArray();
                 if (json["feature"] != null)
@@ -128,7 +119,7 @@ namespace Example
                 : type == LevelType.CollectNumbers ? typeof(CollectNumbers) : typeof(CollectPuzzle);
             var ui = Prefab.Create(type.ToString(), typeof(RectTransform), typeof(GridLayoutGroup), view);
             var component = ui.GetComponent<CollectPuzzleBase>();
-            Populate(json, component);
+            Prefab.Populate(json, component);
             var slot = Prefab.Create("LetterSlot", typeof(CollectLettersSlot));
             Prefab.Child<TextMeshProUGUI>(slot, "Letter");
             view.GetField("slotPrefab")?.SetValue(component, Prefab.Done(slot.GetComponent<CollectLettersSlot>()));
@@ -223,11 +214,11 @@ namespace Example
             reset.fieldName = "PlayEffect";
             var controller = new RuntimeAnimatorController()
                 .AddState("Idle", 0f, false)
-                .AddState("Door", 0.5f, true).AddTransition(null, "Door", false, If("Door"))
-                .AddState("Unknown", 0.5f, true).AddTransition(null, "Unknown", false, If("Unknown"), Not("Door"))
-                .AddState("Effect", 0.5f, false, reset).AddTransition(null, "Effect", false, If("PlayEffect")).AddTransition("Effect", "Idle", true)
-                .AddState("Locked", 0.5f, true).AddTransition(null, "Locked", false, If("Locked"), Not("Unknown"), Not("PlayEffect"))
-                .AddState("Unlocked", 0.5f, true).AddTransition(null, "Unlocked", false, Not("Locked"), Not("Door"), Not("PlayEffect"));
+                .AddState("Door", 0.5f, true).AddTransition(null, "Door", false, Prefab.If("Door"))
+                .AddState("Unknown", 0.5f, true).AddTransition(null, "Unknown", false, Prefab.If("Unknown"), Prefab.Not("Door"))
+                .AddState("Effect", 0.5f, false, reset).AddTransition(null, "Effect", false, Prefab.If("PlayEffect")).AddTransition("Effect", "Idle", true)
+                .AddState("Locked", 0.5f, true).AddTransition(null, "Locked", false, Prefab.If("Locked"), Prefab.Not("Unknown"), Prefab.Not("PlayEffect"))
+                .AddState("Unlocked", 0.5f, true).AddTransition(null, "Unlocked", false, Prefab.Not("Locked"), Prefab.Not("Door"), Prefab.Not("PlayEffect"));
             view.GetComponent<Animator>().runtimeAnimatorController = controller;
             return Prefab.Done(view).gameObject;
         }
@@ -237,25 +228,12 @@ namespace Example
         {
             var view = Prefab.Create<TutorialView>("TutorialView");
             view.textEffect = Prefab.Child<DialogTextFadeEffect>(view.gameObject, "Text");
-            view.textEffect.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
-                .AddState("Wait", 0f, false)
-                .AddState("Play", 0.5f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
-                .AddTransition(null, "Play", false, If("Play")).AddTransition("Play", "Wait", true);
+            view.textEffect.GetComponent<Animator>().runtimeAnimatorController = Story.TextFade();
             view.uiArrow = Prefab.Child<TutorialArrow>(view.gameObject, "Arrow");
             view.fader = Story.Fader(view.gameObject);
             Story.Visible(view.gameObject, Assets.Scripts.UI.UIVisibilityGroup.TutorialView, true);
             view.tapHandler = Prefab.Button(view.gameObject, "OnScreenTap", view.OnScreenTap).gameObject;
             return Prefab.Done(view).gameObject;
-        }
-
-        static AnimatorCondition If(string parameter)
-        {
-            return new AnimatorCondition(AnimatorConditionMode.If, parameter);
-        }
-
-        static AnimatorCondition Not(string parameter)
-        {
-            return new AnimatorCondition(AnimatorConditionMode.IfNot, parameter);
         }
     }
 }

@@ -66,8 +66,8 @@ namespace Example
                 .AddState("Pose", 1f, true, ScriptableObject.CreateInstance<HeroPoseState>())
                 .AddState("SwitchPose", 1f, false, ScriptableObject.CreateInstance<HeroIdleSwitchPose>())
                 .AddState("Idle", 1f, false, ScriptableObject.CreateInstance<HeroIdleState>())
-                .AddTransition("Pose", "SwitchPose", false, new AnimatorCondition(AnimatorConditionMode.If, "SwitchPose"))
-                .AddTransition("Pose", "Idle", false, new AnimatorCondition(AnimatorConditionMode.If, "PlayIdle"))
+                .AddTransition("Pose", "SwitchPose", false, Prefab.If("SwitchPose"))
+                .AddTransition("Pose", "Idle", false, Prefab.If("PlayIdle"))
                 .AddTransition("SwitchPose", "Pose", true)
                 .AddTransition("Idle", "Pose", true);
             hero.gameObject.SetActive(false);

@@ -180,9 +180,9 @@ namespace Example
             tile.animator.runtimeAnimatorController = new RuntimeAnimatorController()
                 .AddState("Idle", 1f, true)
                 .AddState("Hidden", 1f, true, ScriptableObject.CreateInstance<HiddenTileEffect>())
-                .AddTransition("Idle", "Hidden", false, new AnimatorCondition(AnimatorConditionMode.If, "Hidden"))
-                .AddTransition("Hidden", "Idle", false, new AnimatorCondition(AnimatorConditionMode.IfNot, "Hidden"))
-                .AddState("Shake", 0.5f, false).AddTransition("Idle", "Shake", false, new AnimatorCondition(AnimatorConditionMode.If, "Shake"))
+                .AddTransition("Idle", "Hidden", false, Prefab.If("Hidden"))
+                .AddTransition("Hidden", "Idle", false, Prefab.Not("Hidden"))
+                .AddState("Shake", 0.5f, false).AddTransition("Idle", "Shake", false, Prefab.If("Shake"))
                 .AddTransition("Shake", "Idle", true);
             tile.specialTileDesc = new[] { TileType.Locked, TileType.Flower, TileType.Freezing, TileType.Rabbit, TileType.TimerBonus }
                 .Select(t => new SpecialTileViewDesc { type = t, overlayIcon = Art(t + "Icon"), showCounter = t == TileType.Locked }).ToArray();
@@ -290,8 +290,8 @@ namespace Example
             fader.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
                 .AddState("Off", 1f, true)
                 .AddState("On", 1f, true)
-                .AddTransition("Off", "On", false, new AnimatorCondition(AnimatorConditionMode.If, "enabled"))
-                .AddTransition("On", "Off", false, new AnimatorCondition(AnimatorConditionMode.IfNot, "enabled"));
+                .AddTransition("Off", "On", false, Prefab.If("enabled"))
+                .AddTransition("On", "Off", false, Prefab.Not("enabled"));
             return fader;
         }
 
@@ -303,34 +303,12 @@ namespace Example
         {
             var hud = Prefab.Create(name, typeof(Canvas), typeof(UIVisibilityController));
             hud.GetComponent<Canvas>().sortingLayerName = "HUD";
-            hud.GetComponent<UIVisibilityController>().groups = new[] { group };
-            var controller = new RuntimeAnimatorController();
-            if (startHidden)
-            {
-                controller.AddState("Init", 0f, false, SetBool("ScheduledHidden"), SetBool("Hidden")).AddTransition("Init", "Hidden", true);
-            }
-            hud.GetComponent<Animator>().runtimeAnimatorController = controller
-                .AddState("Visible", 1f, true, onShown)
-                .AddState("Hiding", 0.3f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
-                .AddState("Hidden", 1f, true)
-                .AddState("Showing", 0.3f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
-                .AddTransition("Visible", "Hiding", false, new AnimatorCondition(AnimatorConditionMode.If, "ScheduledHidden"))
-                .AddTransition("Hiding", "Hidden", true)
-                .AddTransition("Hidden", "Showing", false, new AnimatorCondition(AnimatorConditionMode.IfNot, "ScheduledHidden"))
-                .AddTransition("Showing", "Visible", true);
+            Story.Visible(hud, group, startHidden, onShown);
             if (content != null)
             {
                 Prefab.Child(hud, name + "Art", content);
             }
             return hud;
-        }
-
-        static UpdateBoolOnEnter SetBool(string name)
-        {
-            var behaviour = ScriptableObject.CreateInstance<UpdateBoolOnEnter>();
-            behaviour.fieldName = name;
-            behaviour.value = true;
-            return behaviour;
         }
 
         /// <summary>A HUD the player taps: its buttons call UserActions and AudioActions, and are shut while input is locked.</summary>

@@ -1,6 +1,8 @@
 // Builds prefab assets in code, as Unity's editor would hold them: objects outside any scene, instantiated by the game.
 using System;
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -91,6 +93,25 @@ namespace Example
             {
                 go.SetActive(true);
             }
+        }
+
+        /// <summary>Sets the fields a designer entered, given as json; no json leaves them as they are.</summary>
+        public static void Populate(JToken json, object target)
+        {
+            if (json != null)
+            {
+                JsonConvert.PopulateObject(json.ToString(), target);
+            }
+        }
+
+        public static AnimatorCondition If(string parameter)
+        {
+            return new AnimatorCondition(AnimatorConditionMode.If, parameter);
+        }
+
+        public static AnimatorCondition Not(string parameter)
+        {
+            return new AnimatorCondition(AnimatorConditionMode.IfNot, parameter);
         }
 
         /// <summary>Fills the art fields still empty with blank placeholders.</summary>

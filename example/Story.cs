@@ -20,7 +20,6 @@ using Assets.Scripts.Story.Dialogs.HeroAnimationState;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,7 +49,7 @@ namespace Example
             {
                 var cfg = Prefab.Create<DialogConfig>("Dialog_" + p.Name);
                 cfg.id = new DialogId((byte) model.caseIndex, model.chapterIndex, (byte) (i + 1));
-                Populate(p.Value, cfg);
+                Prefab.Populate(p.Value, cfg);
                 return cfg;
             }).ToArray();
             model.dialogs.dialogs = dialogs;
@@ -84,7 +83,7 @@ namespace Example
                 default:
                     var type = typeof(StoryPoint).Assembly.GetType("Assets.Scripts.Story.StoryObject" + json["kind"]);
                     var go = Prefab.Create("StoryObject" + json["kind"]);
-                    Populate(json, Prefab.Add(go, type));
+                    Prefab.Populate(json, Prefab.Add(go, type));
                     return go;
             }
         }
@@ -98,7 +97,7 @@ namespace Example
             var type = typeof(StoryPoint).Assembly.GetTypes().First(t => t.Name == (string) json["kind"]);
             var go = Prefab.SceneObject((string) json["name"]);
             var component = Prefab.Add(go, type);
-            Populate(json, component);
+            Prefab.Populate(json, component);
             if (component is ConditionController condition)
             {
                 var label = Prefab.Child(go, (string) json["name"], typeof(Text), typeof(LocalizedText));
@@ -135,9 +134,9 @@ namespace Example
                 .AddState("Pause", 1f, true, pause)
                 .AddState("Window", 1f, true, window)
                 .AddState("End", 0.5f, false, ScriptableObject.CreateInstance<CutSceneCompleteHandler>())
-                .AddTransition("Dialog", "Pause", false, If("Next"))
-                .AddTransition("Pause", "Window", false, If("Next"))
-                .AddTransition("Window", "End", false, If("Next"));
+                .AddTransition("Dialog", "Pause", false, Prefab.If("Next"))
+                .AddTransition("Pause", "Window", false, Prefab.If("Next"))
+                .AddTransition("Window", "End", false, Prefab.If("Next"));
             return cutScene;
         }
 
@@ -177,10 +176,10 @@ namespace Example
                 .AddState("Pose", 1f, true, ScriptableObject.CreateInstance<HeroPoseState>())
                 .AddState("SwitchPose", 1f, false, switchPose)
                 .AddState("Idle", 1f, false, idle)
-                .AddTransition("Pose", "SwitchPose", false, If("SwitchPose"))
-                .AddTransition("Pose", "Idle", false, If("PlayIdle"))
-                .AddTransition("SwitchPose", "Pose", false, If("PoseSwitched"))
-                .AddTransition("Idle", "Pose", false, If("IdlePlayed"));
+                .AddTransition("Pose", "SwitchPose", false, Prefab.If("SwitchPose"))
+                .AddTransition("Pose", "Idle", false, Prefab.If("PlayIdle"))
+                .AddTransition("SwitchPose", "Pose", false, Prefab.If("PoseSwitched"))
+                .AddTransition("Idle", "Pose", false, Prefab.If("IdlePlayed"));
             return hero;
         }
 
@@ -221,11 +220,17 @@ namespace Example
         {
             var effect = Prefab.Child(view, "Text", typeof(Text), typeof(DialogTextFadeEffect)).GetComponent<DialogTextFadeEffect>();
             effect.text = effect.GetComponent<Text>();
-            effect.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController()
+            effect.GetComponent<Animator>().runtimeAnimatorController = TextFade();
+            return effect;
+        }
+
+        /// <summary>The fading text's controller: its "Play" state reports the end of the effect.</summary>
+        public static RuntimeAnimatorController TextFade()
+        {
+            return new RuntimeAnimatorController()
                 .AddState("Wait", 0f, false)
                 .AddState("Play", 0.5f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
-                .AddTransition(null, "Play", false, If("Play")).AddTransition("Play", "Wait", true);
-            return effect;
+                .AddTransition(null, "Play", false, Prefab.If("Play")).AddTransition("Play", "Wait", true);
         }
 
         /// <summary>The speaker's name plate on each side, shown with the name of the hero who speaks there.</summary>
@@ -247,7 +252,7 @@ namespace Example
         /// Makes the object a UI group the code shows and hides: Visible -> Hiding -> Hidden -> Showing -> Visible, the two
         /// moves reporting their end; a group that starts hidden first sets its bools so.
         /// </summary>
-        public static void Visible(GameObject go, UIVisibilityGroup group, bool startHidden)
+        public static void Visible(GameObject go, UIVisibilityGroup group, bool startHidden, params StateMachineBehaviour[] onShown)
         {
             var visibility = go.GetComponent<UIVisibilityController>() ?? (UIVisibilityController) Prefab.Add(go, typeof(UIVisibilityController));
             visibility.groups = new[] { group };
@@ -257,13 +262,13 @@ namespace Example
                 controller.AddState("Init", 0f, false, SetBool("ScheduledHidden"), SetBool("Hidden")).AddTransition("Init", "Hidden", true);
             }
             go.GetComponent<Animator>().runtimeAnimatorController = controller
-                .AddState("Visible", 1f, true)
+                .AddState("Visible", 1f, true, onShown)
                 .AddState("Hiding", 0.3f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
                 .AddState("Hidden", 1f, true)
                 .AddState("Showing", 0.3f, false, ScriptableObject.CreateInstance<AnimationCompleteHandler>())
-                .AddTransition("Visible", "Hiding", false, If("ScheduledHidden"))
+                .AddTransition("Visible", "Hiding", false, Prefab.If("ScheduledHidden"))
                 .AddTransition("Hiding", "Hidden", true)
-                .AddTransition("Hidden", "Showing", false, new AnimatorCondition(AnimatorConditionMode.IfNot, "ScheduledHidden"))
+                .AddTransition("Hidden", "Showing", false, Prefab.Not("ScheduledHidden"))
                 .AddTransition("Showing", "Visible", true);
         }
 
@@ -311,11 +316,6 @@ namespace Example
                 }
             }
             return text.ToString();
-        }
-
-        static void Populate(JToken json, object target)
-        {
-            JsonConvert.PopulateObject(json.ToString(), target);
         }
 
         /// <summary>A plain serialized value as Unity's serializer gives it: arrays and strings never null.</summary>
@@ -372,11 +372,6 @@ namespace Example
             behaviour.fieldName = name;
             behaviour.value = true;
             return behaviour;
-        }
-
-        static AnimatorCondition If(string parameter)
-        {
-            return new AnimatorCondition(AnimatorConditionMode.If, parameter);
         }
     }
 }

@@ -113,7 +113,7 @@ namespace Example
         /// <summary>Opening reports the window open; "Closed" plays Closing, which destroys it. A shown time closes it by itself.</summary>
         static RuntimeAnimatorController Controller(float shownSeconds)
         {
-            var closed = new AnimatorCondition(AnimatorConditionMode.If, "Closed");
+            var closed = Prefab.If("Closed");
             var shown = shownSeconds > 0f ? new StateMachineBehaviour[] { ScriptableObject.CreateInstance<CloseWindowOnExit>() } : new StateMachineBehaviour[0];
             var result = new RuntimeAnimatorController()
                 .AddState("Opening", 0.2f, false, ScriptableObject.CreateInstance<WindowOpenState>())

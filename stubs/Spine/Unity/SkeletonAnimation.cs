@@ -74,20 +74,26 @@ namespace Spine.Unity
 
         public void Update(float deltaTime)
         {
-            if (!valid)
+            if (valid)
             {
-                return;
+                Advance(this, state, skeleton, deltaTime * timeScale, UpdateLocal, UpdateWorld, UpdateComplete);
             }
-            state.Update(deltaTime * timeScale);
+        }
+
+        /// <summary>One update of an animated skeleton, shared with SkeletonGraphic: the state runs, then the bone update events.</summary>
+        internal static void Advance(ISkeletonAnimation animated, AnimationState state, Skeleton skeleton, float delta,
+            UpdateBonesDelegate local, UpdateBonesDelegate world, UpdateBonesDelegate complete)
+        {
+            state.Update(delta);
             state.Apply(skeleton);
-            UpdateLocal?.Invoke(this);
+            local?.Invoke(animated);
             skeleton.UpdateWorldTransform();
-            if (UpdateWorld != null)
+            if (world != null)
             {
-                UpdateWorld(this);
+                world(animated);
                 skeleton.UpdateWorldTransform();
             }
-            UpdateComplete?.Invoke(this);
+            complete?.Invoke(animated);
         }
     }
 }

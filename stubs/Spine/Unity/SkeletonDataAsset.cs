@@ -16,5 +16,13 @@ namespace Spine.Unity
             }
             return skeletonData;
         }
+
+        /// <summary>A skeleton in its setup pose, from the asset or, without one, from blank data.</summary>
+        internal static Skeleton NewSkeleton(SkeletonDataAsset asset)
+        {
+            var skeleton = new Skeleton(asset != null ? asset.GetSkeletonData(false) : new SkeletonData());
+            skeleton.UpdateWorldTransform();
+            return skeleton;
+        }
     }
 }

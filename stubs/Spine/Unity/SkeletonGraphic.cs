@@ -53,8 +53,7 @@ namespace Spine.Unity
             {
                 return;
             }
-            skeleton = new Skeleton(skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new SkeletonData());
-            skeleton.UpdateWorldTransform();
+            skeleton = SkeletonDataAsset.NewSkeleton(skeletonDataAsset);
             state = new AnimationState(skeleton.Data);
             if (!string.IsNullOrEmpty(startingAnimation))
             {
@@ -70,20 +69,10 @@ namespace Spine.Unity
 
         public void Update(float deltaTime)
         {
-            if (skeleton == null)
+            if (skeleton != null)
             {
-                return;
+                SkeletonAnimation.Advance(this, state, skeleton, deltaTime * timeScale, UpdateLocal, UpdateWorld, UpdateComplete);
             }
-            state.Update(deltaTime * timeScale);
-            state.Apply(skeleton);
-            UpdateLocal?.Invoke(this);
-            skeleton.UpdateWorldTransform();
-            if (UpdateWorld != null)
-            {
-                UpdateWorld(this);
-                skeleton.UpdateWorldTransform();
-            }
-            UpdateComplete?.Invoke(this);
         }
 
         // Spine builds the UI mesh here; the stand-in has no renderer, so there is nothing to build.

@@ -37,8 +37,7 @@ namespace Spine.Unity
             {
                 return;
             }
-            skeleton = new Skeleton(skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new SkeletonData());
-            skeleton.UpdateWorldTransform();
+            skeleton = SkeletonDataAsset.NewSkeleton(skeletonDataAsset);
             valid = true;
         }
 
