@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.Core.Mechanics;
@@ -146,17 +147,42 @@ namespace Tests
         [Fact]
         public void PaidInAppPurchaseGrantsThePackage()
         {
-            Play.Boot();
-            UnityPurchasing.TestPaid = true;
-            try
-            {
-                Play.Do("tap OpenInAppShop", "tap OnBuyButtonClick 1", "wait 1");
-            }
-            finally
-            {
-                UnityPurchasing.TestPaid = false;
-            }
+            Play.Boot(firstFrame: () => new PayingStore(UnityEngine.Object.FindObjectOfType<IAPHandler>()));
+            Play.Do("tap OpenInAppShop", "tap OnBuyButtonClick 1", "wait 1");
             Assert.Equal(700, Count(ConsumableType.Coins));
+        }
+
+        /// <summary>A store that takes the payment, handed to the game's IAPHandler as Unity's store hands one: it sells the products the game sets up.</summary>
+        class PayingStore : IStoreListener, IStoreController, IExtensionProvider, IAppleExtensions
+        {
+            readonly IStoreListener game;
+            IStoreController shelf;
+
+            public PayingStore(IAPHandler game)
+            {
+                var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+                foreach (var product in game.googleProducts)
+                {
+                    builder.AddProduct(product.id, ProductType.Consumable);
+                }
+                UnityPurchasing.Initialize(this, builder);
+                this.game = game;
+                game.OnInitialized(this, this);
+            }
+
+            public ProductCollection products => shelf.products;
+
+            public void InitiatePurchase(Product product)
+            {
+                game.ProcessPurchase((PurchaseEventArgs) Activator.CreateInstance(typeof(PurchaseEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { product }, null));
+            }
+
+            public void OnInitialized(IStoreController controller, IExtensionProvider extensions) => shelf = controller;
+            public void OnInitializeFailed(InitializationFailureReason error) => throw new InvalidOperationException(error.ToString());
+            public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e) => PurchaseProcessingResult.Complete;
+            public void OnPurchaseFailed(Product product, PurchaseFailureReason reason) => throw new InvalidOperationException(reason.ToString());
+            public T GetExtension<T>() => this is T extension ? extension : default;
+            public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
         }
 
         [Fact]

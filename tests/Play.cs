@@ -10,7 +10,8 @@ namespace Tests
     /// <summary>Starts the game as the example does, with a fresh engine and in-memory saves unless a folder is given.</summary>
     public static class Play
     {
-        public static void Boot(string saveFolder = null)
+        /// <summary>firstFrame runs after the first frame, when the persistent managers are there and not yet started.</summary>
+        public static void Boot(string saveFolder = null, System.Action firstFrame = null)
         {
             EngineLoop.Reset();
             EventManager.CleanUp();
@@ -22,6 +23,11 @@ namespace Tests
             Random.InitState(0);
             typeof(Player).GetField("lastWindows", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
             Game.Boot(saveFolder);
+            if (firstFrame != null)
+            {
+                EngineLoop.Run(1);
+                firstFrame();
+            }
             Player.Wait(5f);
             Player.Look();
         }

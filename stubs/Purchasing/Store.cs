@@ -58,9 +58,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        // Tests only: when true, every purchase is paid and goes to ProcessPurchase.
-        public static bool TestPaid;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.Products.Select(d => new Product(d, new ProductMetadata
@@ -83,7 +80,6 @@ namespace UnityEngine.Purchasing
         class LocalStore : IStoreController
         {
             readonly IStoreListener listener;
-            int transactions;
 
             public LocalStore(IStoreListener listener, IEnumerable<Product> products)
             {
@@ -100,15 +96,8 @@ namespace UnityEngine.Purchasing
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
                     return;
                 }
-                if (!TestPaid)
-                {
-                    Debug.Log("UnityPurchasing: payment declined for " + product.definition.id);
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
-                }
-                product.transactionID = "local-" + (++transactions);
-                product.receipt = "{\"Store\":\"local\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
-                listener.ProcessPurchase(new PurchaseEventArgs(product));
+                Debug.Log("UnityPurchasing: payment declined for " + product.definition.id);
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
         }
 
