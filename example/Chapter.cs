@@ -233,6 +233,9 @@ namespace Example
             view.fader = Story.Fader(view.gameObject);
             Story.Visible(view.gameObject, Assets.Scripts.UI.UIVisibilityGroup.TutorialView, true);
             view.tapHandler = Prefab.Button(view.gameObject, "OnScreenTap", view.OnScreenTap).gameObject;
+            // A step that ends on a screen tap makes the full-screen catcher take every touch; others let touches through to their anchor.
+            view.completeByScreenTap.AddListener((UnityEngine.Events.UnityAction<bool>) Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<bool>),
+                view.tapHandler.AddComponent<CanvasGroup>(), "set_blocksRaycasts"));
             return Prefab.Done(view).gameObject;
         }
     }

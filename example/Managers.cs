@@ -144,7 +144,7 @@ namespace Example
             switch (type)
             {
                 case ConsumableType.Keys:
-                    return WindowID.NotEnoughKeysWindow;
+                    return WindowID.InAppShop;
                 case ConsumableType.Coins:
                     return WindowID.NoCoins;
                 case ConsumableType.Life:
@@ -329,6 +329,7 @@ namespace Example
             var lives = Bar(hud, "Lives", ConsumableType.Life, WindowID.RefillLives, Sound.LocationHUDButtonAddLives, TutorialAnchorId.LifeBar, 0);
             var timer = Prefab.Child(lives.gameObject, "LifeTimer", typeof(Text), typeof(LifeTimerDataProvider));
             lives.isNonFull.AddListener(timer.SetActive);
+            lives.isNonFull.AddListener(lives.button.gameObject.SetActive);
             Bar(hud, "Coins", ConsumableType.Coins, WindowID.InAppShop, Sound.LocationHUDButtonAddCoins, TutorialAnchorId.CoinsBar, 5);
             Bar(hud, "Keys", ConsumableType.Keys, WindowID.KeysInfo, Sound.LocationHUDTapKeysPanel, TutorialAnchorId.KeysBar, 3);
             var stars = Prefab.Child<StarsCounter>(hud, "StarsBar");

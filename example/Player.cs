@@ -8,9 +8,11 @@ using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.Core.Field;
 using Assets.Scripts.Gameplay.Location;
 using Assets.Scripts.Gameplay.Location.Pin;
+using Assets.Scripts.Gameplay.Tutorial;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Localization;
 using Assets.Scripts.SceneLoading;
+using Assets.Scripts.Story.Dialogs;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
@@ -25,7 +27,7 @@ namespace Example
     public static class Player
     {
         public const string Help =
-            "commands: tap NAME [N] (Nth of that name) | tap X,Y,Z (a tile) | key NAME (escape, back) | wait SECONDS | frames N | scene NAME | look | quit";
+            "commands: tap NAME [N] (Nth of that name) | tap X,Y,Z (a tile) | drag SCREENS (the location) | key NAME (escape, back) | wait SECONDS | frames N | scene HeroViewer | look | quit";
 
         static string lastWindows = "";
 
@@ -54,8 +56,16 @@ namespace Example
                 case "frames":
                     EngineLoop.Run(int.Parse(arg));
                     return "ran " + arg + " frames" + Changes();
+                case "drag":
+                    var dragged = Drag(float.Parse(arg, CultureInfo.InvariantCulture));
+                    Wait(1f);
+                    return dragged + Changes();
                 case "scene":
-                    SceneLoader.StartLoadScene((SceneName) Enum.Parse(typeof(SceneName), arg, true));
+                    if (!string.Equals(arg, SceneName.HeroViewer.ToString(), StringComparison.OrdinalIgnoreCase))
+                    {
+                        return "only HeroViewer loads this way; chapters are reached through their doors and the select-case window";
+                    }
+                    SceneLoader.StartLoadScene(SceneName.HeroViewer);
                     Wait(3f);
                     return "loaded scene " + arg + Changes();
                 case "look":
@@ -88,7 +98,7 @@ namespace Example
             }
             var go = target.gameObject;
             var raycaster = go.GetComponentInParent<GraphicRaycaster>();
-            if (raycaster != null && !raycaster.enabled || go.GetComponentInParent<UIVisibilityController>()?.GetComponent<Animator>().GetBool("Hidden") == true)
+            if (raycaster != null && !raycaster.enabled || Hidden(go) || !OnTop(go))
             {
                 return name + " does not respond";
             }
@@ -97,6 +107,10 @@ namespace Example
             var touchHandler = Object.FindObjectOfType<PinsTouchHandler>();
             if (pin != null && touchHandler != null && Camera.main != null)
             {
+                if (!InView(pin))
+                {
+                    return name + " is not in view";
+                }
                 data.position = Camera.main.WorldToScreenPoint(pin.transform.position);
                 touchHandler.OnPointerDown(data);
                 touchHandler.OnPointerUp(data);
@@ -124,6 +138,49 @@ namespace Example
             return name + " can't be tapped";
         }
 
+        static bool Hidden(GameObject go)
+        {
+            return go.GetComponentInParent<UIVisibilityController>()?.GetComponent<Animator>().GetBool("Hidden") == true;
+        }
+
+        /// <summary>
+        /// Whether a touch there reaches the object and not what covers it: a tutorial step that ends on a screen tap takes
+        /// every touch (its tap catcher blocks raycasts), dialogs and the tutorial lie above the windows, and an open window's
+        /// canvas takes every touch beneath it, but for the HUD the windows raise onto their own layer.
+        /// </summary>
+        static bool OnTop(GameObject go)
+        {
+            var story = go.GetComponentInParent<TutorialView>() != null || go.GetComponentInParent<IDialogView>() != null;
+            if (Object.FindObjectsOfType<TutorialView>().Any(v => v.tapHandler.activeInHierarchy && !Hidden(v.gameObject) && v.tapHandler.GetComponent<CanvasGroup>().blocksRaycasts))
+            {
+                return go.GetComponentInParent<TutorialView>() != null;
+            }
+            var top = Object.FindObjectsOfType<Window>().OrderBy(w => w.SortingOrder).LastOrDefault();
+            return top == null || story || go.GetComponentInParent<Window>() == top
+                || go.GetComponentInParent<Canvas>()?.sortingLayerName == GameplaySettings.layerWindowsHUDName;
+        }
+
+        /// <summary>Whether the pin lies on the screen, where a finger can touch it.</summary>
+        static bool InView(Pin pin)
+        {
+            var point = Camera.main.WorldToScreenPoint(pin.transform.position);
+            return point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
+        }
+
+        /// <summary>Drags the location's scroll view as a finger would: positive screen widths bring what lies right into view.</summary>
+        static string Drag(float screens)
+        {
+            var scroller = Object.FindObjectOfType<LocationScroller>();
+            var scroll = scroller?.GetComponent<ScrollRect>();
+            if (scroll == null || !scroll.enabled || !OnTop(scroll.gameObject))
+            {
+                return "the location does not scroll";
+            }
+            var width = 2f * Camera.main.orthographicSize * Camera.main.aspect;
+            scroll.horizontalNormalizedPosition = Mathf.Clamp01(scroll.horizontalNormalizedPosition + screens * width / (scroller.maxCameraX - scroller.minCameraX));
+            return "dragged " + screens + " screens";
+        }
+
         /// <summary>What the player sees: open windows with their texts and buttons, the HUD, the location's pins or the level's tiles.</summary>
         public static string Look()
         {
@@ -149,13 +206,18 @@ namespace Example
             }
             else
             {
-                foreach (var pin in Object.FindObjectsOfType<Pin>().OrderBy(p => p.name))
+                var pins = Object.FindObjectsOfType<Pin>().OrderBy(p => p.name).ToArray();
+                foreach (var pin in pins)
                 {
                     text.AppendLine("pin " + pin.name + " " + pin.type + (pin.type == PinType.Level ? " level " + (pin.levelIndex + 1) : "") + " " + PinText(pin));
                 }
+                if (pins.Length > 0)
+                {
+                    text.AppendLine("pins in view: " + string.Join(", ", pins.Where(InView).Select(p => p.name)));
+                }
             }
             foreach (var label in Texts(Live().Where(t => t.GetComponentInParent<Window>() == null && t.GetComponentInParent<Pin>() == null && t.GetComponentInParent<Tile>() == null
-                && t.GetComponentInParent<UIVisibilityController>()?.GetComponent<Animator>().GetBool("Hidden") != true)))
+                && !Hidden(t.gameObject))))
             {
                 text.AppendLine("text " + label);
             }

@@ -52,6 +52,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ALifeComesBackWithinTheRunAndLivesCanBeBoughtOnlyWhileNotFull()
+        {
+            Play.Boot();
+            Assert.Contains("nothing called OpenRefillLives", Play.Do("tap OpenRefillLives"));
+            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
+            Play.Do(ExitLevel);
+            Assert.Equal(4, Count(ConsumableType.Life));
+            Daltavik().Wallet.Subtract(Id(ConsumableType.Coins), 200, "test", "test");
+            Assert.Contains("window InAppShop", Play.Do("tap OpenRefillLives", "tap BuyWithAuxCurrency"));   // 5 keys wanted, 3 there
+            Play.Do("wait 300");
+            Assert.Equal(5, Count(ConsumableType.Life));
+            Assert.DoesNotContain("LifeTimer", Player.Look());
+        }
+
+        [Fact]
         public void WithNoLivesTheLevelDoesNotStartAndRefillLivesSellsFive()
         {
             Play.Boot();
@@ -71,13 +86,13 @@ namespace Tests
         public void KeysUnlockAChapterAndMissingKeysAreBoughtWithCoins()
         {
             Play.Boot();
-            Assert.Contains("window UnlockChapter", Play.Do("tap DoorNext"));
+            Assert.Contains("window UnlockChapter", Play.Do("drag 9", "tap DoorNext"));
             Play.Do("tap TryUnlockChapter", "wait 5");
             Assert.Equal(1, Chapter());
             Assert.Equal(0, Count(ConsumableType.Keys));
             SkipStory();
 
-            Play.Do("tap DoorNext");
+            Play.Do("drag 9", "tap DoorNext");
             SkipStory();
             var output = Play.Do("tap TryUnlockChapter");
             Assert.Contains("window NotEnoughKeysWindow buttons: Buy, Close", output);
@@ -95,7 +110,7 @@ namespace Tests
             {
                 Play.Do("tap Close");   // the chapter's story may already show the next case
             }
-            Play.Do("tap DoorToNextCase");
+            Play.Do("drag 9", "tap DoorToNextCase");
             Assert.Contains("window SelectCase", Player.Look());
         }
 
@@ -221,14 +236,14 @@ namespace Tests
         {
             var folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
             Play.Boot(folder);
-            Play.Do("tap DoorNext", "tap TryUnlockChapter", "wait 5");
+            Play.Do("drag 9", "tap DoorNext", "tap TryUnlockChapter", "wait 5");
             Assert.Equal(1, Chapter());
             SkipStory();
-            Play.Do("tap DoorPrevious");
+            Play.Do("drag -9", "tap DoorPrevious");
             SkipStory();
             Play.Do("wait 5");
             Assert.Equal(0, Chapter());
-            Assert.DoesNotContain("window UnlockChapter", Play.Do("tap DoorNext", "wait 5"));
+            Assert.DoesNotContain("window UnlockChapter", Play.Do("tap Close", "drag 9", "tap DoorNext", "wait 5"));   // the chapter's end shows the next case
             Assert.Equal(1, Chapter());
 
             Play.Boot(folder);

@@ -8,6 +8,7 @@ using Assets.Scripts.Gameplay.Core.Field.SpecialTiles;
 using Assets.Scripts.Gameplay.Core.Mechanics;
 using Assets.Scripts.Gameplay.Core.Mechanics.FreeItem.Views;
 using Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views;
+using Assets.Scripts.Gameplay.Location.Pin;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Story;
 using Assets.Scripts.UI.Windows;
@@ -74,7 +75,10 @@ namespace Tests
 
         static string Start(int level)
         {
-            Play.Do($"tap Pin{level:D2}");
+            // Drags the location to bring the level's pin to the middle of the screen.
+            var camera = Camera.main;
+            var x = Object.FindObjectsOfType<Pin>().First(p => p.levelIndex == level - 1).transform.position.x - camera.transform.position.x;
+            Play.Do(FormattableString.Invariant($"drag {x / (2f * camera.orthographicSize * camera.aspect)}"), $"tap Pin{level:D2}");
             Until("window PreLevel");
             return Play.Do("tap StartLevel", "wait 3");
         }

@@ -27,10 +27,24 @@ namespace Tests
         }
 
         [Fact]
+        public void DraggingTheLocationBringsPinsIntoViewAndOnlyThoseCanBeTapped()
+        {
+            Play.Boot();
+            Assert.Contains("pins in view: Pin01, Pin02\n", Player.Look());
+            Assert.Contains("DoorNext is not in view", Play.Do("tap DoorNext"));
+            Play.Do("drag 4");
+            Assert.Contains("pins in view: Pin12, Pin13\n", Player.Look());
+            Assert.Contains("Pin01 is not in view", Play.Do("tap Pin01"));
+            Assert.Contains("window UnlockChapter", Play.Do("drag 9", "tap DoorNext"));
+            Assert.Contains("the location does not scroll", Play.Do("drag -9"));
+        }
+
+        [Fact]
         public void LevelPinOpensPreLevelAndBackKeyClosesIt()
         {
             Play.Boot();
             Assert.Contains("window PreLevel", Play.Do("tap Pin01"));
+            Assert.Contains("Pin02 does not respond", Play.Do("tap Pin02"));
             Assert.Contains("no window open", Play.Do("key back"));
             Assert.DoesNotContain("window", Play.Do("tap Pin02") + Play.Do("look"));
         }
@@ -41,6 +55,7 @@ namespace Tests
             Play.Boot();
             Play.Do("tap Pin01", "tap StartLevel", "wait 3");
             Assert.Contains("window Pause", Play.Do("key back"));
+            Assert.Contains("1,0,0 does not respond", Play.Do("tap 1,0,0"));
             var paused = TimeLeft();
             Play.Do("wait 5");
             Assert.Equal(paused, TimeLeft());

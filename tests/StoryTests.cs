@@ -21,7 +21,7 @@ namespace Tests
         /// <summary>Unlocks the second chapter with the starting keys and goes there through the door pin.</summary>
         static string ToChapterTwo()
         {
-            return Play.Do("tap DoorNext", "tap TryUnlockChapter", "wait 5");
+            return Play.Do("drag 9", "tap DoorNext", "tap TryUnlockChapter", "wait 5");
         }
 
         static string SkipIntro()
@@ -128,7 +128,7 @@ namespace Tests
             ToChapterTwo();
             SkipIntro();
             Play.Do("tap OnScreenTap");
-            Assert.Contains("Text: NO TRANSLATION [story_wdm2_farewell_1]\n  NameRight: Teri", Play.Do("tap DoorPrevious"));
+            Assert.Contains("Text: NO TRANSLATION [story_wdm2_farewell_1]\n  NameRight: Teri", Play.Do("drag -9", "tap DoorPrevious"));
             Assert.False(Shown(StoryPointType.ChapterEnd));
             Play.Do("tap OnDialogTap");
             Assert.True(Shown(StoryPointType.ChapterEnd));
@@ -145,6 +145,7 @@ namespace Tests
             var screen = Player.Look();
             Assert.Contains("TutorialView, TutorialFader", screen);
             Assert.DoesNotContain("CaseBoard", screen);
+            Assert.Contains("Pin01 does not respond", Play.Do("tap Pin01"));
             Assert.Contains("text: NO TRANSLATION [tutorial_first_level]\n  highlight MaskRound(Clone)", Play.Do("tap OnScreenTap"));
             Assert.Equal(1, TutorialStep());
             // The case board's condition on the completed step hears of it at once.
