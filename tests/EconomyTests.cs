@@ -48,6 +48,8 @@ namespace Tests
             Play.Boot(folder);
             Assert.Equal(5, Count(ConsumableType.Life));
             Assert.DoesNotContain("LifeTimer", Player.Look());
+            Play.Do("wait 300");
+            Assert.Equal(5, Count(ConsumableType.Life));   // no timer runs at the maximum
             Directory.Delete(folder, true);
         }
 
@@ -145,6 +147,20 @@ namespace Tests
             Assert.Contains("no window open", Play.Do("tap RefillTimer"));
             Assert.Equal(170, Count(ConsumableType.Coins));
             Assert.InRange(EventManager.SyncBroadcast(new SyncLevelTime()).timeLeft, 25000, 30000);
+        }
+
+        [Fact]
+        public void APackAFewCoinsShortCostsTheMissingCoinsInKeysRoundedUp()
+        {
+            Play.Boot();
+            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
+            EventManager.Broadcast(new EvSpendConsumable(ConsumableType.Shuffle, 3));
+            Daltavik().Wallet.Subtract(Id(ConsumableType.Coins), 90, "test", "test");
+            Assert.Contains("bundlePriceFoxAuxCurrency: 1\n", Play.Do("tap UsePowerUpShuffle"));   // 10 of 120 coins missing: 6 keys * 10 / 120 = 0.5
+            Play.Do("tap BuyWithAuxCurrency", "wait 2");
+            Assert.Equal(2, Count(ConsumableType.Keys));
+            Assert.Equal(0, Count(ConsumableType.Coins));
+            Assert.Equal(2, Count(ConsumableType.Shuffle));   // the pack of three, one used at once
         }
 
         [Fact]

@@ -243,12 +243,32 @@ namespace Tests
         }
 
         [Fact]
+        public void ALockedTileHasOnlyNeighboursOfEarlierPairsSoOtherMatchesFreeIt()
+        {
+            Play.Boot();
+            var chapter = Object.FindObjectOfType<ChapterModel>();
+            foreach (var prefab in chapter.levels.levels.Where(l => l.specialTiles.lockedTilesCount > 0))
+            {
+                for (var run = 0; run < 8; run++)
+                {
+                    var level = Object.Instantiate(prefab);
+                    var tiles = level.CreateTiles(0, 0, null, chapter).SelectMany(p => new[] { p.Item1, p.Item2 }).ToArray();
+                    foreach (var locked in tiles.Where(t => t.GetComponent<LockedTile>()))
+                    {
+                        Assert.All(level.Grid.GetTilesAroundFlatDirections(locked.CellCoord), n => Assert.True(n.pairingInfo.pairingIndex / 2 < locked.pairingInfo.pairingIndex / 2));
+                    }
+                    Object.DestroyImmediate(level.gameObject);
+                }
+            }
+        }
+
+        [Fact]
         public void LockedFlowerAndTimerBonusTilesDoTheirWork()
         {
             BootAfter(11);
             Start(5);
             var locked = Tiles().Where(t => t.GetComponent<LockedTile>()).ToArray();
-            Assert.Equal(2, locked.Length);
+            Assert.InRange(locked.Length, 1, 2);
             Assert.Contains("the tile shakes", Play.Do(Tap(locked[0])));
             Assert.Contains("lockedicon counter", Player.Look());
             Exit();

@@ -84,6 +84,14 @@ namespace Tests
         }
 
         [Fact]
+        public void MusicSwitchedOffDuringAThemeFadeKeepsTheNextClipSilent()
+        {
+            Play.Boot();
+            var heard = Heard("tap Pin01", "tap StartLevel", "wait 2", "key back", "tap ToggleMusic", "tap Close", "wait 5");
+            Assert.Contains("audio MusicManager(Clone) plays LevelPlayfulMystery1 (silent)", heard);
+        }
+
+        [Fact]
         public void LevelAndPurchaseEventsReachTheAnalytics()
         {
             Play.Boot();

@@ -60,6 +60,7 @@ namespace Assets.Scripts.Gameplay.LifeSystem
       if (newLifeCount > 0)
       {
         EventManager.Broadcast(new EvAddConsumable(ConsumableType.Life, newLifeCount, false, PlayerDataUpdateReason.EventReward, PlayerDataUpdateLocation.LifeTimer));
+        currentLivesCount = EventManager.SyncBroadcast(new SyncConsumable(ConsumableType.Life)).count;
       }
 
       ValidateTimer(elapsedTime % (GameplaySettings.Instance.sharedConfig.lifeGenerationPeriodInSeconds * 1000));

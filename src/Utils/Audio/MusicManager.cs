@@ -102,6 +102,8 @@ namespace Assets.Scripts.Utils.Audio
         private void PlayClip()
         {
             fadeOutActivated = false;
+            // The fade puts back the volume it started from; the settings may have changed since.
+            ValidateState();
             foreach (var theme in themes)
             {
                 if (theme.id == currentThemeId)

@@ -278,8 +278,8 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 			openTiles.Add(tile, parentTile);
 		}
 
-		BasketElement<Tile> SetPaired(Grid grid, BasketElement<Tile> tile) {
-			tile.Value.pairingInfo.IsLastOfNeighbors = grid.GetTilesAroundFlatDirections(tile.Value.CellCoord).All(t => t.pairingInfo.IsPaired);
+		BasketElement<Tile> SetPaired(Grid grid, BasketElement<Tile> tile, Tile mate = null) {
+			tile.Value.pairingInfo.IsLastOfNeighbors = grid.GetTilesAroundFlatDirections(tile.Value.CellCoord).All(t => t != mate && t.pairingInfo.IsPaired);
 			openTiles.Remove(tile);
 			tile.Value.pairingInfo.SetPaired();
 			return tile;
@@ -290,7 +290,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 		}
 
 		BasketElement<Tile> GetSecondTile(int step, Tile firstTile, Grid grid) {
-			return SetPaired(grid, settings.ChooseSecondTile(step, firstTile, openTiles));
+			return SetPaired(grid, settings.ChooseSecondTile(step, firstTile, openTiles), firstTile);
 		}
 
 		Tuple2<Tile, Tile> GetPair(int step, Tuple2<Tile, Tile> prevPair, Grid grid) {

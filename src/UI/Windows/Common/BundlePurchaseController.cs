@@ -119,7 +119,7 @@ namespace Assets.Scripts.UI.Windows.Common
                 var missingCurrency = MissingCurrencyCount;
                 return bundleDescForAuxCurrency.bundleId == 0 || bundleDescForBaseCurrency.price <= 0 || missingCurrency <= 0
                     ? 0
-                    : (bundleDescForAuxCurrency.price * MissingCurrencyCount / bundleDescForBaseCurrency.price);
+                    : (bundleDescForAuxCurrency.price * MissingCurrencyCount + bundleDescForBaseCurrency.price - 1) / bundleDescForBaseCurrency.price;
             }
         }
 
