@@ -16,7 +16,6 @@ namespace Tests
             EngineLoop.Reset();
             EventManager.CleanUp();
             PlayerPrefs.FilePath = null;
-            PlayerPrefs.DeleteAll();
             Daltavik.StateFile = null;
             // As in a fresh run: SceneLoader's static scene choice unset, Random at its first seed, no windows seen yet.
             typeof(SceneLoader).GetField("sceneForLoading", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, SceneName.None);

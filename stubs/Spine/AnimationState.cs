@@ -295,11 +295,6 @@ namespace Spine
             }
         }
 
-        public bool IsComplete
-        {
-            get { return TrackTime >= AnimationEnd; }
-        }
-
         public TrackEntry Next { get; internal set; }
 
         internal void OnStart()

@@ -13,10 +13,8 @@ namespace UnityEngine.UI
         }
 
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public bool inertia { get; set; } = true;
 
         private ScrollRectEvent valueChanged = new ScrollRectEvent();
         private Vector2 position;
@@ -40,12 +38,6 @@ namespace UnityEngine.UI
         {
             get { return position.x; }
             set { position = new Vector2(value, position.y); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return position.y; }
-            set { position = new Vector2(position.x, value); }
         }
 
         public virtual void StopMovement()

@@ -10,11 +10,6 @@ namespace UnityEngine
     {
         public static float FrameTime = 1f / 30f;
 
-        public static void Frame()
-        {
-            Engine.Frame();
-        }
-
         public static void Run(int frames)
         {
             for (int i = 0; i < frames; i++)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Input, Touch, TouchPhase and KeyCode (engine API, own code): fed by the example, one frame per press.
+// Stand-in for UnityEngine's Input, Touch, TouchPhase and KeyCode (engine API, own code): keys fed by the example, one frame per press; no touches.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,17 +32,10 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> queuedKeys = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> frameKeys = new HashSet<KeyCode>();
-        static Touch[] queuedTouches = new Touch[0];
-        static Touch[] frameTouches = new Touch[0];
 
         public static void PressKey(KeyCode key)
         {
             queuedKeys.Add(key);
-        }
-
-        public static void SetTouches(params Touch[] touches)
-        {
-            queuedTouches = (Touch[])touches.Clone();
         }
 
         internal static void BeginFrame()
@@ -50,15 +43,12 @@ namespace UnityEngine
             frameKeys.Clear();
             frameKeys.UnionWith(queuedKeys);
             queuedKeys.Clear();
-            frameTouches = queuedTouches;
-            queuedTouches = new Touch[0];
         }
 
         internal static void ResetInput()
         {
             queuedKeys.Clear();
             frameKeys.Clear();
-            queuedTouches = frameTouches = new Touch[0];
         }
 
         public static bool GetKeyUp(KeyCode key)
@@ -68,12 +58,12 @@ namespace UnityEngine
 
         public static int touchCount
         {
-            get { return frameTouches.Length; }
+            get { return 0; }
         }
 
         public static Touch[] touches
         {
-            get { return (Touch[])frameTouches.Clone(); }
+            get { return new Touch[0]; }
         }
     }
 }

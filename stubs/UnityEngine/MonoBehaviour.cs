@@ -45,36 +45,6 @@ namespace UnityEngine
             co.Advance();
             return co;
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                routine.Finish();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in Engine.coroutines.ToArray())
-            {
-                if (co.owner == this && co.routine == routine)
-                {
-                    co.Finish();
-                }
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in Engine.coroutines.ToArray())
-            {
-                if (co.owner == this)
-                {
-                    co.Finish();
-                }
-            }
-        }
     }
 
     public class YieldInstruction
@@ -84,7 +54,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object wait;
         double resumeAt;
@@ -95,7 +64,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
 
@@ -211,51 +179,6 @@ namespace UnityEngine
 
         public void Reset()
         {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly double until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            until = Time.unscaledTimeValue + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.unscaledTimeValue + 1e-6 < until; }
         }
     }
 }

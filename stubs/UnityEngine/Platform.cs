@@ -36,8 +36,6 @@ namespace UnityEngine
 
         static LogCallback logCallback;
 
-        public static event Action quitting;
-
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.LinuxPlayer; }
@@ -77,16 +75,6 @@ namespace UnityEngine
             get { return Path.Combine(Directory.GetCurrentDirectory(), "Data"); }
         }
 
-        public static string persistentDataPath
-        {
-            get
-            {
-                var path = Path.Combine(Directory.GetCurrentDirectory(), "PersistentData");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
         public static void RegisterLogCallback(LogCallback handler)
         {
             logCallback = handler;
@@ -100,7 +88,6 @@ namespace UnityEngine
         public static void Quit()
         {
             Console.Out.WriteLine("Application.Quit");
-            quitting?.Invoke();
         }
 
         public static void OpenURL(string url)

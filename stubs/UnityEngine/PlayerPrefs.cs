@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's PlayerPrefs (engine API, own code): in memory, or kept in a JSON file when FilePath is set.
+// Stand-in for UnityEngine's PlayerPrefs (engine API, own code): in memory, or kept in a JSON file when FilePath is set;
+// setting FilePath starts from that file's values (none for null).
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -23,10 +24,7 @@ namespace UnityEngine
             set
             {
                 filePath = value;
-                if (filePath != null)
-                {
-                    store = File.Exists(filePath) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(filePath)) ?? new Store() : new Store();
-                }
+                store = filePath != null && File.Exists(filePath) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(filePath)) ?? new Store() : new Store();
             }
         }
 
@@ -79,23 +77,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
         {
             return store.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Changed();
-        }
-
-        public static void DeleteAll()
-        {
-            store = new Store();
-            Changed();
         }
 
         public static void Save()

@@ -2,14 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
         internal string sceneName;
-        internal SceneManagement.LoadSceneMode mode;
         internal bool immediate;
 
         public bool isDone { get; internal set; }
@@ -22,12 +20,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
-    }
-
     public struct Scene
     {
         internal int handle;
@@ -35,16 +27,6 @@ namespace UnityEngine.SceneManagement
         public string name
         {
             get { return SceneManager.Data(handle)?.name; }
-        }
-
-        public int buildIndex
-        {
-            get { return SceneManager.Data(handle)?.buildIndex ?? -1; }
-        }
-
-        public bool isLoaded
-        {
-            get { return SceneManager.Data(handle)?.loaded ?? false; }
         }
     }
 
@@ -54,8 +36,6 @@ namespace UnityEngine.SceneManagement
         {
             internal int handle;
             internal string name;
-            internal int buildIndex;
-            internal bool loaded;
         }
 
         static readonly List<KeyValuePair<string, Action>> builders = new List<KeyValuePair<string, Action>>();
@@ -63,8 +43,6 @@ namespace UnityEngine.SceneManagement
         static readonly Queue<AsyncOperation> operations = new Queue<AsyncOperation>();
         static SceneData active;
         static int nextHandle;
-
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         static SceneManager()
         {
@@ -89,26 +67,26 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName)
         {
-            var op = Queue(sceneName, LoadSceneMode.Single);
+            var op = Queue(sceneName);
             if (op != null)
             {
                 op.immediate = true;
             }
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            return Queue(sceneName, mode);
+            return Queue(sceneName);
         }
 
-        static AsyncOperation Queue(string sceneName, LoadSceneMode mode)
+        static AsyncOperation Queue(string sceneName)
         {
             if (!builders.Any(b => b.Key == sceneName))
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
                 return null;
             }
-            var op = new AsyncOperation { sceneName = sceneName, mode = mode };
+            var op = new AsyncOperation { sceneName = sceneName };
             operations.Enqueue(op);
             return op;
         }
@@ -130,37 +108,24 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             operations.Dequeue();
-            Load(op.sceneName, op.mode);
+            Load(op.sceneName);
             op.progress = 1f;
             op.isDone = true;
         }
 
-        static void Load(string sceneName, LoadSceneMode mode)
+        static void Load(string sceneName)
         {
-            int index = builders.FindIndex(b => b.Key == sceneName);
-            if (mode == LoadSceneMode.Single)
+            foreach (var go in Engine.objects.ToArray())
             {
-                foreach (var go in Engine.objects.ToArray())
+                if (!go.destroyed && go.transformValue.parentValue == null && !go.assetRoot && !go.dontDestroy)
                 {
-                    if (!go.destroyed && go.transformValue.parentValue == null && !go.assetRoot && !go.dontDestroy)
-                    {
-                        Object.DestroyImmediate(go);
-                    }
+                    Object.DestroyImmediate(go);
                 }
-                foreach (var s in scenes)
-                {
-                    s.loaded = false;
-                }
-                scenes.Clear();
             }
-            var data = new SceneData { handle = ++nextHandle, name = sceneName, buildIndex = index, loaded = true };
-            scenes.Add(data);
-            if (mode == LoadSceneMode.Single)
-            {
-                active = data;
-            }
-            builders[index].Value();
-            sceneLoaded?.Invoke(new Scene { handle = data.handle }, mode);
+            scenes.Clear();
+            active = new SceneData { handle = ++nextHandle, name = sceneName };
+            scenes.Add(active);
+            builders.Find(b => b.Key == sceneName).Value();
         }
 
         internal static void ResetScenes()
@@ -168,8 +133,7 @@ namespace UnityEngine.SceneManagement
             builders.Clear();
             scenes.Clear();
             operations.Clear();
-            sceneLoaded = null;
-            active = new SceneData { handle = ++nextHandle, name = "", buildIndex = -1, loaded = true };
+            active = new SceneData { handle = ++nextHandle, name = "" };
             scenes.Add(active);
         }
     }

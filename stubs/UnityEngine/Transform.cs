@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine's Transform and RectTransform (engine API, own code): hierarchy and TRS maths.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentValue;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -29,16 +28,6 @@ namespace UnityEngine
             get { return children.Count; }
         }
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
-        }
-
         public Transform Find(string n)
         {
             var t = this;
@@ -51,31 +40,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentValue == null ? 0 : parentValue.children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentValue != null)
-            {
-                var list = parentValue.children;
-                list.Remove(this);
-                list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
         }
 
         public void SetParent(Transform p)

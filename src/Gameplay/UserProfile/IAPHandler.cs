@@ -2,7 +2,7 @@ using System;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Diagnostics;
-using Assets.Scripts.Utils.Collections;
+using Newtonsoft.Json.Utilities;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;

@@ -1,4 +1,4 @@
-using Assets.Scripts.Utils.Collections;
+using Newtonsoft.Json.Utilities;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,6 +6,7 @@ using UnityEngine.Events;
 using System;
 using System.Linq;
 using Assets.Scripts.Utils.Timers;
+using Newtonsoft.Json.Utilities;
 
 namespace Assets.Scripts.Story.Dialogs
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Collections;
+using Newtonsoft.Json.Utilities;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

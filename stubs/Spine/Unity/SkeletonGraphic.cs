@@ -8,8 +8,6 @@ namespace Spine.Unity
     public class SkeletonGraphic : MaskableGraphic, ISkeletonComponent, IAnimationStateComponent, ISkeletonAnimation
     {
         public SkeletonDataAsset skeletonDataAsset;
-        public string startingAnimation;
-        public bool startingLoop;
         public float timeScale = 1f;
 
         [NonSerialized] protected Skeleton skeleton;
@@ -55,11 +53,6 @@ namespace Spine.Unity
             }
             skeleton = SkeletonDataAsset.NewSkeleton(skeletonDataAsset);
             state = new AnimationState(skeleton.Data);
-            if (!string.IsNullOrEmpty(startingAnimation))
-            {
-                state.SetAnimation(0, startingAnimation, startingLoop);
-                Update(0f);
-            }
         }
 
         private void Update()

@@ -9,7 +9,7 @@ using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Audio;
 using Assets.Scripts.Utils.Executor;
 using Assets.Scripts.Utils.Executor.Commands;
-using Assets.Scripts.Utils.Collections;
+using Newtonsoft.Json.Utilities;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Windows.MysteryBox

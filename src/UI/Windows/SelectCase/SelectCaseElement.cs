@@ -6,7 +6,7 @@ using Assets.Scripts.UI.Toggle;
 using Assets.Scripts.UI.Windows.Common;
 using Assets.Scripts.Utils;
 using JetBrains.Annotations;
-using Assets.Scripts.Utils.Collections;
+using Newtonsoft.Json.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -11,6 +11,7 @@ using System.Text;
 using Assets.Scripts.Utils.Collections;
 using Assets.Scripts.Utils.Enums;
 using JetBrains.Annotations;
+using Newtonsoft.Json.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Math = System.Math;
