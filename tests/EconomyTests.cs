@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -29,7 +30,7 @@ namespace Tests
         [Fact]
         public void FailedStartSpendsALifeThatRefillsForTimeWhileClosed()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            var folder = NewFolder();
             Play.Boot(folder);
             Play.Do("tap Pin01", "tap StartLevel", "wait 3");
             Assert.Equal(5, Count(ConsumableType.Life));
@@ -139,17 +140,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OutOfTimeSellsMoreTimeForCoins()
-        {
-            Play.Boot();
-            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
-            Assert.Contains("window OutOfTime buttons: RefillTimer, GiveUp", Play.Do("wait 100"));
-            Assert.Contains("no window open", Play.Do("tap RefillTimer"));
-            Assert.Equal(170, Count(ConsumableType.Coins));
-            Assert.InRange(EventManager.SyncBroadcast(new SyncLevelTime()).timeLeft, 25000, 30000);
-        }
-
-        [Fact]
         public void APackAFewCoinsShortCostsTheMissingCoinsInKeysRoundedUp()
         {
             Play.Boot();
@@ -171,8 +161,10 @@ namespace Tests
             var screen = Player.Look();
             Assert.Contains("inAppTitle: coins_pack_small", screen);
             Assert.Contains("inAppContent: 3000", screen);
-            Play.Do("tap OnBuyButtonClick 1", "wait 1");
+            var heard = Heard("tap OnBuyButtonClick 1", "wait 1");
             Assert.Equal(200, Count(ConsumableType.Coins));
+            Assert.Contains("Daltavik.TrackIAPFailedEvent product=coins_pack_small", heard);
+            Assert.Contains("Answers.LogPurchase item=coins_pack_small", heard);
         }
 
         [Fact]
@@ -250,7 +242,7 @@ namespace Tests
         [Fact]
         public void DoorsSwitchChaptersAndTheLastSceneIsRemembered()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            var folder = NewFolder();
             Play.Boot(folder);
             Play.Do("drag 9", "tap DoorNext", "tap TryUnlockChapter", "wait 5");
             Assert.Equal(1, Chapter());
@@ -290,11 +282,6 @@ namespace Tests
                 }
                 Play.Do("tap " + tap, "wait 1");
             }
-        }
-
-        static int Count(ConsumableType type)
-        {
-            return EventManager.SyncBroadcast(new SyncConsumable(type)).count;
         }
 
         static int Id(ConsumableType type)

@@ -16,6 +16,7 @@ using Assets.Scripts.Utils;
 using Example;
 using UnityEngine;
 using Xunit;
+using static Tests.Play;
 using Object = UnityEngine.Object;
 
 namespace Tests
@@ -48,29 +49,9 @@ namespace Tests
             return Object.FindObjectsOfType<Window>().Any(w => w.id == id && w.Opened);
         }
 
-        static int Count(ConsumableType type)
-        {
-            return EventManager.SyncBroadcast(new SyncConsumable(type)).count;
-        }
-
-        static int TimeLeft()
-        {
-            return EventManager.SyncBroadcast(new SyncLevelTime()).timeLeft;
-        }
-
         static LevelStats Stats(int level)
         {
             return EventManager.SyncBroadcast(new SyncLevelStats(new ElementId(CaseId.WDM, 0, (byte) (level - 1)))).levelStats;
-        }
-
-        /// <summary>Lets time pass half a second at a time until the player sees the text.</summary>
-        static void Until(string text)
-        {
-            for (var i = 0; i < 40 && !Player.Look().Contains(text); i++)
-            {
-                Play.Do("wait 0.5");
-            }
-            Assert.Contains(text, Player.Look());
         }
 
         static string Start(int level)
@@ -99,7 +80,7 @@ namespace Tests
         /// <summary>A saved game with the first levels of chapter one won with three stars: written by the game's own UserProfile, then loaded by a second run.</summary>
         static string BootAfter(int levelsWon)
         {
-            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+            var folder = NewFolder();
             Play.Boot(folder);
             var profile = Object.FindObjectOfType<UserProfile>();
             for (var i = 0; i < levelsWon; i++)

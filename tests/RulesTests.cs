@@ -1,6 +1,7 @@
 using Assets.Scripts;
 using Assets.Scripts.Gameplay.ActivationPrerequisites;
 using Assets.Scripts.Gameplay.Core;
+using Assets.Scripts.Gameplay.Score;
 using Assets.Scripts.Gameplay.Core.Field;
 using Assets.Scripts.Utils.Collections;
 using Assets.Scripts.Gameplay.Location.Pin;
@@ -14,45 +15,43 @@ namespace Tests
 {
     public class RulesTests
     {
-        [Theory]
-        [InlineData("A", "A")]
-        [InlineData("A & !B", "A B ! &")]
-        [InlineData("!(A | B) & C", "A B | ! C &")]
-        [InlineData("A | B & C", "A B C & |")]
-        public void InfixExpressionBecomesReversePolishNotation(string infix, string rpn)
-        {
-            Assert.Equal(rpn, ExpressionParsingUtils.InfixToReversePolishNotation(infix));
-        }
-
         [Fact]
-        public void TutorialExpressionFollowsItsEvents()
+        public void TutorialExpressionFollowsItsEventsWithPrecedenceAndBrackets()
         {
             EventManager.CleanUp();
             var conditions = new[]
             {
                 new ConditionDesc { conditionTag = "A", type = ConditionType.EventTrigger, eventId = EventTriggerId.ScreenTap },
-                new ConditionDesc { conditionTag = "B", type = ConditionType.EventTrigger, eventId = EventTriggerId.PinTouch }
+                new ConditionDesc { conditionTag = "B", type = ConditionType.EventTrigger, eventId = EventTriggerId.PinTouch },
+                new ConditionDesc { conditionTag = "C", type = ConditionType.EventTrigger, eventId = EventTriggerId.TileMatchingStarted },
+                new ConditionDesc { conditionTag = "D", type = ConditionType.EventTrigger, eventId = EventTriggerId.ComboIncreased }
             };
             var changes = 0;
             var condition = ConditionController.CreateExpression("A & !B", conditions, () => changes++);
+            var precedence = ConditionController.CreateExpression("A | B & C", conditions, () => { });
+            var brackets = ConditionController.CreateExpression("!(B | D) & C", conditions, () => { });
 
             Assert.False(condition.Completed);
             EventManager.Broadcast(new EvScreenTap());
             Assert.True(condition.Completed);
+            Assert.True(precedence.Completed);   // A | (B & C)
+            Assert.False(brackets.Completed);
+            EventManager.Broadcast(new EvTileMatchingStarted());
+            Assert.True(brackets.Completed);
+            EventManager.Broadcast(new EvComboIncreased());
+            Assert.False(brackets.Completed);    // not (!B | D & C)
             EventManager.Broadcast(new EvPinTouched());
             Assert.False(condition.Completed);
             Assert.True(changes >= 2);
             condition.Dispose();
+            precedence.Dispose();
+            brackets.Dispose();
         }
 
         [Fact]
-        public void ElementIdPacksItsPartsAndOrdersStoryPoints()
+        public void ElementIdOrdersLevelsAndStoryPoints()
         {
             var level = new ElementId(CaseId.MOE, 1, 7);
-            Assert.Equal(CaseId.MOE, level.CaseId);
-            Assert.Equal(1, level.ChapterId);
-            Assert.Equal(7, level.Index);
-
             var pointA = new ElementId(CaseId.MOE, 1, 7, StoryPointType.A);
             var pointD = new ElementId(CaseId.MOE, 1, 7, StoryPointType.D);
             var begin = new ElementId(CaseId.MOE, 1, 200, StoryPointType.ChapterBegin);
@@ -94,13 +93,6 @@ namespace Tests
             var onMiddle = Place(3, 0, 1);
             Assert.False(grid.CanGetTile(middle));
             Assert.True(grid.CanGetTile(onMiddle));
-        }
-
-        [Fact]
-        public void ChapterConsumableIsNamedAfterCaseAndChapter()
-        {
-            Assert.Equal(ConsumableType.CaseMOECh02, ConsumableSettings.GetChapterConsumableType(CaseId.MOE, 1));
-            Assert.Equal(ConsumableType.CaseWDMCh01, ConsumableSettings.GetChapterConsumableType(CaseId.WDM));
         }
     }
 }

@@ -11,33 +11,13 @@ using Assets.Scripts.Utils.RemoteLogger;
 using Example;
 using UnityEngine;
 using Xunit;
+using static Tests.Play;
 using DebugConsole = Assets.Scripts.Utils.Diagnostics.Console.Console;
 
 namespace Tests
 {
     public class SettingsTests
     {
-        /// <summary>Runs the commands and returns the log lines they printed (what the player hears and the analytics stand-ins).</summary>
-        static string Heard(params string[] commands)
-        {
-            var log = new List<string>();
-            Application.RegisterLogCallback((message, stack, type) => log.Add(message));
-            try
-            {
-                Play.Do(commands);
-            }
-            finally
-            {
-                Application.RegisterLogCallback(null);
-            }
-            return string.Join("\n", log);
-        }
-
-        static string NewFolder()
-        {
-            return Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
-        }
-
         [Fact]
         public void SettingsKeepMusicSoundAndLanguageBetweenRuns()
         {
@@ -92,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LevelAndPurchaseEventsReachTheAnalytics()
+        public void LevelEventsReachTheAnalytics()
         {
             Play.Boot();
             var heard = Heard("tap Pin01", "tap StartLevel", "wait 3", "key back", "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
@@ -103,10 +83,6 @@ namespace Tests
             Assert.Contains("Analytics.CustomEvent LevelFailed", heard);
             Assert.Contains("Answers.LogLevelEnd level=WDM-001 score=0 success=False", heard);
             Assert.Contains("Analytics.CustomEvent ConsumableSpent {type=Life, count=1", heard);
-
-            heard = Heard("tap OpenInAppShop", "tap OnBuyButtonClick 1", "wait 1");
-            Assert.Contains("Daltavik.TrackIAPFailedEvent product=coins_pack_small", heard);
-            Assert.Contains("Answers.LogPurchase item=coins_pack_small", heard);
         }
 
         [Fact]

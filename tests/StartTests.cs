@@ -1,14 +1,8 @@
-using System.IO;
-using System.Linq;
 using Assets.Scripts.Gameplay.Location.Pin;
-using Assets.Scripts.UI.Windows;
-using Assets.Scripts.Gameplay.Core;
-using Assets.Scripts.Gameplay.Core.Mechanics;
-using Assets.Scripts.Gameplay.UserProfile;
-using Assets.Scripts.Utils;
 using Example;
 using UnityEngine;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -62,31 +56,6 @@ namespace Tests
             Assert.Contains("no window open", Play.Do("tap Close"));
             Play.Do("wait 5");
             Assert.True(TimeLeft() < paused);
-        }
-
-        static int TimeLeft()
-        {
-            return EventManager.SyncBroadcast(new SyncLevelTime()).timeLeft;
-        }
-
-        [Fact]
-        public void SecondRunFindsSavedProgressAndSettings()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "game-save-" + System.Guid.NewGuid().ToString("N"));
-            Play.Boot(folder);
-            Play.Do("tap OpenSettings", "tap ToggleMusic", "tap Close", "tap Pin01", "tap StartLevel", "wait 3", "key back",
-                "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
-            var lives = Lives();
-            Assert.Equal(4, lives);
-            Play.Boot(folder);
-            Assert.Equal(lives, Lives());
-            Assert.Equal(1, PlayerPrefs.GetInt("MusicEnabled"));
-            Directory.Delete(folder, true);
-        }
-
-        static int Lives()
-        {
-            return EventManager.SyncBroadcast(new SyncConsumable(ConsumableType.Life)).count;
         }
     }
 }

@@ -7,17 +7,13 @@ using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Utils;
 using Example;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
     /// <summary>Story points, dialogs, cut scenes, tutorial and feature unlocks, played in the second chapter that example/data/story.json fills.</summary>
     public class StoryTests
     {
-        static string NewFolder()
-        {
-            return Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
-        }
-
         /// <summary>Unlocks the second chapter with the starting keys and goes there through the door pin.</summary>
         static string ToChapterTwo()
         {
@@ -27,19 +23,6 @@ namespace Tests
         static string SkipIntro()
         {
             return Play.Do("tap OnDialogTap", "tap OnDialogTap", "tap OnDialogTap", "wait 3");
-        }
-
-        /// <summary>Lets time pass a second at a time until the player sees the text; returns the screen then.</summary>
-        static string Until(string text)
-        {
-            var screen = Player.Look();
-            for (var i = 0; i < 30 && !screen.Contains(text); i++)
-            {
-                Play.Do("wait 1");
-                screen = Player.Look();
-            }
-            Assert.Contains(text, screen);
-            return screen;
         }
 
         /// <summary>Taps two free tiles with the same face, as look lists them.</summary>
