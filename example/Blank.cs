@@ -1,6 +1,6 @@
 // Blank placeholders for art: a prefab's fields that point at art or child objects get empty objects of their type.
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -25,7 +25,7 @@ namespace Example
 
         public static void FillComponent(Component component)
         {
-            foreach (var field in SerializedFields(component.GetType()))
+            foreach (var field in Serializer.Fields(component.GetType()).Where(f => typeof(Object).IsAssignableFrom(f.FieldType)))
             {
                 if (field.GetValue(component) as Object != null || field.Name.EndsWith("OrNull", StringComparison.Ordinal))
                 {
@@ -75,24 +75,6 @@ namespace Example
             var child = new GameObject(name);
             child.transform.SetParent(parent, false);
             return child;
-        }
-
-        static IEnumerable<FieldInfo> SerializedFields(Type type)
-        {
-            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
-            {
-                foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!typeof(Object).IsAssignableFrom(field.FieldType) || field.IsInitOnly || field.IsNotSerialized)
-                    {
-                        continue;
-                    }
-                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
-                    {
-                        yield return field;
-                    }
-                }
-            }
         }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using Assets.Scripts;
+using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.SceneLoading;
 using DaltavikGames.Unity;
 using UnityEngine;
@@ -27,13 +28,12 @@ namespace Example
             SceneManager.Register(SceneName.Preloader.ToString(), BuildPreloader);
             SceneManager.Register(SceneName.SceneLoading.ToString(), BuildSceneLoading);
             SceneManager.Register(SceneName.HeroViewer.ToString(), HeroViewerScene.Build);
-            foreach (SceneName scene in Enum.GetValues(typeof(SceneName)))
+            foreach (CaseId caseId in Enum.GetValues(typeof(CaseId)))
             {
-                if ((int) scene >= 10)
+                for (byte chapterIndex = 0; caseId != CaseId.None && chapterIndex < GameplaySettings.chaptersCountInCase; chapterIndex++)
                 {
-                    var caseId = (CaseId) ((int) scene / 10 - 1);
-                    var chapterIndex = (byte) ((int) scene % 10);
-                    SceneManager.Register(scene.ToString(), () => Chapter.Build(caseId, chapterIndex));
+                    var chapter = chapterIndex;
+                    SceneManager.Register(SceneLoader.SelectSceneForLoading(caseId, chapter).ToString(), () => Chapter.Build(caseId, chapter));
                 }
             }
             SceneManager.LoadScene(SceneName.Preloader.ToString());

@@ -68,8 +68,8 @@ namespace Example
                 return storyPoint;
             }).ToArray();
 
-            tutorial.GetComponent<TutorialController>().steps = data["tutorial"].Select(Serialized<TutorialStepDesc>).ToArray();
-            unlocks.features = unlocks.features.Concat(data["unlocks"].Select(Serialized<UnlockConfig>)).ToArray();
+            tutorial.GetComponent<TutorialController>().steps = data["tutorial"].Select(t => Serialized(t.ToObject<TutorialStepDesc>())).ToArray();
+            unlocks.features = unlocks.features.Concat(data["unlocks"].Select(u => Serialized(u.ToObject<UnlockConfig>()))).ToArray();
         }
 
         static GameObject StoryObject(JObject json, DialogConfig[] dialogs, Dictionary<string, GameObject> cutScenes)
@@ -102,7 +102,7 @@ namespace Example
             {
                 var label = Prefab.Child(go, (string) json["name"], typeof(Text), typeof(LocalizedText));
                 label.GetComponent<LocalizedText>().key = (string) json["label"];
-                condition.conditions = condition.conditions.Select(Defaults).ToArray();
+                condition.conditions = condition.conditions.Select(Serialized).ToArray();
                 condition.onChanged.AddListener(label.SetActive);
                 return;
             }
@@ -147,9 +147,13 @@ namespace Example
             return step;
         }
 
-        /// <summary>A hero with two idle poses that switch into each other, idle animations, and an emotion attachment for each emotion.</summary>
-        static T Hero<T>(T hero, string id) where T : HeroViewBase
+        /// <summary>
+        /// A hero with two idle poses that switch into each other (animations named after the hero), idle animations, and an
+        /// emotion attachment for each emotion; its controller: Pose, left for SwitchPose or Idle on their triggers, back when played.
+        /// </summary>
+        public static T Hero<T>(T hero, string id) where T : HeroViewBase
         {
+            var prefix = id.ToLowerInvariant() + "_";
             hero.id = (HeroId) Enum.Parse(typeof(HeroId), id);
             hero.heroName = id;
             hero.defaultPoseId = HeroPoseId.Idle1;
@@ -159,9 +163,9 @@ namespace Example
                 id = pose,
                 minDelayInSec = 2f,
                 maxDelayInSec = 4f,
-                staticAnimation = pose.ToString().ToLower(),
-                idleAnimations = new[] { pose.ToString().ToLower() + "_blink" },
-                transitions = new[] { new HeroPoseTranstion { to = 1 - i, anim = pose.ToString().ToLower() + "_switch" } }
+                staticAnimation = prefix + pose.ToString().ToLowerInvariant(),
+                idleAnimations = new[] { prefix + pose.ToString().ToLowerInvariant() + "_blink" },
+                transitions = new[] { new HeroPoseTranstion { to = 1 - i, anim = prefix + pose.ToString().ToLowerInvariant() + "_switch" } }
             }).ToArray();
             var emotions = hero.GetComponent<HeroEmotionView>();
             emotions.emotionsSlot = "emotion";
@@ -318,52 +322,12 @@ namespace Example
             return text.ToString();
         }
 
-        /// <summary>A plain serialized value as Unity's serializer gives it: arrays and strings never null.</summary>
-        static T Serialized<T>(JToken json)
+        /// <summary>A plain serialized value as Unity's serializer gives it: arrays, lists and strings never null.</summary>
+        static T Serialized<T>(T value)
         {
-            var value = json.ToObject<T>();
             object boxed = value;
-            Defaults(boxed);
+            Serializer.InitFields(boxed);
             return (T) boxed;
-        }
-
-        static T Defaults<T>(T value)
-        {
-            Defaults((object) value);
-            return value;
-        }
-
-        static void Defaults(object value)
-        {
-            foreach (var field in value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
-            {
-                var type = field.FieldType;
-                var current = field.GetValue(value);
-                if (current == null && type.IsArray)
-                {
-                    field.SetValue(value, Array.CreateInstance(type.GetElementType(), 0));
-                }
-                else if (current is Array array && Own(type.GetElementType()))
-                {
-                    foreach (var element in array)
-                    {
-                        Defaults(element);
-                    }
-                }
-                else if (current != null && Own(type) && !type.IsEnum)
-                {
-                    Defaults(current);
-                    if (type.IsValueType)
-                    {
-                        field.SetValue(value, current);
-                    }
-                }
-            }
-        }
-
-        static bool Own(Type type)
-        {
-            return type.IsDefined(typeof(SerializableAttribute), false) && (type.Namespace ?? "").StartsWith("Assets.Scripts");
         }
 
         static UpdateBoolOnEnter SetBool(string name)

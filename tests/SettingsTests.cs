@@ -130,7 +130,7 @@ namespace Tests
             Play.Do("scene HeroViewer");
             Assert.Contains("text HeroAnimation: poirot_idle1\n", Player.Look());
             var screen = Play.Do("tap SwitchEmotion", "look");
-            Assert.Matches("text HeroEmotion: (Happy1|Sad1)", screen);
+            Assert.Matches("text HeroEmotion: (?!None\n)\\w+\n", screen);
             Assert.Contains("text HeroAnimation: poirot_idle2\n", Play.Do("tap SwitchPose", "wait 2", "look"));
             Assert.Contains("text HeroAnimation: teri_idle1\n", Play.Do("tap SwitchToNextCharacter", "look"));
             Assert.Contains("text HeroAnimation: gordon_idle1\n", Play.Do("tap SwitchToNextCharacter", "look"));

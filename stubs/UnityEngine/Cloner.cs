@@ -9,7 +9,8 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    static class Serializer
+    // Public for the example, which builds prefabs and scene data in code as the serializer would give them.
+    public static class Serializer
     {
         const int MaxDepth = 7;
         const BindingFlags Flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -28,7 +29,7 @@ namespace UnityEngine
             return ns == "UnityEngine" || ns.StartsWith("UnityEngine.") || ns == "TMPro";
         }
 
-        internal static FieldInfo[] Fields(Type type)
+        public static FieldInfo[] Fields(Type type)
         {
             if (!fieldCache.TryGetValue(type, out var result))
             {
@@ -90,7 +91,7 @@ namespace UnityEngine
             return t.IsValueType ? Activator.CreateInstance(t) : ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
         }
 
-        internal static void InitFields(object obj, int depth)
+        public static void InitFields(object obj, int depth = 0)
         {
             foreach (var f in Fields(obj.GetType()))
             {
