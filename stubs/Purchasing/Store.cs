@@ -9,6 +9,10 @@ namespace UnityEngine.Purchasing
     {
         static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
 
+        StandardPurchasingModule()
+        {
+        }
+
         public static StandardPurchasingModule Instance()
         {
             return instance;
