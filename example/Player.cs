@@ -150,13 +150,13 @@ namespace Example
         /// </summary>
         static bool OnTop(GameObject go)
         {
-            var story = go.GetComponentInParent<TutorialView>() != null || go.GetComponentInParent<IDialogView>() != null;
+            var tutorial = go.GetComponentInParent<TutorialView>() != null;
             if (Object.FindObjectsOfType<TutorialView>().Any(v => v.tapHandler.activeInHierarchy && !Hidden(v.gameObject) && v.tapHandler.GetComponent<CanvasGroup>().blocksRaycasts))
             {
-                return go.GetComponentInParent<TutorialView>() != null;
+                return tutorial;
             }
             var top = Object.FindObjectsOfType<Window>().OrderBy(w => w.SortingOrder).LastOrDefault();
-            return top == null || story || go.GetComponentInParent<Window>() == top
+            return top == null || tutorial || go.GetComponentInParent<IDialogView>() != null || go.GetComponentInParent<Window>() == top
                 || go.GetComponentInParent<Canvas>()?.sortingLayerName == GameplaySettings.layerWindowsHUDName;
         }
 
