@@ -1,6 +1,7 @@
 // Does Unity's part at start: the save files, the scenes registered by name, the first scene.
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.SceneLoading;
@@ -28,9 +29,9 @@ namespace Example
             SceneManager.Register(SceneName.Preloader.ToString(), BuildPreloader);
             SceneManager.Register(SceneName.SceneLoading.ToString(), BuildSceneLoading);
             SceneManager.Register(SceneName.HeroViewer.ToString(), HeroViewerScene.Build);
-            foreach (CaseId caseId in Enum.GetValues(typeof(CaseId)))
+            foreach (var caseId in Enum.GetValues(typeof(CaseId)).Cast<CaseId>().Where(c => c != CaseId.None))
             {
-                for (byte chapterIndex = 0; caseId != CaseId.None && chapterIndex < GameplaySettings.chaptersCountInCase; chapterIndex++)
+                for (byte chapterIndex = 0; chapterIndex < GameplaySettings.chaptersCountInCase; chapterIndex++)
                 {
                     var chapter = chapterIndex;
                     SceneManager.Register(SceneLoader.SelectSceneForLoading(caseId, chapter).ToString(), () => Chapter.Build(caseId, chapter));

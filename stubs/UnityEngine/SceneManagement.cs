@@ -22,37 +22,14 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal int handle;
-
-        public string name
-        {
-            get { return SceneManager.Data(handle)?.name; }
-        }
+        public string name { get; internal set; }
     }
 
     public static class SceneManager
     {
-        internal class SceneData
-        {
-            internal int handle;
-            internal string name;
-        }
-
         static readonly List<KeyValuePair<string, Action>> builders = new List<KeyValuePair<string, Action>>();
-        static readonly List<SceneData> scenes = new List<SceneData>();
         static readonly Queue<AsyncOperation> operations = new Queue<AsyncOperation>();
-        static SceneData active;
-        static int nextHandle;
-
-        static SceneManager()
-        {
-            ResetScenes();
-        }
-
-        internal static SceneData Data(int handle)
-        {
-            return scenes.Find(s => s.handle == handle);
-        }
+        static string activeScene = "";
 
         public static void Register(string sceneName, Action build)
         {
@@ -62,7 +39,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene()
         {
-            return new Scene { handle = active.handle };
+            return new Scene { name = activeScene };
         }
 
         public static void LoadScene(string sceneName)
@@ -122,19 +99,15 @@ namespace UnityEngine.SceneManagement
                     Object.DestroyImmediate(go);
                 }
             }
-            scenes.Clear();
-            active = new SceneData { handle = ++nextHandle, name = sceneName };
-            scenes.Add(active);
+            activeScene = sceneName;
             builders.Find(b => b.Key == sceneName).Value();
         }
 
         internal static void ResetScenes()
         {
             builders.Clear();
-            scenes.Clear();
             operations.Clear();
-            active = new SceneData { handle = ++nextHandle, name = "" };
-            scenes.Add(active);
+            activeScene = "";
         }
     }
 }
