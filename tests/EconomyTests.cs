@@ -38,20 +38,31 @@ namespace Tests
             Assert.Equal(4, Count(ConsumableType.Life));
             Assert.Contains("text LifeTimer: 04:", Player.Look());
 
-            // Five minutes pass while the game is closed.
-            var stateFile = Path.Combine(folder, "daltavik-state.json");
-            var state = JObject.Parse(File.ReadAllText(stateFile));
-            var userData = JObject.Parse((string) state["privateGameState"]);
-            userData["LifeTimerSavedTime"] = (long) userData["LifeTimerSavedTime"] - 301 * 1000;
-            state["privateGameState"] = userData.ToString();
-            File.WriteAllText(stateFile, state.ToString());
+            ClosedFor(folder, 301);   // five minutes
 
             Play.Boot(folder);
             Assert.Equal(5, Count(ConsumableType.Life));
             Assert.DoesNotContain("LifeTimer", Player.Look());
             Play.Do("wait 300");
             Assert.Equal(5, Count(ConsumableType.Life));   // no timer runs at the maximum
+
+            Play.Do("tap Pin01", "tap StartLevel", "wait 3");
+            Play.Do(ExitLevel);
+            ClosedFor(folder, 30 * 24 * 3600);   // a month: more milliseconds than an int holds
+            Play.Boot(folder);
+            Assert.Equal(5, Count(ConsumableType.Life));
             Directory.Delete(folder, true);
+        }
+
+        /// <summary>Time passes while the game is closed.</summary>
+        static void ClosedFor(string folder, long seconds)
+        {
+            var stateFile = Path.Combine(folder, "daltavik-state.json");
+            var state = JObject.Parse(File.ReadAllText(stateFile));
+            var userData = JObject.Parse((string) state["privateGameState"]);
+            userData["LifeTimerSavedTime"] = (long) userData["LifeTimerSavedTime"] - seconds * 1000;
+            state["privateGameState"] = userData.ToString();
+            File.WriteAllText(stateFile, state.ToString());
         }
 
         [Fact]

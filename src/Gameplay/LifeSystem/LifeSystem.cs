@@ -15,7 +15,7 @@ namespace Assets.Scripts.Gameplay.LifeSystem
     protected override void BecomeActive()
     {
       var result = EventManager.SyncBroadcast(new SyncLifeTimer());
-      var elapsedTime = result.savedTime != 0 ? (int)(GlobalTimer.GetCurentTime(TimerType.RealLogic) - result.savedTime) : 0;
+      var elapsedTime = result.savedTime != 0 ? (int)Math.Min(GlobalTimer.GetCurentTime(TimerType.RealLogic) - result.savedTime, int.MaxValue) : 0;
 
       ValidateLifesForTime(elapsedTime);
 

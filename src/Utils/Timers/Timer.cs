@@ -53,7 +53,7 @@ namespace Assets.Scripts.Utils.Timers
             get
             {
                 var curTime = GlobalTimer.GetCurentTime(timerInfo.timerType);
-                return (int) Math.Max(0, curTime - timerInfo.startTime);
+                return (int) Math.Min(Math.Max(0, curTime - timerInfo.startTime), int.MaxValue);
             }
 
             set
