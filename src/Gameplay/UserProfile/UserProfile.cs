@@ -308,7 +308,7 @@ namespace Assets.Scripts.Gameplay.UserProfile
         private void OnSpendConsumable(EvSpendConsumable ev)
         {
 
-            var count = EventManager.SyncBroadcast(new SyncConsumable(ev.type)).count;
+            var count = EventManager.SyncBroadcast(new SyncConsumable(ev.type)).count + UserData.DelayedTransactions.Where(t => t.type == ev.type).Sum(t => Math.Min(t.count, 0));
             if (count >= ev.count)
 
             {
@@ -383,7 +383,7 @@ namespace Assets.Scripts.Gameplay.UserProfile
         private static void OnBuyConsumableBundle(EvBuyConsumableBundle ev)
         {
             var bundle = DaltavikGames.Unity.Daltavik.GameData.GetBundle(ev.bundleId);
-            foreach (var price in bundle.Prices)
+            foreach (var price in bundle.Prices.OrderBy(p => DaltavikGames.Unity.Daltavik.PlayerData.GetCurrencyBalance(p.CurrencyId) >= p.Value).Take(1))   // one step: a price short of money first, else the purchase
             {
                 int count = DaltavikGames.Unity.Daltavik.PlayerData.GetCurrencyBalance(price.CurrencyId);
                 if (count >= price.Value)
