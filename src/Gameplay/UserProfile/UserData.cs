@@ -198,7 +198,7 @@ public class UserData
     }
 
     public int MaxAvaialbleLevel(ElementId levelId) {
-        if (caseStats.Length > (byte) levelId.CaseId) {
+        if (caseStats.Length > (byte) levelId.CaseId && null != caseStats[(byte)levelId.CaseId]) {
             return caseStats[(byte)levelId.CaseId].MaxAvaialbleLevel(levelId);
         }
         return 0;
@@ -233,7 +233,7 @@ public class UserData
     
     public void RemoveDelayedTransaction(PlayerDataUpdateReason reason, PlayerDataUpdateLocation location) {
         if (null != delayedTransactions) {
-            var transaction = (DelayedTransaction)delayedTransactions.FirstOrDefault(t => t.reason == reason);
+            var transaction = (DelayedTransaction)delayedTransactions.FirstOrDefault(t => t.reason == reason && t.location == location);
             if (null != transaction) {
                 delayedTransactions.Remove(transaction);
                 MarkDirty();
