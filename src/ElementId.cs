@@ -101,7 +101,7 @@ namespace Assets.Scripts
 
         public override int GetHashCode()
         {
-            return id.GetHashCode();
+            return (IsChapterBeginEndPoint(this) ? BitUtils.SetByte(id, 1, 0) : id).GetHashCode();
         }
 
         public static bool IsChapterBeginEndPoint(ElementId id)

@@ -6,6 +6,7 @@ using Assets.Scripts.Gameplay.Core.Field;
 using Assets.Scripts.Utils.Collections;
 using Assets.Scripts.Gameplay.Location.Pin;
 using Assets.Scripts.Gameplay.Tutorial;
+using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Utils;
 using Xunit;
 
@@ -24,12 +25,15 @@ namespace Tests
                 new ConditionDesc { conditionTag = "A", type = ConditionType.EventTrigger, eventId = EventTriggerId.ScreenTap },
                 new ConditionDesc { conditionTag = "B", type = ConditionType.EventTrigger, eventId = EventTriggerId.PinTouch },
                 new ConditionDesc { conditionTag = "C", type = ConditionType.EventTrigger, eventId = EventTriggerId.TileMatchingStarted },
-                new ConditionDesc { conditionTag = "D", type = ConditionType.EventTrigger, eventId = EventTriggerId.ComboIncreased }
+                new ConditionDesc { conditionTag = "D", type = ConditionType.EventTrigger, eventId = EventTriggerId.ComboIncreased },
+                new ConditionDesc { conditionTag = "E", type = ConditionType.ConsumableSpent, consumableType = ConsumableType.Shuffle }
             };
             var changes = 0;
             var condition = ConditionController.CreateExpression("A & !B", conditions, () => changes++);
             var precedence = ConditionController.CreateExpression("A | B & C", conditions, () => { });
             var brackets = ConditionController.CreateExpression("!(B | D) & C", conditions, () => { });
+            var spentChanges = 0;
+            var spent = ConditionController.CreateExpression("E", conditions, () => spentChanges++);
 
             Assert.False(condition.Completed);
             EventManager.Broadcast(new EvScreenTap());
@@ -43,9 +47,13 @@ namespace Tests
             EventManager.Broadcast(new EvPinTouched());
             Assert.False(condition.Completed);
             Assert.True(changes >= 2);
+            EventManager.Broadcast(new EvConsumableSpent(ConsumableType.Shuffle, 1, PlayerDataUpdateReason.ItemUsed, PlayerDataUpdateLocation.InLevel));
+            Assert.True(spent.Completed);
+            Assert.Equal(1, spentChanges);   // the listener hears it
             condition.Dispose();
             precedence.Dispose();
             brackets.Dispose();
+            spent.Dispose();
         }
 
         [Fact]
@@ -61,6 +69,7 @@ namespace Tests
             Assert.True(begin < pointA);
             Assert.True(pointD < end);
             Assert.True(begin == new ElementId(CaseId.MOE, 1, 0, StoryPointType.ChapterBegin));
+            Assert.Contains(begin, new System.Collections.Generic.HashSet<ElementId> { new ElementId(CaseId.MOE, 1, 0, StoryPointType.ChapterBegin) });
             Assert.True(new ElementId(CaseId.WDM, 2, 9) < level);
         }
 

@@ -29,6 +29,7 @@ namespace Assets.Scripts.Gameplay.ActivationPrerequisites.Conditions
             if(ev.type == type)
             {
                 completed = true;
+                MarkChanged();
             }
         }
 
