@@ -62,7 +62,7 @@ namespace Assets.Scripts.Gameplay.CameraMotions
             {
                 elapasedTime += Time.deltaTime;
                 var newOffset = easeFunction(initialDiff, 0f, elapasedTime/fadeTimeInSec);
-                camera.transform.position = new Vector3(target.transform.position.x + newOffset, camera.transform.position.y, camera.transform.position.z);
+                camera.transform.position = new Vector3(target.transform.position.x + offset + newOffset, camera.transform.position.y, camera.transform.position.z);
 
                 EventManager.Broadcast(new EvSetLocationScrollByCamera(camera));
                 yield return null;
