@@ -91,8 +91,17 @@ namespace Assets.Scripts.Gameplay.Location
                 yield return null;
             }
 
+            if (state != targetState)
+            {
+                yield break;
+            }
+
             color.a = targetAlpha;
             sprite.color = color;
+            foreach (var anim in animations)
+            {
+                anim.skeleton.a = color.a;
+            }
             box.enabled = sprite.color.a > 0;
         }
     }
