@@ -101,7 +101,7 @@ namespace Assets.Scripts.Gameplay.Location.Pin
                     PlayDoor();
                     break;
                 default:
-                    Debug.LogWarningFormat("Invalid view state for pin {0}", state);
+                    Debug.LogWarningFormat("Invalid view state for pin {0}", newState);
                     break;
             }
         }
