@@ -383,7 +383,7 @@ namespace Assets.Scripts.Gameplay.UserProfile
         private static void OnBuyConsumableBundle(EvBuyConsumableBundle ev)
         {
             var bundle = DaltavikGames.Unity.Daltavik.GameData.GetBundle(ev.bundleId);
-            foreach (var price in bundle.Prices.OrderBy(p => DaltavikGames.Unity.Daltavik.PlayerData.GetCurrencyBalance(p.CurrencyId) >= p.Value).Take(1))   // one step: a price short of money first, else the purchase
+            foreach (var price in bundle.Prices.OrderBy(p => DaltavikGames.Unity.Daltavik.PlayerData.GetCurrencyBalance(p.CurrencyId) >= p.Value).Take(1))   // once: a price the player can't pay comes first, else the bundle is bought
             {
                 int count = DaltavikGames.Unity.Daltavik.PlayerData.GetCurrencyBalance(price.CurrencyId);
                 if (count >= price.Value)
