@@ -11,6 +11,7 @@ using Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views;
 using Assets.Scripts.Gameplay.Location.Pin;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Story;
+using Assets.Scripts.UI.PowerUps;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
 using Example;
@@ -192,8 +193,11 @@ namespace Tests
             var before = Tiles().ToDictionary(t => t.CellCoord.ToString(), t => t.TypeId);
             Play.Do("tap UsePowerUpShuffle", "wait 2");
             Assert.NotEqual(before, Tiles().ToDictionary(t => t.CellCoord.ToString(), t => t.TypeId));
-            Play.Do("tap UsePowerUpLightning", "wait 3");
+            // Shuffle tapped while the lightning's last tile waits to go: nothing alive is left to shuffle.
+            Play.Do("tap UsePowerUpLightning", "frames 6", "tap UsePowerUpShuffle", "wait 2");
             Assert.Empty(Tiles());
+            // The lightning ran out of pairs before its five: its cooldown is over all the same.
+            Assert.False(EventManager.SyncBroadcast(new SyncPowerUpCooldown(ConsumableType.Lightning)).cooldown);
             foreach (var type in new[] { ConsumableType.Hint, ConsumableType.Highlight, ConsumableType.Shuffle, ConsumableType.Lightning })
             {
                 Assert.Equal(2, Count(type));

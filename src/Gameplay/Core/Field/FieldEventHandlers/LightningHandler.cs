@@ -78,13 +78,17 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
             tilesCount = ev.pairsCount * 2;
             activeCounter = tilesCount;
 
-            if (ev.reason == MatchReason.Lightning)
+            var result = LightningPairRecursive(TimerType.GameGraphic, ev.reason);
+            ev.executed = result;
+
+            if (!result)
+            {
+                activeCounter = 0;
+            }
+            else if (ev.reason == MatchReason.Lightning)
             {
                 EventManager.Broadcast(new EvPowerUpCooldownStart(ConsumableType.Lightning));
             }
-
-            var result = LightningPairRecursive(TimerType.GameGraphic, ev.reason);
-            ev.executed = result;
         }
 
         private Tuple2<Tile, Tile> SelectCurrentMatchingPair()
@@ -125,6 +129,7 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
 
                         if (reason == MatchReason.Lightning)
                         {
+                            activeCounter = 0;
                             EventManager.Broadcast(new EvPowerUpCooldownComplete(ConsumableType.Lightning));
                         }
                     }

@@ -71,7 +71,7 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
 
         protected override void OnEvent(SyncShuffle ev)
         {
-            if (!@field.Tiles.Any())
+            if (!@field.Tiles.Any(t => t && t.Alive))
             {
                 return;
             }
