@@ -232,6 +232,7 @@ namespace Tests
         {
             Play.Boot();
             var chapter = Object.FindObjectOfType<ChapterModel>();
+            var turns = new System.Collections.Generic.List<int>();
             foreach (var prefab in chapter.levels.levels.Where(l => l.specialTiles.lockedTilesCount > 0))
             {
                 for (var run = 0; run < 8; run++)
@@ -240,11 +241,14 @@ namespace Tests
                     var tiles = level.CreateTiles(0, 0, null, chapter).SelectMany(p => new[] { p.Item1, p.Item2 }).ToArray();
                     foreach (var locked in tiles.Where(t => t.GetComponent<LockedTile>()))
                     {
+                        turns.Add(locked.GetComponent<LockedTile>().turnsLeft);
                         Assert.All(level.Grid.GetTilesAroundFlatDirections(locked.CellCoord), n => Assert.True(n.pairingInfo.pairingIndex / 2 < locked.pairingInfo.pairingIndex / 2));
                     }
                     Object.DestroyImmediate(level.gameObject);
                 }
             }
+            // The chapter's turn count range includes its maximum.
+            Assert.Equal(chapter.lockedTileConfig.maxTurnsCount, turns.Max());
         }
 
         [Fact]

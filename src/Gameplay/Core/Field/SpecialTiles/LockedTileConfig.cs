@@ -14,7 +14,7 @@ namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
 
         public int GetTurnsCount()
         {
-            return UnityEngine.Random.Range(minTurnsCount, maxTurnsCount);
+            return UnityEngine.Random.Range(minTurnsCount, maxTurnsCount + 1);
         }
     }
 }
