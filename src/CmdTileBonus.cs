@@ -45,8 +45,7 @@ namespace Assets.Scripts
 
         void OnLightningComplete(EvLightningComplete ev)
         {
-            lightningCount--;
-            if (executorOrNull != null && ev.reason == MatchReason.TileBonus && lightningCount < 0)
+            if (executorOrNull != null && ev.reason == MatchReason.TileBonus && --lightningCount < 0)
             {
                 Completed = true;
                 executorOrNull.ValidateCompletion();
