@@ -54,6 +54,8 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
                     blockedTiles.Remove(prevPair.Item1);
                     selectableTiles.Remove(prevPair.Item2);
                     blockedTiles.Remove(prevPair.Item2);
+                    backupTiles.Remove(prevPair.Item1);
+                    backupTiles.Remove(prevPair.Item2);
                 }
                 Tuple2<Tile, Tile> pair =
 
