@@ -57,7 +57,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 			var firstLayerTiles = possibleOpenedTiles.Where(t => t.Value.CellCoord.z == maxZ).ToArray();
 			var constFlattening = possibleOpenedTiles.Count(t => t.Value.CellCoord.z == maxZ - 1);
 			
-			return firstLayerTiles.Length < constFlattening ? possibleOpenedTiles : firstLayerTiles;
+			return firstLayerTiles.Length == 0 || firstLayerTiles.Length < constFlattening ? possibleOpenedTiles : firstLayerTiles;
 		}
 
 		public BasketElement<Tile> ChooseFirstTile(int step, Tuple2<Tile, Tile> prevPair, Baskets<Tile> baskets) {
