@@ -232,9 +232,12 @@ namespace Assets.Scripts.Gameplay.Core.Field
                     VectorInt3 adjacentTileCell = new VectorInt3(toCell.x, toCell.y, z);
                     var adjacentTile = GetTile(adjacentTileCell);
 
-                    if (adjacentTile && !adjacentTiles.Contains(adjacentTile))
+                    if (adjacentTile)
                     {
-                        adjacentTiles.Add(adjacentTile);
+                        if (!adjacentTiles.Contains(adjacentTile))
+                        {
+                            adjacentTiles.Add(adjacentTile);
+                        }
                         break;
                     }
                 }
