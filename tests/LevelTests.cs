@@ -11,6 +11,7 @@ using Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views;
 using Assets.Scripts.Gameplay.Location.Pin;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Story;
+using Assets.Scripts.UI.PowerUps;
 using Assets.Scripts.UI.Windows;
 using Assets.Scripts.Utils;
 using Example;
@@ -192,8 +193,11 @@ namespace Tests
             var before = Tiles().ToDictionary(t => t.CellCoord.ToString(), t => t.TypeId);
             Play.Do("tap UsePowerUpShuffle", "wait 2");
             Assert.NotEqual(before, Tiles().ToDictionary(t => t.CellCoord.ToString(), t => t.TypeId));
-            Play.Do("tap UsePowerUpLightning", "wait 3");
+            // Shuffle tapped while the lightning's last tile waits to go: nothing alive is left to shuffle.
+            Play.Do("tap UsePowerUpLightning", "frames 6", "tap UsePowerUpShuffle", "wait 2");
             Assert.Empty(Tiles());
+            // The lightning ran out of pairs before its five: its cooldown is over all the same.
+            Assert.False(EventManager.SyncBroadcast(new SyncPowerUpCooldown(ConsumableType.Lightning)).cooldown);
             foreach (var type in new[] { ConsumableType.Hint, ConsumableType.Highlight, ConsumableType.Shuffle, ConsumableType.Lightning })
             {
                 Assert.Equal(2, Count(type));
@@ -228,6 +232,7 @@ namespace Tests
         {
             Play.Boot();
             var chapter = Object.FindObjectOfType<ChapterModel>();
+            var turns = new System.Collections.Generic.List<int>();
             foreach (var prefab in chapter.levels.levels.Where(l => l.specialTiles.lockedTilesCount > 0))
             {
                 for (var run = 0; run < 8; run++)
@@ -236,11 +241,14 @@ namespace Tests
                     var tiles = level.CreateTiles(0, 0, null, chapter).SelectMany(p => new[] { p.Item1, p.Item2 }).ToArray();
                     foreach (var locked in tiles.Where(t => t.GetComponent<LockedTile>()))
                     {
+                        turns.Add(locked.GetComponent<LockedTile>().turnsLeft);
                         Assert.All(level.Grid.GetTilesAroundFlatDirections(locked.CellCoord), n => Assert.True(n.pairingInfo.pairingIndex / 2 < locked.pairingInfo.pairingIndex / 2));
                     }
                     Object.DestroyImmediate(level.gameObject);
                 }
             }
+            // The chapter's turn count range includes its maximum.
+            Assert.Equal(chapter.lockedTileConfig.maxTurnsCount, turns.Max());
         }
 
         [Fact]
