@@ -28,8 +28,8 @@ namespace Assets.Scripts.AnimationState
             if (spineAnimationState == null)
             {
                 spineAnimationState = animator.GetComponentInChildren<IAnimationStateComponent>();
-                spineAnimationState.AnimationState.Start += OnStart;
             }
+            spineAnimationState.AnimationState.Start += OnStart;
 
             if (!string.IsNullOrEmpty(animationClip))
             {
