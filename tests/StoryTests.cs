@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Scripts;
+using Assets.Scripts.Story;
+using Assets.Scripts.Story.Dialogs;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Utils;
 using Example;
@@ -52,6 +54,11 @@ namespace Tests
         static int TutorialStep()
         {
             return EventManager.SyncBroadcast(new SyncTutorialStep()).stepIndex;
+        }
+
+        static DialogConfig Dialog(string name)
+        {
+            return UnityEngine.Object.FindObjectOfType<ChapterModel>().dialogs.dialogs.First(d => d.name == "Dialog_" + name);
         }
 
         [Fact]
@@ -116,6 +123,36 @@ namespace Tests
             Play.Do("tap OnDialogTap");
             Assert.True(Shown(StoryPointType.ChapterEnd));
             Until("window SelectCase");
+        }
+
+        [Fact]
+        public void ADialogStepWhoseHeroIsNotThereShowsItsTextAndGoesOn()
+        {
+            Play.Boot();
+            ToChapterTwo();
+            SkipIntro();
+            // The chapter has no hero prefab for Poirot.
+            Dialog("farewell").steps[0].heroId = HeroId.Poirot;
+            var screen = Play.Do("tap OnScreenTap", "drag -9", "tap DoorPrevious");
+            Assert.Contains("story NormalDialog buttons: OnDialogTap\n  Text: NO TRANSLATION [story_wdm2_farewell_1]\n", screen);
+            Assert.DoesNotContain("NameRight", screen);
+            Play.Do("tap OnDialogTap");
+            Until("window SelectCase");
+        }
+
+        [Fact]
+        public void ACutSceneStepWhoseHeroIsNotOnTheSceneShowsItsTextAndGoesOn()
+        {
+            Play.Boot();
+            ToChapterTwo();
+            SkipIntro();
+            // Only Teri stands on the street cut scene.
+            Dialog("street").steps[0].heroId = HeroId.Marta;
+            Play.Do("tap OnScreenTap", "tap Pin01");
+            var screen = Play.Do("tap StartLevel");
+            Assert.Contains("story SceneDialog buttons: OnDialogTap\n  Text: NO TRANSLATION [story_wdm2_street_1]\n", screen);
+            Assert.DoesNotContain("NameLeft", screen);
+            Assert.Contains("window TapToContinue", Play.Do("wait 1", "tap OnDialogTap", "wait 2"));
         }
 
         [Fact]

@@ -121,7 +121,10 @@ namespace Assets.Scripts.Story.Dialogs
             UpdateUIContent(view, stepDesc.align);
             UpdateWatchers(stepDesc);
             
-            view.UpdateEmotion(stepDesc.emotion, false);
+            if (view != null)
+            {
+                view.UpdateEmotion(stepDesc.emotion, false);
+            }
         }
 
         private void SetupCamera(int stepIndex, bool playmotion)
@@ -203,7 +206,10 @@ namespace Assets.Scripts.Story.Dialogs
                 
                 textEffect.PlayEffect(stepDesc.textId, OnTextEffectComplete);
                 
-                view.ScheduleAnimation(stepDesc.pose, stepDesc.switchAnimationInstantly, stepDesc.emotion, awaitEmotion);
+                if (view != null)
+                {
+                    view.ScheduleAnimation(stepDesc.pose, stepDesc.switchAnimationInstantly, stepDesc.emotion, awaitEmotion);
+                }
             }
         }
         
@@ -221,7 +227,10 @@ namespace Assets.Scripts.Story.Dialogs
         {
             foreach (var hero in heroes)
             {
-                Destroy(hero.gameObject);
+                if (hero != null)
+                {
+                    Destroy(hero.gameObject);
+                }
             }
             
             Array.Clear(heroes, 0, heroes.Length);
@@ -246,8 +255,11 @@ namespace Assets.Scripts.Story.Dialogs
 
         private void AttachHeroAnimation(HeroViewBase view, HeroAnimationAlign align)
         {
-            view.gameObject.SetActive(true);
-            view.transform.SetParent(align == HeroAnimationAlign.Left ? heroSlotLeft.transform : heroSlotRight.transform, false);
+            if (view != null)
+            {
+                view.gameObject.SetActive(true);
+                view.transform.SetParent(align == HeroAnimationAlign.Left ? heroSlotLeft.transform : heroSlotRight.transform, false);
+            }
         }
 
         private void UpdateWatchers(DialogState stepDesc)
@@ -263,7 +275,7 @@ namespace Assets.Scripts.Story.Dialogs
         {
             foreach (var hero in heroes)
             {
-                if (hero.id == id)
+                if (hero != null && hero.id == id)
                 {
                     return hero;
                 }

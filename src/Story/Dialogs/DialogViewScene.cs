@@ -177,7 +177,10 @@ namespace Assets.Scripts.Story.Dialogs
 
                 // NOTE: We split hero animation and dialog states becouse there is not other way to find
                 // out teleportation animation BLAH BLAH splitting of game logic
-                view.ScheduleAnimation(step.pose, step.switchAnimationInstantly, step.emotion, true);
+                if (view != null)
+                {
+                    view.ScheduleAnimation(step.pose, step.switchAnimationInstantly, step.emotion, true);
+                }
             }
         }
 
@@ -216,7 +219,7 @@ namespace Assets.Scripts.Story.Dialogs
         {
             foreach (var item in heroes)
             {
-                if (item.id == id)
+                if (item != null && item.id == id)
                 {
                     return item;
                 }
