@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Localization;
+using Assets.Scripts.Story.Dialogs;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.RemoteLogger;
 using Example;
@@ -128,12 +129,20 @@ namespace Tests
         {
             Play.Boot();
             Play.Do("scene HeroViewer");
-            Assert.Contains("text HeroAnimation: poirot_idle1\n", Player.Look());
-            var screen = Play.Do("tap SwitchEmotion", "look");
+            var screen = Player.Look();
+            Assert.Contains("text HeroAnimation: poirot_idle1\n", screen);
+            Assert.Contains("text HeroEmotion: Neutral1\n", screen);
+            screen = Play.Do("tap SwitchEmotion", "look");
             Assert.Matches("text HeroEmotion: (?!None\n)\\w+\n", screen);
             Assert.Contains("text HeroAnimation: poirot_idle2\n", Play.Do("tap SwitchPose", "wait 2", "look"));
+            // Teri's first pose is not the Idle1 that the viewer asks for; Gordon's first pose has no idle delay.
+            var heroes = UnityEngine.Object.FindObjectOfType<HeroViewer>().heroesPrefabs;
+            heroes[1].posesDesc[0].id = HeroPoseId.TalkOnPhone;
+            heroes[2].posesDesc[0].maxDelayInSec = heroes[2].posesDesc[0].minDelayInSec = 0f;
             Assert.Contains("text HeroAnimation: teri_idle1\n", Play.Do("tap SwitchToNextCharacter", "look"));
+            Assert.Contains("text HeroAnimation: teri_idle2\n", Play.Do("wait 2", "tap SwitchPose", "wait 2", "look"));
             Assert.Contains("text HeroAnimation: gordon_idle1\n", Play.Do("tap SwitchToNextCharacter", "look"));
+            Assert.Contains("text HeroAnimation: gordon_idle2\n", Play.Do("tap SwitchPose", "wait 2", "look"));
             Assert.Contains("text HeroAnimation: teri_idle1\n", Play.Do("tap SwitchToPreviousCharacter", "look"));
         }
 

@@ -38,7 +38,7 @@ namespace Assets.Scripts.Story.Dialogs
             {
                 SwitchIdlePose();
             }
-            else
+            else if (posesDesc.Any(x => x.id == animId))
             {
                 scheduledPoseIndex = posesDesc.IndexOf(x => x.id == animId);
             }
@@ -67,7 +67,7 @@ namespace Assets.Scripts.Story.Dialogs
         public void SwitchIdlePose()
         {
             var currentPoseDesc = posesDesc[currentPoseIndex];
-            var availableIdle = idlePoses.Where(x => x != currentPoseDesc.id).ToArray();
+            var availableIdle = idlePoses.Where(x => x != currentPoseDesc.id && posesDesc.Any(p => p.id == x)).ToArray();
             if (availableIdle.Length > 0)
             {
                 var newIdlePose = availableIdle.Random();

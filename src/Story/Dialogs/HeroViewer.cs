@@ -120,11 +120,11 @@ namespace Assets.Scripts.Story.Dialogs
             currentHero.transform.SetParent(heroSlot.transform, false);
 
             // Register in dialog
-            updateHeroEmotion.Invoke(currentHero.GetComponent<HeroEmotionView>().CurrentEmotion.ToString());
             updateHeroName.Invoke(Applanga.GetString(currentHero.heroName, "No name", new object[0]));
 
             // Setup correct animation
             currentHero.ScheduleAnimation(HeroPoseId.Idle1, false, HeroEmotion.Neutral1, true);
+            updateHeroEmotion.Invoke(currentHero.GetComponent<HeroEmotionView>().CurrentEmotion.ToString());
 
             ValidateScale();
         }

@@ -22,17 +22,14 @@ namespace Assets.Scripts.Story.Dialogs.HeroAnimationState
 
         public override void OnStateUpdate(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
         {
-            if (delayForIdle > 0)
+            long deltaTime = GlobalTimer.GetCurentTime(TimerType.UnityGraphic) - timeOnStart;
+            if (hero.NeedSwitchPose())
             {
-                long deltaTime = GlobalTimer.GetCurentTime(TimerType.UnityGraphic) - timeOnStart;
-                if (hero.NeedSwitchPose())
-                {
-                    animator.SetTrigger("SwitchPose");
-                }
-                else if (hero.HasIdleAnimation() && deltaTime >= delayForIdle)
-                {
-                    animator.SetTrigger("PlayIdle");
-                }
+                animator.SetTrigger("SwitchPose");
+            }
+            else if (delayForIdle > 0 && hero.HasIdleAnimation() && deltaTime >= delayForIdle)
+            {
+                animator.SetTrigger("PlayIdle");
             }
         }
     }
