@@ -15,6 +15,7 @@ namespace Assets.Scripts.Story.CutScenes
 
 		public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
 		{
+			elapsedTime = 0f;
 			effectOrNull = Camera.main.gameObject.GetComponent<ColorCorrectionCurves>();
 			if ((bool)effectOrNull)
 			{
