@@ -82,6 +82,10 @@ namespace Assets.Scripts.Story.Bosses
 			UpdateEmotion(emotion, true);
 			if (resetEmotionAfterDelay)
 			{
+				if (timer != null)
+				{
+					timer.Dispose();
+				}
 				timer = new Timer(TimerType.UnityLogic, (int)(emotionDuration * 1000), delegate
 				{
 					ReturnToIdleEmotion();
