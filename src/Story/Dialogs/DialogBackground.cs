@@ -57,6 +57,11 @@ namespace Assets.Scripts.Story.Dialogs
             renderTexture = new RenderTexture(width, height, 24);
         }
 
+        private void OnDestroy()
+        {
+            Destroy(renderTexture);
+        }
+
         private void CaptureScreen(Texture2D capturedTexture, bool blurEnabled)
         {
             var blur = Camera.main.gameObject.GetComponent<BlurOptimized>();
@@ -105,6 +110,7 @@ namespace Assets.Scripts.Story.Dialogs
                 var capturedTexture = capturedTextures[0];
                 CaptureScreen(capturedTexture, ev.blurBack);
 
+                Destroy(sprites[0]);
                 sprites[0] = Sprite.Create(capturedTexture, new Rect(0, 0, capturedTexture.width, capturedTexture.height), new Vector2(0.5f, 0.5f));
             }
 
@@ -123,6 +129,7 @@ namespace Assets.Scripts.Story.Dialogs
 
                 var capturedTexture = capturedTextures[i];
                 CaptureScreen(capturedTexture, blurBack);
+                Destroy(sprites[i]);
                 sprites[i] = Sprite.Create(capturedTexture, new Rect(0, 0, capturedTexture.width, capturedTexture.height), new Vector2(0.5f, 0.5f));
             }
 
@@ -139,6 +146,7 @@ namespace Assets.Scripts.Story.Dialogs
 
                 for (int i = 0; i < count; i++)
                 {
+                    Destroy(capturedTextures[i]);
                     capturedTextures[i] = new Texture2D(width, height, TextureFormat.RGB24, false);
                 }
             }
