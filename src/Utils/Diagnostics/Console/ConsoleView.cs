@@ -34,7 +34,7 @@ namespace Assets.Scripts.Utils.Diagnostics.Console
 		
 		private List<ConsoleLog> logs;
 		private readonly List<Text> logsView = new List<Text>();
-		private readonly LogType[] selectedLogType = new[]
+		private readonly List<LogType> selectedLogType = new List<LogType>
 		{
 			LogType.Error,
 			LogType.Assert,
@@ -116,22 +116,28 @@ namespace Assets.Scripts.Utils.Diagnostics.Console
 
 		private void UpdateView()
 		{
+			int row = 0;
 			for (int index = 0; index < logs.Count; index++)
 			{
 				ConsoleLog log = logs[index];
 				if (selectedLogType.Contains(log.type))
 				{
-					// A new row is spawned only when this index has none yet. The
+					// A new row is spawned only when this row has none yet. The
 					// worldPositionStays argument of false makes the row take the content layout
 					// instead of keeping its world position.
-					if (logsView.Count <= index)
+					if (logsView.Count <= row)
 					{
 						Text logText = Instantiate(logTextPrefab);
 						logText.transform.SetParent(content.transform, false);
 						logsView.Add(logText);
 					}
-					logsView[index].text = log.message.Substring(0, Math.Min(MESSAGE_LEN,log.message.Length));
+					logsView[row++].text = log.message.Substring(0, Math.Min(MESSAGE_LEN,log.message.Length));
 				}
+			}
+			// Rows left over from logs whose type is no longer selected are blanked.
+			for (; row < logsView.Count; row++)
+			{
+				logsView[row].text = string.Empty;
 			}
 		}
 	}
