@@ -127,7 +127,10 @@ namespace Tests
         public void HeroViewerBrowsesHeroesPosesAndEmotions()
         {
             Play.Boot();
-            Play.Do("scene HeroViewer");
+            // Loaded while a level starts with input locked: the scene change resets the lock, and the engine's trigger hits follow it.
+            Play.Do("tap Pin01", "tap StartLevel", "scene HeroViewer");
+            Assert.False(EventManager.SyncBroadcast(new SyncModeState(Mode.PlayerInputLocked)).enabled);
+            Assert.True(Physics.queriesHitTriggers);
             Assert.Contains("text HeroAnimation: poirot_idle1\n", Player.Look());
             var screen = Play.Do("tap SwitchEmotion", "look");
             Assert.Matches("text HeroEmotion: (?!None\n)\\w+\n", screen);

@@ -114,9 +114,10 @@ namespace Assets.Scripts.Utils
 
 		private void OnResetLockMode(EvResetMode ev)
 		{
-			// Sets the count to zero without calling Validate, so no EvModeChanged is sent and the
-			// trigger-hit setting keeps its old value.
+			// Sets the count to zero and broadcasts the inactive state, so the trigger-hit setting and
+			// listeners match the count.
 			lockRequests[ev.mode] = 0;
+			Validate(ev.mode);
 		}
 
 		private void OnToggleLock(EvToggleMode ev)
