@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Localization;
@@ -102,7 +104,17 @@ namespace Tests
                 File.WriteAllText(Path.Combine(folder, "playerprefs.json"), "{\"ints\":{\"remoteLogger\":1}}");
                 Play.Boot(folder);
                 UnityEngine.Object.FindObjectOfType<RemoteStatistics>().googleScriptUrl = "http://127.0.0.1:" + port + "/statistics";
-                Play.Do("tap Pin01", "tap StartLevel", "wait 3", "key back", "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
+                // A device in Korean: the level's start time reads with Korean letters, e.g. "2026. 12. 18. 오후 4:06:29".
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+                try
+                {
+                    Play.Do("tap Pin01", "tap StartLevel", "wait 3", "key back", "tap OpenExitLevelConfirmation", "tap ForceExitToLocation", "wait 3");
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
 
                 Assert.True(request.Wait(TimeSpan.FromSeconds(20)));
                 var query = request.Result.Request.Url.Query;
@@ -110,6 +122,8 @@ namespace Tests
                 Assert.StartsWith("?deviceId=" + EventManager.SyncBroadcast(new SyncUserID()).userId, query);
                 Assert.Contains("&p_1_2=Start&p_1_3=1&p_1_4=1&p_1_5=1&", query);
                 Assert.Contains("&p_2_2=Complete&p_2_3=False", query);
+                var startTime = Uri.UnescapeDataString(Regex.Match(query, "startTime=([^&]*)").Groups[1].Value.Replace('+', ' '));
+                Assert.Matches("^\\d{4}\\. \\d+\\. \\d+\\. 오[전후] \\d+:\\d\\d:\\d\\d$", startTime);
                 Directory.Delete(folder, true);
             }
         }

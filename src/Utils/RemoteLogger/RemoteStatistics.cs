@@ -52,8 +52,8 @@ namespace Assets.Scripts.Utils.RemoteLogger
         private readonly Queue<string> requests = new Queue<string>();
         private DateTime levelStartTime;
         /// <summary>
-        /// Created at level start; its ElapsedTime stamps each record and its callback drives
-        /// OnUpdate.
+        /// Created at level start and when recording is switched on; its ElapsedTime stamps each
+        /// record and its callback drives OnUpdate.
         /// </summary>
         private Timer timer;
         /// <summary>
@@ -84,6 +84,14 @@ namespace Assets.Scripts.Utils.RemoteLogger
                 UnsubscribeFromEvents();
         }
 
+        private void OnDestroy ()
+        {
+            if (timer != null)
+                timer.Dispose();
+            if (www != null)
+                www.Dispose();
+        }
+
         private void OnToggleRemoteStatistics (EvToggleRemoteStatistics ev)
         {
             // Each toggle event inverts the state, and the preference is written so the next
@@ -94,6 +102,8 @@ namespace Assets.Scripts.Utils.RemoteLogger
             {
                 Debug.LogWarning("Remote logger Enabled");
                 PlayerPrefs.SetInt("remoteLogger", 1);
+                // Records of a level already running are stamped from here on.
+                timer = new Timer(TimerType.UnityLogic, OnUpdate);
                 SubscribeToEvents();
             }
             else
@@ -101,6 +111,11 @@ namespace Assets.Scripts.Utils.RemoteLogger
                 Debug.LogWarning("Remote logger Disabled");
                 PlayerPrefs.SetInt("remoteLogger", 0);
                 UnsubscribeFromEvents();
+                if (timer != null)
+                {
+                    timer.Dispose();
+                    timer = null;
+                }
             }
         }
 
@@ -190,6 +205,8 @@ namespace Assets.Scripts.Utils.RemoteLogger
             startIndex = 1;
             levelStartTime = DateTime.Now;
             // Must exist before the other handlers run, since they all read timer.ElapsedTime.
+            if (timer != null)
+                timer.Dispose();
             timer = new Timer(TimerType.UnityLogic, OnUpdate);
             var sb = new StringBuilder(logs);
             // Field 1 of every record is elapsed time, which is 0 for the start record.
@@ -336,15 +353,15 @@ namespace Assets.Scripts.Utils.RemoteLogger
         }
 
         /// <summary>
-        /// Keeps ASCII letters and digits, turns a space into '+', and writes any other character
-        /// as '%' plus its code in lowercase hex, e.g. "a b:" becomes "a+b%3a".
+        /// Keeps ASCII letters and digits, turns a space into '+', and writes any other byte of the
+        /// text's UTF-8 form as '%' plus its value in lowercase hex, e.g. "a b:é" becomes "a+b%3a%c3%a9".
         /// </summary>
         private static string UrlEncode (string instring)
         {
-            var textReader = new StringReader(instring);
+            var textReader = new MemoryStream(Encoding.UTF8.GetBytes(instring));
             var textWriter = new StringWriter();
-            // Read returns -1 at the end of the string, which ends the loop.
-            var num = textReader.Read();
+            // ReadByte returns -1 at the end of the text, which ends the loop.
+            var num = textReader.ReadByte();
             while (num != -1)
             {
                 if (num >= '0' && num <= '9'
@@ -361,7 +378,7 @@ namespace Assets.Scripts.Utils.RemoteLogger
                 {
                     textWriter.Write("%{0:x2}", num);
                 }
-                num = textReader.Read();
+                num = textReader.ReadByte();
             }
             return textWriter.ToString();
         }
