@@ -1,7 +1,7 @@
 /*
  * Turns a bus event into an inspector event. While enabled it listens for EvButtonUp and invokes
- * onButtonTap whenever the released key is Escape, the key Unity reports for the Android back
- * button.
+ * onButtonTap whenever the released key is the configured code (Escape is the key Unity reports
+ * for the Android back button).
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -36,7 +36,7 @@ namespace Assets.Scripts.Utils
 
         private void OnButtonUp(EvButtonUp ev)
         {
-            if (ev.code == KeyCode.Escape)
+            if (ev.code == code)
             {
                 onButtonTap.Invoke();
             }

@@ -35,10 +35,12 @@ namespace Assets.Scripts.Utils.Trajectories
 
             this.onComplete += OnComplete;
             this.positionEase = trajectoryParameters.positionEase;
+            this.scaleEase = trajectoryParameters.scaleEase;
         }
 
         protected readonly Transform transform;
         private readonly EasingFunction.Ease positionEase;
+        private readonly EasingFunction.Ease scaleEase;
 
         public Vector3 Start { get; private set; }
         public Vector3 Destination { get; private set; }
@@ -59,7 +61,7 @@ namespace Assets.Scripts.Utils.Trajectories
 
         protected float GetScaleProgress(float progress)
         {
-            return EasingFunction.GetEasingFunction(positionEase).Invoke(0, 1, progress);
+            return EasingFunction.GetEasingFunction(scaleEase).Invoke(0, 1, progress);
         }
         
         private void OnComplete()
