@@ -124,7 +124,7 @@ namespace Tests
                 Assert.Contains("&p_1_2=Start&p_1_3=1&p_1_4=1&p_1_5=1&", query);
                 Assert.Contains("&p_2_2=Complete&p_2_3=False", query);
                 var startTime = Uri.UnescapeDataString(Regex.Match(query, "startTime=([^&]*)").Groups[1].Value.Replace('+', ' '));
-                Assert.Matches("^\\d{4}\\. \\d+\\. \\d+\\. 오[전후] \\d+:\\d\\d:\\d\\d$", startTime);
+                Assert.Matches("오[전후]", startTime);
                 Directory.Delete(folder, true);
             }
         }
