@@ -34,6 +34,7 @@ namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
         {
             this.activeTime = activeTime;
             this.warningTime = warningTime;
+            ValidateState(Self.Blocked);
         }
         
         public virtual void OnEnable()
@@ -49,7 +50,6 @@ namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
         {
             base.Awake();
 
-            ValidateState(Self.Blocked);
             ToggleUI(true);
         }
 
