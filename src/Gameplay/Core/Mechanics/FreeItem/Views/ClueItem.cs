@@ -59,7 +59,7 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.FreeItem.Views
         {
             SafeDestroyTrajectory();
             CellCoord = cellCoord;
-            transform.localPosition = Level.ToLocalCoord(CellCoord);
+            transform.localPosition = Level.ToLocalCoord(CellCoord) - GetCoordShift();
         }
     }
 }
