@@ -40,7 +40,7 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views {
                     lnCounter++;
                 }
 
-                if (lnCounter > 0 && lnCounter != columnCount) {
+                if (lnCounter > 0 && lnCounter % columnCount != 0) {
                     var lastSpaces = columnCount - lnCounter % columnCount;
                     if(w+1 < collectWords.Length && collectWords[w+1].Length < lastSpaces) {
                         lastSpaces = 1;
