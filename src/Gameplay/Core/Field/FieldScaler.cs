@@ -53,6 +53,11 @@ namespace Assets.Scripts.Gameplay.Core.Field
             EventManager.Unsubscribe<EvCompleteLevel>(OnCompleteLevel);
             SafeDestroyTrajectory();
         }
+
+        private void OnDestroy()
+        {
+            Reset();
+        }
         #endregion
 
         private void OnCompleteLevel(EvCompleteLevel ev)
