@@ -6,6 +6,7 @@ using Assets.Scripts;
 using Assets.Scripts.Gameplay.Core;
 using Assets.Scripts.Gameplay.Core.Mechanics;
 using Assets.Scripts.Gameplay.UserProfile;
+using Assets.Scripts.UI.Windows.SelectCase;
 using Assets.Scripts.Utils;
 using Example;
 using Newtonsoft.Json.Linq;
@@ -267,6 +268,19 @@ namespace Tests
             Assert.Contains("window SelectCase buttons: OnPlayButtonClick, Close", Play.Do("tap OpenSelectCase"));
             Assert.Contains("no window open", Play.Do("tap OnPlayButtonClick 1"));
             Assert.Equal(CaseId.WDM, EventManager.SyncBroadcast(new SyncCurrentChapter()).caseId);
+        }
+
+        [Fact]
+        public void SelectCaseScrolledToAPageTakesTapsOnThatCaseAlone()
+        {
+            Play.Boot();
+            Play.Do("tap OpenSelectCase");
+            var window = UnityEngine.Object.FindObjectOfType<SelectCaseWindow>();
+            window.DiscreteScrollController.OnBeginDrag(null);
+            window.scroll.horizontalNormalizedPosition = 0.4f;
+            window.DiscreteScrollController.OnEndDrag(null);
+            Play.Do("wait 1");
+            Assert.Equal(new[] { false, true, false, false }, window.content.GetComponentsInChildren<SelectCaseElement>().Select(e => e.canvasGroup.blocksRaycasts));
         }
 
         /// <summary>Taps through the story dialogs and tutorial steps a chapter may show when entered or left.</summary>

@@ -130,7 +130,7 @@ namespace Assets.Scripts.UI.Windows.SelectCase
                 var scale = scrollScaleCurve.Evaluate(val);
 
                 rectTransform.localScale = new Vector3(scale, scale, 1);
-                canvasGroup.blocksRaycasts = !(Mathf.Abs(val - 0.5f) < float.Epsilon);
+                canvasGroup.blocksRaycasts = Mathf.Abs(val - 0.5f) < 0.5f;
                 var color = new Color(1, 1, 1, Mathf.Clamp(1f - Mathf.Abs(val - 0.5f), 0, 1));
                 cover.color = color;
                 coverLocked.color = color;
