@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Assets.Scripts.Gameplay.UserProfile;
 using Assets.Scripts.Localization;
+using Assets.Scripts.Story;
 using Assets.Scripts.Utils;
+using Assets.Scripts.Utils.Audio;
 using Assets.Scripts.Utils.RemoteLogger;
 using Example;
 using UnityEngine;
@@ -69,6 +72,32 @@ namespace Tests
             Play.Boot();
             var heard = Heard("tap Pin01", "tap StartLevel", "wait 2", "key back", "tap ToggleMusic", "tap Close", "wait 5");
             Assert.Contains("audio MusicManager(Clone) plays LevelPlayfulMystery1 (silent)", heard);
+        }
+
+        [Fact]
+        public void ThemeForTheTimeLeftWaitsForTheLoopingClipThenPlaysItsClipsOnceWithTheirGap()
+        {
+            Play.Boot();
+            var themes = UnityEngine.Object.FindObjectOfType<MusicManager>().themes;
+            var level = themes.First(t => t.id == MusicTheme.LevelPlayfulMystery);
+            level.clips = level.clips.Take(1).ToArray();
+            var end = themes.First(t => t.id == MusicTheme.LevelTenseDanger);
+            end.loop = false;
+            end.delayInSec = 3;
+            var prefab = UnityEngine.Object.FindObjectOfType<ChapterModel>().levels.levels[0];
+            prefab.musicThemeAtEndOfLevel = MusicTheme.LevelTenseDanger;
+            prefab.overrideMusicThemeOnTimeLeft = true;
+            prefab.percentageOfTimeLeftForMusicSwitch = 90;
+            var heard = Heard("tap Pin01", "tap StartLevel");
+            for (var i = 0; i < 30 && !heard.Contains("plays LevelTenseDanger1"); i++)
+            {
+                heard += Heard("wait 1");
+            }
+            Assert.Contains("plays LevelPlayfulMystery1 (loop)", heard);
+            Assert.Contains("plays LevelTenseDanger1", heard);
+            Assert.DoesNotContain("plays LevelTenseDanger2", Heard("wait 11"));
+            Assert.Contains("plays LevelTenseDanger2", Heard("wait 3"));
+            Assert.DoesNotContain("plays LevelTenseDanger", Heard("wait 30"));
         }
 
         [Fact]

@@ -2,8 +2,9 @@
  * Plays music themes on the attached AudioSource in response to events from EventManager, and
  * keeps the volume and on/off settings in PlayerPrefs. A theme switch fades the source out and
  * then calls PlayClip, which starts the new theme's first or a random clip. Each EvUpdate tick
- * checks whether the source has stopped and, for looping themes, starts the next clip. Every
- * settings change ends in ValidateState, which applies the stored values to the source's volume.
+ * checks whether the source has stopped and starts the next clip, up to the last one for a theme
+ * that does not loop. Every settings change ends in ValidateState, which applies the stored values
+ * to the source's volume.
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -88,13 +89,18 @@ namespace Assets.Scripts.Utils.Audio
             if (currentThemeId != ev.id)
             {
                 currentThemeId = ev.id;
-                // If the event asks to wait for the current theme to finish, no fade starts.
-                // OnUpdate picks up the new id once the source stops, but only for a looping
-                // theme.
+                // If the event asks to wait for the current theme to finish, no fade starts:
+                // the current clip stops looping, and OnUpdate starts the new theme's first clip
+                // once the source stops.
                 if(!fadeOutActivated && !ev.waitCurrentThemeCompleteon)
                 {
                     fadeOutActivated = true;
                     StartCoroutine(AudioFadeOut.FadeOut(source, fadePeriodInSeconds, PlayClip));
+                }
+                else if (!fadeOutActivated)
+                {
+                    source.loop = false;
+                    currentClipIndex = -1;
                 }
             }
         }
@@ -109,9 +115,8 @@ namespace Assets.Scripts.Utils.Audio
                 if (theme.id == currentThemeId)
                 {
                     // PlayClip reads currentThemeId when the fade ends, so the last theme
-                    // requested during the fade is the one that plays. With 3 clips and
-                    // Random.value 0.5, the index is 1.
-                    currentClipIndex = theme.shuffle ? (int)(Random.value * theme.clips.Length) : 0;
+                    // requested during the fade is the one that plays.
+                    currentClipIndex = theme.shuffle ? Random.Range(0, theme.clips.Length) : 0;
                     source.clip = theme.clips[currentClipIndex];
                     // Only a single-clip theme loops on the source itself. Multi-clip themes stop
                     // after each clip and are advanced by OnUpdate.
@@ -128,14 +133,14 @@ namespace Assets.Scripts.Utils.Audio
             {
                 foreach (var theme in themes)
                 {
-                    if (theme.id == currentThemeId && theme.loop)
+                    if (theme.id == currentThemeId && (theme.loop || currentClipIndex + 1 < theme.clips.Length))
                     {
                         // Without shuffle the index wraps around: with 3 clips, index 2 becomes
-                        // (2+1)%3 = 0.
-                        currentClipIndex = theme.shuffle ? (int)(Random.value * theme.clips.Length) : (currentClipIndex + 1) % theme.clips.Length;
+                        // (2+1)%3 = 0. A theme that does not loop ends after its last clip.
+                        currentClipIndex = theme.shuffle ? Random.Range(0, theme.clips.Length) : (currentClipIndex + 1) % theme.clips.Length;
                         source.clip = theme.clips[currentClipIndex];
                         source.loop = theme.clips.Length <= 1 && theme.loop;
-                        source.PlayDelayed(0);
+                        source.PlayDelayed(theme.delayInSec);
                         break;
                     }
                 }
