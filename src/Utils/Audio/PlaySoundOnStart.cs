@@ -1,6 +1,6 @@
 /*
  * Broadcasts one EvPlaySound at Start. The fixed id wins unless it is Sound.None; then one entry
- * of randomSound is picked by scaling Random.value to its length, and an empty array plays
+ * of randomSound is picked by Random.Range over its length, and an empty array plays
  * nothing.
  */
 using UnityEngine;
@@ -21,7 +21,7 @@ namespace Assets.Scripts.Utils.Audio
             }
             else if (randomSound.Length > 0)
             {
-                EventManager.Broadcast(new EvPlaySound(randomSound[(int)(Random.value * randomSound.Length)]));
+                EventManager.Broadcast(new EvPlaySound(randomSound[Random.Range(0, randomSound.Length)]));
             }
         }
     }

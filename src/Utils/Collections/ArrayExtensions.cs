@@ -1,5 +1,5 @@
 /*
- * Array helpers. Random picks an element by scaling Random.value to the length. Remove and
+ * Array helpers. Random picks an element by Random.Range over the length. Remove and
  * RemoveAt copy into a List and return a new array one shorter, leaving the original untouched.
  */
 using System;
@@ -13,7 +13,7 @@ namespace Assets.Scripts.Utils.Collections
     {
         public static T Random<T>(this T[] original)
         {
-            return original[(int)(UnityEngine.Random.value * original.Length)];
+            return original[UnityEngine.Random.Range(0, original.Length)];
         }
         
         public static T[] Remove<T>(this T[] original, T itemToRemove)
