@@ -48,9 +48,9 @@ namespace Assets.Scripts.Utils.Enums
 
         public static T GetValue<T>(byte value, T defaultValue) where T : struct
         {
-            if (Enum.IsDefined(typeof(T), value))
+            if (Enum.IsDefined(typeof(T), Enum.ToObject(typeof(T), value)))
             {
-                return (T)(object) value;
+                return (T) Enum.ToObject(typeof(T), value);
             }
             return defaultValue;
         }
