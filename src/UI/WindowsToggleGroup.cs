@@ -32,7 +32,7 @@ namespace Assets.Scripts.UI
             if (currentWindow == null)
             {
                 currentWindow = EventManager.SyncBroadcast(new SyncOpenWindow(wID)).window;
-                currentWindow.SetOpenDirection(newWindowOpenDir);
+                currentWindow?.SetOpenDirection(newWindowOpenDir);
             }
         }
 
