@@ -62,7 +62,7 @@ namespace Assets.Scripts.Localization
 
 		public void OnEnable ()
 		{
-			if (Application.isPlaying && Application.isEditor) {
+			if (Application.isPlaying && Application.isEditor && !autoTranslatorOrNull) {
 				autoTranslatorOrNull = Instantiate (autoTranslatorPrefab).GetComponent<AutoTranslator> ();
 				DontDestroyOnLoad (autoTranslatorOrNull.gameObject);
 			}
