@@ -52,6 +52,7 @@ namespace Assets.Scripts.Utils.Audio
                             yield return null;
 
                         musicManager.themes[i].clips[j] = audioLoader.GetAudioClip();
+                        audioLoader.Dispose();
                     }
                     Progress = ((float)i)/themesCount;
                 }

@@ -54,6 +54,7 @@ namespace Assets.Scripts.Utils.Audio
                     }
                     
                     soundManager.sounds[i].clip = audioLoader.GetAudioClip();
+                    audioLoader.Dispose();
                 }
             }
 
