@@ -151,7 +151,7 @@ namespace Assets.Scripts
 
             if (lhs.ChapterId != rhs.ChapterId)
             {
-                return (byte)lhs.ChapterId < (byte)rhs.ChapterId;
+                return lhs.ChapterId < rhs.ChapterId;
             }
 
             if (ElementId.IsChapterBeginEndPoint(lhs) || ElementId.IsChapterBeginEndPoint(rhs))
@@ -162,7 +162,7 @@ namespace Assets.Scripts
             {
                 if (lhs.Index != rhs.Index)
                 {
-                    return (byte)lhs.Index < (byte)rhs.Index;
+                    return lhs.Index < rhs.Index;
                 }
                 return (byte)lhs.StoryPoint < (byte)rhs.StoryPoint;
             }

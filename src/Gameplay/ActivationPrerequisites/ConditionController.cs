@@ -119,8 +119,7 @@ namespace Assets.Scripts.Gameplay.ActivationPrerequisites
                     default:
                         {
 
-                            string token1 = token;
-                            var desc = Array.Find(conditions, x => x.conditionTag == token1);
+                            var desc = Array.Find(conditions, x => x.conditionTag == token);
                             if (desc != null)
                             {
                                 stack.Push(CreateCondition(desc));

@@ -83,7 +83,7 @@ namespace Assets.Scripts.Gameplay.Score
             starsCount = 0;
             progress = 0;
 
-            var level = ev.chapterModel.levels.levels[(int) ev.levelIndex];
+            var level = ev.chapterModel.levels.levels[ev.levelIndex];
             var config = ev.chapterModel.GetLevelConfigOrNull(ev.levelIndex);
             if (config != null)
             {

@@ -37,7 +37,7 @@ namespace Assets.Scripts.Gameplay.Tutorial
           num = 180f;
           break;
         default:
-          Debug.LogWarningFormat("Unknown tutorial arrow dir {0}", (object) dir);
+          Debug.LogWarningFormat("Unknown tutorial arrow dir {0}", dir);
           break;
       }
       transform.localRotation = Quaternion.AngleAxis(num, Vector3.forward);

@@ -176,7 +176,7 @@ namespace Assets.Scripts.Gameplay.Tutorial
             if (anchor.rectTransformOrNull)
             {
                 rect.size = anchor.transform.TransformVector(anchor.rectTransformOrNull.rect.size) + anchor.expandBoundingArea;
-                rect.center = (Vector2)(anchor.transform.position + anchor.boundingAreaOffset);
+                rect.center = anchor.transform.position + anchor.boundingAreaOffset;
             }
             else if (anchor.boxCollider2dOrNull || anchor.boxColliderOrNull)
             {

@@ -233,7 +233,7 @@ public class UserData
     
     public void RemoveDelayedTransaction(PlayerDataUpdateReason reason, PlayerDataUpdateLocation location) {
         if (null != delayedTransactions) {
-            var transaction = (DelayedTransaction)delayedTransactions.FirstOrDefault(t => t.reason == reason && t.location == location);
+            var transaction = delayedTransactions.FirstOrDefault(t => t.reason == reason && t.location == location);
             if (null != transaction) {
                 delayedTransactions.Remove(transaction);
                 MarkDirty();
