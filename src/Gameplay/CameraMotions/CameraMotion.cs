@@ -93,7 +93,7 @@ namespace Assets.Scripts.Gameplay.CameraMotions
 
         public static CameraMarkerID FindMarkerForPin(int index)
         {
-            return (CameraMarkerID)(101 + index);
+            return CameraMarkerID.Pin01 + index;
         }
     }
 }
