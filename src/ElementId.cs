@@ -85,8 +85,8 @@ namespace Assets.Scripts
 
             int levelIndex = sync.levelIndexInCase;
 
-            string levelIdString = addLeadingZerosForLevelIndex ? "{0}-{1:D3}" : "{0}-{1:D}";
-            return string.Format(levelIdString, CaseId, levelIndex + 1);
+            string format = addLeadingZerosForLevelIndex ? "{0}-{1:D3}" : "{0}-{1:D}";
+            return string.Format(format, CaseId, levelIndex + 1);
         }
 
         public override bool Equals(object other)

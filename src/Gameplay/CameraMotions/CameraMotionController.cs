@@ -57,11 +57,11 @@ namespace Assets.Scripts.Gameplay.CameraMotions
             EasingFunction.Function easeFunction = EasingFunction.GetEasingFunction(easingType);
             float elapasedTime = 0f;
 
-            float fadeTimeInSec = Math.Abs(initialDiff)/initialSpeed;
-            while (elapasedTime < fadeTimeInSec)
+            float durationInSec = Math.Abs(initialDiff)/initialSpeed;
+            while (elapasedTime < durationInSec)
             {
                 elapasedTime += Time.deltaTime;
-                var newOffset = easeFunction(initialDiff, 0f, elapasedTime/fadeTimeInSec);
+                var newOffset = easeFunction(initialDiff, 0f, elapasedTime/durationInSec);
                 camera.transform.position = new Vector3(target.transform.position.x + offset + newOffset, camera.transform.position.y, camera.transform.position.z);
 
                 EventManager.Broadcast(new EvSetLocationScrollByCamera(camera));

@@ -184,11 +184,11 @@ namespace Assets.Scripts.Gameplay.Location
 
     private void SetupCamera(float scrollValue)
     {
-      var cameraTransform = Camera.main.transform.position;
+      var currentCameraPosition = Camera.main.transform.position;
 
       var cameraPosition = new Vector3(
         Mathf.Clamp(minCameraX + (maxCameraX - minCameraX) * scrollValue, minCameraX - elasticity,
-          maxCameraX + elasticity), cameraTransform.y, cameraTransform.z);
+          maxCameraX + elasticity), currentCameraPosition.y, currentCameraPosition.z);
 
       if (cameraBoundsOrNull != null)
       {

@@ -9,18 +9,18 @@ namespace Assets.Scripts.Gameplay.Location
         [Header("Speedup over camera moving")] public float lerp;
 
         private Vector3 initialPosition;
-        private SpriteRenderer sp;
+        private SpriteRenderer sprite;
         private float minX, maxX;
 
         private void Awake()
         {
-            sp = GetComponent<SpriteRenderer>();
+            sprite = GetComponent<SpriteRenderer>();
             initialPosition = gameObject.transform.localPosition;
 
             var actualCamHeight = Camera.main.orthographicSize * 2;
             var actualCamWidth = actualCamHeight / Screen.height * Screen.width;
-            minX = sp.bounds.min.x - actualCamWidth;
-            maxX = sp.bounds.max.x + actualCamWidth;
+            minX = sprite.bounds.min.x - actualCamWidth;
+            maxX = sprite.bounds.max.x + actualCamWidth;
         }
 
         private void OnEnable()

@@ -35,10 +35,10 @@ namespace Assets.Scripts.Gameplay.Score
 
         private void UpdateProgress()
         {
-            var chapterId = EventManager.SyncBroadcast(new SyncCurrentChapter());
-            var caseStats = EventManager.SyncBroadcast(new SyncCaseStarsStats(chapterId.caseId));
+            var chapter = EventManager.SyncBroadcast(new SyncCurrentChapter());
+            var caseStats = EventManager.SyncBroadcast(new SyncCaseStarsStats(chapter.caseId));
             starsProgressInCase.Invoke($"{caseStats.starsCount}/{GameplaySettings.starsCountInCase}");
-            var chapterStats = EventManager.SyncBroadcast(new SyncChapterStarsStats(chapterId.caseId, chapterId.chapterId));
+            var chapterStats = EventManager.SyncBroadcast(new SyncChapterStarsStats(chapter.caseId, chapter.chapterId));
             starsProgressInChapter.Invoke($"{chapterStats.starsCount}/{GameplaySettings.starsCountInChapter}");
         }
 

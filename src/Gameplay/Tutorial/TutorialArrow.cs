@@ -18,29 +18,29 @@ namespace Assets.Scripts.Gameplay.Tutorial
 
     public void ShowArrow(Utils.Direction dir, Transform rectTransform, Rect rect)
     {
-      float num = 0.0f;
+      float angle = 0.0f;
       switch (dir)
       {
         case Utils.Direction.Left:
           transform.position = new Vector3(rect.xMax, rect.center.y);
-          num = 90f;
+          angle = 90f;
           break;
         case Utils.Direction.Rigth:
           transform.position = new Vector3(rect.xMin, rect.center.y);
-          num = -90f;
+          angle = -90f;
           break;
         case Utils.Direction.Up:
           transform.position = new Vector3(rect.center.x, rect.yMin);
           break;
         case Utils.Direction.Down:
           transform.position = new Vector3(rect.center.x, rect.yMax);
-          num = 180f;
+          angle = 180f;
           break;
         default:
           Debug.LogWarningFormat("Unknown tutorial arrow dir {0}", dir);
           break;
       }
-      transform.localRotation = Quaternion.AngleAxis(num, Vector3.forward);
+      transform.localRotation = Quaternion.AngleAxis(angle, Vector3.forward);
       animator.SetBool("Active", true);
     }
 
