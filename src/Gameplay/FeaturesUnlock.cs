@@ -78,14 +78,14 @@ namespace Assets.Scripts.Gameplay
         protected override void BecomeActive()
         {
             EventManager.Subscribe<SyncUnlockedFeatures>(OnSyncUnlockedFeatures);
-            EventManager.Subscribe<SyncFeatureIsLocked>(OnSyncFeatureUnlocked);
+            EventManager.Subscribe<SyncFeatureIsLocked>(OnSyncFeatureIsLocked);
             EventManager.Subscribe<EvCheatsChanged>(OnCheatChanged);
         }
 
         protected override void BecomeInactive()
         {
             EventManager.Unsubscribe<SyncUnlockedFeatures>(OnSyncUnlockedFeatures);
-            EventManager.Unsubscribe<SyncFeatureIsLocked>(OnSyncFeatureUnlocked);
+            EventManager.Unsubscribe<SyncFeatureIsLocked>(OnSyncFeatureIsLocked);
             EventManager.Unsubscribe<EvCheatsChanged>(OnCheatChanged);
         }
 
@@ -146,7 +146,7 @@ namespace Assets.Scripts.Gameplay
             unlockedConsumables.Clear();
         }
 
-        void OnSyncFeatureUnlocked(SyncFeatureIsLocked ev)
+        void OnSyncFeatureIsLocked(SyncFeatureIsLocked ev)
         {
             for(int i = 0; i < features.Length; ++i)
             {

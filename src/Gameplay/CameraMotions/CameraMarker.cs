@@ -21,15 +21,15 @@ namespace Assets.Scripts.Gameplay.CameraMotions
 
         private void Awake()
         {
-            EventManager.Subscribe<SyncCameraMarker>(OnSyncLocationMarker);
+            EventManager.Subscribe<SyncCameraMarker>(OnSyncCameraMarker);
         }
 
         private void OnDestroy()
         {
-            EventManager.Unsubscribe<SyncCameraMarker>(OnSyncLocationMarker);
+            EventManager.Unsubscribe<SyncCameraMarker>(OnSyncCameraMarker);
         }
 
-        private void OnSyncLocationMarker(SyncCameraMarker ev)
+        private void OnSyncCameraMarker(SyncCameraMarker ev)
         {
             if (ev.type == markerId)
             {
