@@ -85,8 +85,8 @@ namespace Assets.Scripts
 
             int levelIndex = sync.levelIndexInCase;
 
-            string levelIdString = addLeadingZerosForLevelIndex ? "{0}-{1:D3}" : "{0}-{1:D}";
-            return string.Format(levelIdString, CaseId, levelIndex + 1);
+            string format = addLeadingZerosForLevelIndex ? "{0}-{1:D3}" : "{0}-{1:D}";
+            return string.Format(format, CaseId, levelIndex + 1);
         }
 
         public override bool Equals(object other)
@@ -151,7 +151,7 @@ namespace Assets.Scripts
 
             if (lhs.ChapterId != rhs.ChapterId)
             {
-                return (byte)lhs.ChapterId < (byte)rhs.ChapterId;
+                return lhs.ChapterId < rhs.ChapterId;
             }
 
             if (ElementId.IsChapterBeginEndPoint(lhs) || ElementId.IsChapterBeginEndPoint(rhs))
@@ -162,7 +162,7 @@ namespace Assets.Scripts
             {
                 if (lhs.Index != rhs.Index)
                 {
-                    return (byte)lhs.Index < (byte)rhs.Index;
+                    return lhs.Index < rhs.Index;
                 }
                 return (byte)lhs.StoryPoint < (byte)rhs.StoryPoint;
             }
