@@ -193,7 +193,7 @@ namespace UnityEngine
             {
                 DestroyTree(go);
             }
-            else if (obj is Transform tr)
+            else if (obj is Transform)
             {
                 Debug.LogError("Destroying the transform component is not allowed.");
             }

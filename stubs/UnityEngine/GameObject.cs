@@ -116,8 +116,7 @@ namespace UnityEngine
             {
                 if (type == typeof(RectTransform) && !(transformValue is RectTransform))
                 {
-                    var rt = new RectTransform();
-                    transformValue.ReplaceWith(rt);
+                    transformValue.ReplaceWith(new RectTransform());
                 }
                 return transformValue;
             }
