@@ -12,7 +12,7 @@ namespace UnityEngine
     // Public for the example, which builds prefabs and scene data in code as the serializer would give them.
     public static class Serializer
     {
-        const int MaxDepth = 7;
+        internal const int MaxDepth = 7;
         const BindingFlags Flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
         internal static readonly object Skip = new object();
@@ -280,7 +280,7 @@ namespace UnityEngine
             {
                 return map.TryGetValue(o, out var mapped) ? mapped : o;
             }
-            if (depth > 7)
+            if (depth > Serializer.MaxDepth)
             {
                 return Serializer.Skip;
             }
