@@ -91,31 +91,31 @@ namespace Example
 
         static GameObject Settings()
         {
-            var s = Prefab.Create<GameplaySettings>("GameplaySettings");
+            var settings = Prefab.Create<GameplaySettings>("GameplaySettings");
             // Every effect prefab field: particle systems play once (the freeze ones last while frozen), spine effects run their one animation.
             foreach (var f in typeof(GameplaySettings).GetFields().Where(f => f.Name.EndsWith("EffectPrefab") && f.Name != "scoreEffectPrefab"))
             {
-                f.SetValue(s, f.FieldType == typeof(ParticleSystem)
+                f.SetValue(settings, f.FieldType == typeof(ParticleSystem)
                     ? (object) Particles(f.Name, f.Name.StartsWith("freeze"))
                     : SpineEffect(f.Name, "animation", !OneShotEffects.Contains(f.Name)));
             }
-            s.scoreEffectPrefab = ScorePopup();
-            s.rabbitSprite = Art("Rabbit");
-            s.flowerSmallSprite = Art("FlowerSmall");
-            s.flowerBigSprite = Art("FlowerBig");
-            s.puzzleElementColor = Color.white;
-            s.tilePrefab = TilePrefab();
+            settings.scoreEffectPrefab = ScorePopup();
+            settings.rabbitSprite = Art("Rabbit");
+            settings.flowerSmallSprite = Art("FlowerSmall");
+            settings.flowerBigSprite = Art("FlowerBig");
+            settings.puzzleElementColor = Color.white;
+            settings.tilePrefab = TilePrefab();
             var classic = Prefab.Create<ClassicMechanicController>("ClassicMechanic");
             var puzzle = Prefab.Create<CollectPuzzleController>("CollectPuzzleMechanic");
             var free = Prefab.Create<FreeItemController>("FreeItemMechanic");
-            s.LevelTypesDesc = Values<LevelType>().Select(type => new LevelTypeDesc
+            settings.LevelTypesDesc = Values<LevelType>().Select(type => new LevelTypeDesc
             {
                 type = type,
                 controller = type == LevelType.Classic ? classic : type == LevelType.FreeItem ? (MechanicControllerBase) free : puzzle,
                 levelGoal = "ui_level_goal_" + type.ToString().ToLower(),
                 levelScoreGoal = "ui_level_goal_score"
             }).ToArray();
-            s.cases = Values<CaseId>().Select(c => new CaseDesc
+            settings.cases = Values<CaseId>().Select(c => new CaseDesc
             {
                 type = ConsumableSettings.GetChapterConsumableType(c),
                 id = c,
@@ -123,7 +123,7 @@ namespace Example
                 unlockDescriptionTextId = "ui_select_case_unlock_" + c.ToString().ToLower(),
                 chapterCovers = Enumerable.Range(1, GameplaySettings.chaptersCountInCase).Select(i => Art("Cover" + c + "Ch" + i)).ToArray()
             }).ToArray();
-            Set(s, "consumableSettings", Values<ConsumableType>().Select(t => new ConsumableSettings
+            Set(settings, "consumableSettings", Values<ConsumableType>().Select(t => new ConsumableSettings
             {
                 type = t,
                 icon92 = Art(t + "92"),
@@ -134,9 +134,9 @@ namespace Example
                 textDesc = "ui_consumable_" + t.ToString().ToLower() + "_desc",
                 notEnoughWindowID = NotEnoughWindow(t)
             }).ToArray());
-            Set(s, "powerUpSettings", PowerUps.Select(p => new PowerUpSettings { type = p.type, soundId = p.sound }).ToArray());
-            s.tileSets = Enumerable.Range(0, 6).Select(i => TileSetPrefab(ConsumableType.TileSet01 + i)).ToArray();
-            return s.gameObject;
+            Set(settings, "powerUpSettings", PowerUps.Select(p => new PowerUpSettings { type = p.type, soundId = p.sound }).ToArray());
+            settings.tileSets = Enumerable.Range(0, 6).Select(i => TileSetPrefab(ConsumableType.TileSet01 + i)).ToArray();
+            return settings.gameObject;
         }
 
         static WindowID NotEnoughWindow(ConsumableType type)
