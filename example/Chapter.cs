@@ -198,7 +198,7 @@ namespace Example
         static GameObject PinView()
         {
             var view = Prefab.Create<PinView>("PinView");
-            view.stars = Enumerable.Range(1, 3).Select(i => Prefab.Child<SpriteRenderer>(view.gameObject, "Star" + i)).ToArray();
+            view.stars = Enumerable.Range(1, GameplaySettings.maxStarsPerLevel).Select(i => Prefab.Child<SpriteRenderer>(view.gameObject, "Star" + i)).ToArray();
             view.tails = Enumerable.Range(0, 4).Select(i =>
             {
                 var tail = Prefab.Child<PinTail>(view.gameObject, "Tail" + (TailType) i);

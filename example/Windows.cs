@@ -261,7 +261,7 @@ namespace Example
         static void StarsView(GameObject go)
         {
             var stars = Prefab.Child<StarsWidget>(go, "Stars");
-            stars.stars = Enumerable.Range(1, 3).Select(i => Prefab.Child(stars.gameObject, "Star" + i)).ToArray();
+            stars.stars = Enumerable.Range(1, GameplaySettings.maxStarsPerLevel).Select(i => Prefab.Child(stars.gameObject, "Star" + i)).ToArray();
             go.GetComponent<PreLevel>().starsView = stars;
         }
 
