@@ -199,7 +199,7 @@ namespace Example
             {
                 foreach (var tile in tiles.OrderBy(t => t.CellCoord.z).ThenBy(t => t.CellCoord.y).ThenBy(t => t.CellCoord.x))
                 {
-                    text.AppendLine(string.Format("tile {0} face {2} {3}{4}", Cell(tile), tile.CellCoord,
+                    text.AppendLine(string.Format("tile {0} face {1} {2}{3}", Cell(tile),
                         tile.TileOption != null && !tile.Hidden ? tile.TypeId.ToString() : "?", tile.AvailableForMatch ? "free" : "blocked", TileMarks(tile)));
                 }
                 text.Append(LevelHud.Goal());
