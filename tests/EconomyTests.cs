@@ -74,7 +74,7 @@ namespace Tests
             Play.Do("tap Pin01", "tap StartLevel", "wait 3");
             Play.Do(ExitLevel);
             Assert.Equal(4, Count(ConsumableType.Life));
-            Daltavik().Wallet.Subtract(Id(ConsumableType.Coins), 200, "test", "test");
+            SdkPlayerData().Wallet.Subtract(Id(ConsumableType.Coins), 200, "test", "test");
             Assert.Contains("window InAppShop", Play.Do("tap OpenRefillLives", "tap BuyWithAuxCurrency"));   // 5 keys wanted, 3 there
             Play.Do("wait 300");
             Assert.Equal(5, Count(ConsumableType.Life));
@@ -85,7 +85,7 @@ namespace Tests
         public void WithNoLivesTheLevelDoesNotStartAndRefillLivesSellsFive()
         {
             Play.Boot();
-            Daltavik().Inventory.Subtract(Id(ConsumableType.Life), 5, "test", "test");
+            SdkPlayerData().Inventory.Subtract(Id(ConsumableType.Life), 5, "test", "test");
             var output = Play.Do("tap Pin01", "tap StartLevel");
             Assert.Contains("window PreLevel", output);
             Assert.Contains("window RefillLives buttons: BuyBundle, Close", output);
@@ -157,7 +157,7 @@ namespace Tests
             Play.Boot();
             Play.Do("tap Pin01", "tap StartLevel", "wait 3");
             EventManager.Broadcast(new EvSpendConsumable(ConsumableType.Shuffle, 3));
-            Daltavik().Wallet.Subtract(Id(ConsumableType.Coins), 90, "test", "test");
+            SdkPlayerData().Wallet.Subtract(Id(ConsumableType.Coins), 90, "test", "test");
             Assert.Contains("bundlePriceFoxAuxCurrency: 1\n", Play.Do("tap UsePowerUpShuffle"));   // 10 of 120 coins missing: 6 keys * 10 / 120 = 0.5
             Play.Do("tap BuyWithAuxCurrency", "wait 2");
             Assert.Equal(2, Count(ConsumableType.Keys));
@@ -314,7 +314,7 @@ namespace Tests
             return EventManager.SyncBroadcast(new SyncConsumableId(type)).consumableId;
         }
 
-        static DaltavikGames.Unity.PlayerData Daltavik()
+        static DaltavikGames.Unity.PlayerData SdkPlayerData()
         {
             return DaltavikGames.Unity.Daltavik.PlayerData;
         }
