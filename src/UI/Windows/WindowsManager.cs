@@ -208,13 +208,13 @@ namespace Assets.Scripts.UI.Windows
         {
             if ((window.locationTopHUDAction != ToggleUIAction.None) || (window.locationBottomHUDAction != ToggleUIAction.None))
             {
-                var prevState = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.LocationHUDTop));
-                var prevState2 = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.LocationHUDBottom));
-                var prevState3 = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.GameHUD));
-                window.prevHUDStateOrNull = new HUDState(!prevState.allHiddenOrHiding,
-                    prevState.layerName, prevState.hideOptionsOrNull,
-                    !prevState2.allHiddenOrHiding,
-                    prevState2.layerName, !prevState3.allHiddenOrHiding);
+                var prevTopHUDState = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.LocationHUDTop));
+                var prevBottomHUDState = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.LocationHUDBottom));
+                var prevGameHUDState = EventManager.SyncBroadcast(new SyncUIVisibilityState(UIVisibilityGroup.GameHUD));
+                window.prevHUDStateOrNull = new HUDState(!prevTopHUDState.allHiddenOrHiding,
+                    prevTopHUDState.layerName, prevTopHUDState.hideOptionsOrNull,
+                    !prevBottomHUDState.allHiddenOrHiding,
+                    prevBottomHUDState.layerName, !prevGameHUDState.allHiddenOrHiding);
 
                 EventManager.Broadcast(new EvToggleUI(UIVisibilityGroup.GameHUD, false));
 
