@@ -96,15 +96,11 @@ namespace Assets.Scripts.UI.Windows.Common
 
             missingCurrencyCount.Invoke(MissingCurrencyCount);
 
-            var priceFor1000CoinsCurrency = bundleDescForBaseCurrency.price.ToString();
-            bundlePriceForBaseCurrency.Invoke(priceFor1000CoinsCurrency);
+            bundlePriceForBaseCurrency.Invoke(bundleDescForBaseCurrency.price.ToString());
 
-            var priceforMissingCurrency = PriceForMissingCurrency.ToString();
-            bundlePriceFoxAuxCurrency.Invoke(priceforMissingCurrency);
+            bundlePriceFoxAuxCurrency.Invoke(PriceForMissingCurrency.ToString());
 
-            var bundleItemsCount1 = bundleDescForBaseCurrency.count.ToString();
-
-            bundleItem1Count.Invoke(bundleItemsCount1);
+            bundleItem1Count.Invoke(bundleDescForBaseCurrency.count.ToString());
 
             purchaseForBaseCurrencyAvailable.Invoke(MissingCurrencyCount == 0);
             purchaseForAuxCurrencyAvailable.Invoke(MissingCurrencyCount > 0);
