@@ -126,15 +126,15 @@ namespace Assets.Scripts.UI.Windows.SelectCase
                 var chunkStart = (i - 1) * chunk;
                 var chunkEnd = (i + 1) * chunk;
 
-                var val = Mathf.Clamp((vecX - chunkStart) / (chunkEnd - chunkStart), 0, 1);
-                var scale = scrollScaleCurve.Evaluate(val);
+                var positionInChunk = Mathf.Clamp((vecX - chunkStart) / (chunkEnd - chunkStart), 0, 1);
+                var scale = scrollScaleCurve.Evaluate(positionInChunk);
 
                 rectTransform.localScale = new Vector3(scale, scale, 1);
-                canvasGroup.blocksRaycasts = Mathf.Abs(val - 0.5f) < 0.5f;
-                var color = new Color(1, 1, 1, Mathf.Clamp(1f - Mathf.Abs(val - 0.5f), 0, 1));
+                canvasGroup.blocksRaycasts = Mathf.Abs(positionInChunk - 0.5f) < 0.5f;
+                var color = new Color(1, 1, 1, Mathf.Clamp(1f - Mathf.Abs(positionInChunk - 0.5f), 0, 1));
                 cover.color = color;
                 coverLocked.color = color;
-                canvasGroup.alpha = Mathf.Clamp(1f - Mathf.Abs(val - 0.5f) / 0.5f, 0, 1);
+                canvasGroup.alpha = Mathf.Clamp(1f - Mathf.Abs(positionInChunk - 0.5f) / 0.5f, 0, 1);
             }
         }
     }
