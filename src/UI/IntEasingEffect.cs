@@ -43,7 +43,7 @@ namespace Assets.Scripts.UI
 
 			private void OnUpdate()
 			{
-				var newValue = Mathf.RoundToInt(deltaValue * EasingFunction.GetEasingFunction(easeType)(0, 1, ((float) timer.ElapsedTime) / ((float) easeTime)));
+				var newValue = Mathf.RoundToInt(deltaValue * EasingFunction.GetEasingFunction(easeType)(0, 1, ((float) timer.ElapsedTime) / easeTime));
 				onChanged(this, newValue - curValue, false);
 				curValue = newValue;
 			}
