@@ -42,11 +42,11 @@ namespace Assets.Scripts.Effects
             CleanUpEffects();
         }
 
-        private void PlayEffect(int starIndex, int containerIndex)
+        private void PlayEffect(int prefabIndex, int containerIndex)
         {
             var parentTransform = effectContainer[containerIndex].transform;
 
-            ParticleSystem effect = Instantiate(effectsPrefabs[starIndex], Vector3.zero, Quaternion.identity);
+            ParticleSystem effect = Instantiate(effectsPrefabs[prefabIndex], Vector3.zero, Quaternion.identity);
             effect.transform.SetParent(parentTransform, false);
             effect.Play();
 
