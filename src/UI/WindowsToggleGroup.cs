@@ -16,12 +16,12 @@ namespace Assets.Scripts.UI
         {
             var wID = (WindowID) id;
 
-            var lastIndex = System.Array.IndexOf(avaiableWindows, wID);
+            var newIndex = System.Array.IndexOf(avaiableWindows, wID);
             var currentIndex = currentWindow == null
                 ? avaiableWindows.Length / 2
                 : System.Array.IndexOf(avaiableWindows, currentWindow.id);
 
-            var newWindowOpenDir = currentIndex <= lastIndex ? Direction.Rigth : Direction.Left;
+            var newWindowOpenDir = currentIndex <= newIndex ? Direction.Rigth : Direction.Left;
 
             if (currentWindow != null && currentWindow.id != wID)
             {
@@ -40,10 +40,10 @@ namespace Assets.Scripts.UI
         {
             if (currentWindow != null)
             {
-                var currentIndex = avaiableWindows.Length / 2;
-                var lastIndex = System.Array.IndexOf(avaiableWindows, currentWindow.id);
+                var middleIndex = avaiableWindows.Length / 2;
+                var currentIndex = System.Array.IndexOf(avaiableWindows, currentWindow.id);
 
-                var newWindowOpenDir = currentIndex <= lastIndex ? Direction.Rigth : Direction.Left;
+                var newWindowOpenDir = middleIndex <= currentIndex ? Direction.Rigth : Direction.Left;
                 currentWindow.Close(newWindowOpenDir);
             }
         }
