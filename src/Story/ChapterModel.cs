@@ -147,8 +147,7 @@ namespace Assets.Scripts.Story
 			}
 			if (levels.levels.Length > index)
 			{
-				Level level = levels.levels[index];
-				return Level.CreateSharedLevelConfig(level);
+				return Level.CreateSharedLevelConfig(levels.levels[index]);
 			}
 			UnityEngine.Debug.LogErrorFormat("Level config not found for case {0} chapter {1} level {2}", new object[]
 			{

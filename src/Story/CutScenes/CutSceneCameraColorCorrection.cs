@@ -17,7 +17,7 @@ namespace Assets.Scripts.Story.CutScenes
 		{
 			elapsedTime = 0f;
 			effectOrNull = Camera.main.gameObject.GetComponent<ColorCorrectionCurves>();
-			if ((bool)effectOrNull)
+			if (effectOrNull)
 			{
 				effectOrNull.enabled = true;
 				effectOrNull.redChannel = red;
@@ -28,7 +28,7 @@ namespace Assets.Scripts.Story.CutScenes
 
 		public override void OnStateUpdate(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
 		{
-			if ((bool)effectOrNull && elapsedTime < durationInSeconds)
+			if (effectOrNull && elapsedTime < durationInSeconds)
 			{
 				elapsedTime += Time.deltaTime;
 				effectOrNull.saturation = Mathf.Max(0f, 1f - elapsedTime / durationInSeconds);
