@@ -27,7 +27,7 @@ namespace Assets.Scripts.Story.Bosses
 		[SpineAnimation("", "")]
 		public string finalAnimation;
 
-		private SkeletonGraphic skeletonAnimation;
+		private SkeletonGraphic skeletonGraphic;
 
 		private float progress;
 
@@ -38,7 +38,7 @@ namespace Assets.Scripts.Story.Bosses
 
 		private void Awake()
 		{
-			skeletonAnimation = GetComponent<SkeletonGraphic>();
+			skeletonGraphic = GetComponent<SkeletonGraphic>();
 			emotionView = GetComponent<HeroEmotionView>();
 		}
 
@@ -76,8 +76,8 @@ namespace Assets.Scripts.Story.Bosses
 
 		private void TriggerAnimation(string anim, HeroEmotion emotion, bool resetEmotionAfterDelay)
 		{
-			SpineUtils.Play(skeletonAnimation, anim, false);
-			skeletonAnimation.AnimationState.AddAnimation(0, idleAnimation, true, 0f);
+			SpineUtils.Play(skeletonGraphic, anim, false);
+			skeletonGraphic.AnimationState.AddAnimation(0, idleAnimation, true, 0f);
 			EventManager.Broadcast(new EvPlaySound(reactSound));
 			UpdateEmotion(emotion, true);
 			if (resetEmotionAfterDelay)
