@@ -81,10 +81,10 @@ namespace Assets.Scripts.AnimationState
 
             if (reportAnimationCompleteOnExit)
             {
-                var c = animator.gameObject.GetComponent<IAnimated>();
-                if (c != null)
+                var animated = animator.gameObject.GetComponent<IAnimated>();
+                if (animated != null)
                 {
-                    c.OnAnimationComplete();
+                    animated.OnAnimationComplete();
                 }
             }
 
@@ -102,10 +102,10 @@ namespace Assets.Scripts.AnimationState
 
         private static void ToggleRenderer(Animator animator, bool enabled)
         {
-            var icon = animator.GetComponentInChildren<MeshRenderer>();
-            if (icon != null)
+            var meshRenderer = animator.GetComponentInChildren<MeshRenderer>();
+            if (meshRenderer != null)
             {
-                icon.enabled = enabled;
+                meshRenderer.enabled = enabled;
             }
         }
     }

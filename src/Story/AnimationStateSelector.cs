@@ -41,8 +41,8 @@ namespace Assets.Scripts.Story
 				LogUtils.LogTraceTeal("current " + currentAnim + " new:" + newAnim + " " + index);
                 currentAnim = newAnim;
 				animator.Play (newAnim);
-                SyncCurrentChapter ev = EventManager.SyncBroadcast(new SyncCurrentChapter());
-                state = EventManager.SyncBroadcast(new SyncStoryLineState(ev.caseId, ev.chapterId)).state;
+                SyncCurrentChapter syncChapter = EventManager.SyncBroadcast(new SyncCurrentChapter());
+                state = EventManager.SyncBroadcast(new SyncStoryLineState(syncChapter.caseId, syncChapter.chapterId)).state;
                 EventManager.Broadcast(new EvStoryObjectTriggered(state));
             }
 		}

@@ -17,8 +17,7 @@ namespace Assets.Scripts.Story
 
 		protected virtual void Awake()
 		{
-			ConditionDesc[] array = conditionsDesc;
-			foreach (ConditionDesc desc in array)
+			foreach (ConditionDesc desc in conditionsDesc)
 			{
 				conditions.Add(ConditionController.CreateCondition(desc));
 			}
@@ -58,11 +57,11 @@ namespace Assets.Scripts.Story
 
 		protected void ValidateState()
 		{
-			for (int num = conditions.Count - 1; num >= 0; num--)
+			for (int index = conditions.Count - 1; index >= 0; index--)
 			{
-				if (conditions[num].Completed)
+				if (conditions[index].Completed)
 				{
-					TriggerAnim(num);
+					TriggerAnim(index);
 					return;
 				}
 			}

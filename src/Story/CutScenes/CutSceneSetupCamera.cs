@@ -14,13 +14,13 @@ namespace Assets.Scripts.Story.CutScenes
 
 		public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
 		{
-			GameObject gameObject = EventManager.SyncBroadcast(new SyncCameraMarker(cameraSettings.MarkerId)).marker;
-			float num = initialCameraSize * Camera.main.aspect;
-			Vector3 vector = ((!(gameObject != null)) ? Vector3.zero : gameObject.transform.position);
-			vector.x += num * cameraSettings.pivot;
-			vector.y = (overrideCameraY ? cameraY : Camera.main.transform.position.y);
-			vector.z = Camera.main.transform.position.z;
-			Camera.main.transform.position = vector;
+			GameObject marker = EventManager.SyncBroadcast(new SyncCameraMarker(cameraSettings.MarkerId)).marker;
+			float halfWidth = initialCameraSize * Camera.main.aspect;
+			Vector3 position = ((!(marker != null)) ? Vector3.zero : marker.transform.position);
+			position.x += halfWidth * cameraSettings.pivot;
+			position.y = (overrideCameraY ? cameraY : Camera.main.transform.position.y);
+			position.z = Camera.main.transform.position.z;
+			Camera.main.transform.position = position;
 			Camera.main.orthographicSize = initialCameraSize;
 			PromoteAnimation(animator);
 		}

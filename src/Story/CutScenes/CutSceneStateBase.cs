@@ -16,8 +16,8 @@ namespace Assets.Scripts.Story.CutScenes
 			{
 				if (!string.IsNullOrEmpty(promotionIdx))
 				{
-					int integer = animator.GetInteger(promotionIdx);
-					animator.SetInteger(promotionIdx, integer + 1);
+					int promotionIndex = animator.GetInteger(promotionIdx);
+					animator.SetInteger(promotionIdx, promotionIndex + 1);
 				}
 				if (!string.IsNullOrEmpty(trigger))
 				{

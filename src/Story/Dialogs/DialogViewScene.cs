@@ -98,38 +98,38 @@ namespace Assets.Scripts.Story.Dialogs
 
         void InitView()
         {
-            var state = cfg.steps[0];
+            var stepDesc = cfg.steps[0];
 
             SetupCamera(0, false);
-            var view = FindView(state.heroId);
-            UpdateUIContent(view, state.align);
+            var view = FindView(stepDesc.heroId);
+            UpdateUIContent(view, stepDesc.align);
         }
 
         void SetupCamera(int stepIndex, bool playmotion)
         {
-            var state = cfg.steps[stepIndex];
+            var stepDesc = cfg.steps[stepIndex];
             if (cfg.blurBack)
             {
-                EventManager.Broadcast(new EvSwitchDialogBackground(state.cameraIndex));
+                EventManager.Broadcast(new EvSwitchDialogBackground(stepDesc.cameraIndex));
             }
             else if (cfg.overrideCamera)
             {
-                if (stepIndex - 1 < 0 || cfg.steps[stepIndex - 1].cameraIndex != state.cameraIndex)
+                if (stepIndex - 1 < 0 || cfg.steps[stepIndex - 1].cameraIndex != stepDesc.cameraIndex)
                 {
-                    if (0 <= state.cameraIndex && state.cameraIndex < cfg.cameraMarkers.Length)
+                    if (0 <= stepDesc.cameraIndex && stepDesc.cameraIndex < cfg.cameraMarkers.Length)
                     {
-                        EventManager.Broadcast(new Gameplay.Location.EvSetLocationScrollToMarker(cfg.cameraMarkers[state.cameraIndex]));
+                        EventManager.Broadcast(new Gameplay.Location.EvSetLocationScrollToMarker(cfg.cameraMarkers[stepDesc.cameraIndex]));
                     }
                     else
                     {
-                        Debug.LogWarningFormat("Invalid camera index {0}", state.cameraIndex);
+                        Debug.LogWarningFormat("Invalid camera index {0}", stepDesc.cameraIndex);
                     }
                 }
             }
 
-            if (playmotion && state.cameraMotionEnabled)
+            if (playmotion && stepDesc.cameraMotionEnabled)
             {
-                executor.AddCommand(new Gameplay.CameraMotions.CmdPlayCameraMotion(state.cameraMotionDesc));
+                executor.AddCommand(new Gameplay.CameraMotions.CmdPlayCameraMotion(stepDesc.cameraMotionDesc));
             }
         }
 
