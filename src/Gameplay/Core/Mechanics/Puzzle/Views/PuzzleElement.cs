@@ -12,11 +12,11 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views {
         private bool collected;
 
         private Image image;
-        private SpriteRenderer sprite;
+        private SpriteRenderer spriteRenderer;
 
         private void Awake() {
             image = GetComponent<Image>();
-            sprite = GetComponent<SpriteRenderer>();
+            spriteRenderer = GetComponent<SpriteRenderer>();
         }
 
         private void Start() {
@@ -44,8 +44,8 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views {
             if (image != null) {
                 image.enabled = show;
             }
-            if (sprite != null) {
-                sprite.enabled = show;
+            if (spriteRenderer != null) {
+                spriteRenderer.enabled = show;
             }
         }
     }
