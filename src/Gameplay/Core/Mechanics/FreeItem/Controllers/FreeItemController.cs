@@ -120,17 +120,17 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.FreeItem.Controllers
             {
                 return false;
             }
-            var tmp = coord + (VectorInt3)direction;
+            var nextCoord = coord + (VectorInt3)direction;
             switch (direction)
             {
                 case Direction.Left:
-                    return grid.RectIsFree(tmp + VectorInt3.Left * clueItem.size.width, clueItem.EdgeSize);
+                    return grid.RectIsFree(nextCoord + VectorInt3.Left * clueItem.size.width, clueItem.EdgeSize);
                 case Direction.Rigth:
-                    return grid.RectIsFree(tmp, clueItem.EdgeSize);
+                    return grid.RectIsFree(nextCoord, clueItem.EdgeSize);
                 case Direction.Up:
-                    return grid.RectIsFree(tmp + VectorInt3.Up * clueItem.size.height, clueItem.HorizontalEdgeSize);
+                    return grid.RectIsFree(nextCoord + VectorInt3.Up * clueItem.size.height, clueItem.HorizontalEdgeSize);
                 case Direction.Down:
-                    return grid.RectIsFree(tmp, clueItem.HorizontalEdgeSize);
+                    return grid.RectIsFree(nextCoord, clueItem.HorizontalEdgeSize);
                 default:
                     Debug.Log(("Unknown direction " + direction));
                     return false;

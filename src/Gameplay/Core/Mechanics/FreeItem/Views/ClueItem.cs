@@ -35,9 +35,9 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.FreeItem.Views
         {
             EventManager.Broadcast(new EvPlaySound(soundOnMovementStart));
             SafeDestroyTrajectory();
-            Vector3 tmpPos = Level.ToLocalCoord(CellCoord);
-            tmpPos -= GetCoordShift();
-            trajectoryOrNull = new LinearTrajectory(TimerType.GameGraphic, transform, tmpPos, transform.localScale,
+            Vector3 targetPosition = Level.ToLocalCoord(CellCoord);
+            targetPosition -= GetCoordShift();
+            trajectoryOrNull = new LinearTrajectory(TimerType.GameGraphic, transform, targetPosition, transform.localScale,
                 GameplaySettings.Instance.clueItemMoveParameters, MoveToComplete);
         }
 
