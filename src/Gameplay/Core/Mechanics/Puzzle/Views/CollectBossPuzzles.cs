@@ -49,8 +49,8 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views {
 
         protected override void OnPuzzleElementsMatched(EvPuzzleElementsMatched ev) {
             elementsCollected += ev.elementIndexes.Count;
-            foreach (var a in animators) {
-                a.SetInteger("MatchedPairsCount", elementsCollected);
+            foreach (var animator in animators) {
+                animator.SetInteger("MatchedPairsCount", elementsCollected);
             }
             ValidateView();
         }

@@ -27,8 +27,8 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views {
             var lnCounter = 0;
             var collectWords = collectLetters.Split(' ');
 
-            for (var w = 0; w < collectWords.Length; w++) {
-                var word = collectWords[w];
+            for (var wordIndex = 0; wordIndex < collectWords.Length; wordIndex++) {
+                var word = collectWords[wordIndex];
                 foreach (var letter in word) {
                     var inst = Instantiate(slotPrefab, transform);
                     var matched = matchedLetters.Contains(letter);
@@ -42,7 +42,7 @@ namespace Assets.Scripts.Gameplay.Core.Mechanics.Puzzle.Views {
 
                 if (lnCounter > 0 && lnCounter % columnCount != 0) {
                     var lastSpaces = columnCount - lnCounter % columnCount;
-                    if(w+1 < collectWords.Length && collectWords[w+1].Length < lastSpaces) {
+                    if(wordIndex+1 < collectWords.Length && collectWords[wordIndex+1].Length < lastSpaces) {
                         lastSpaces = 1;
                         lnCounter++;
                     } else {
