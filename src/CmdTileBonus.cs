@@ -36,7 +36,7 @@ namespace Assets.Scripts
             }          
         }
 
-        void OnSpeedUpBonusEffect(EvSpeedUpBonusEffect arg0)
+        void OnSpeedUpBonusEffect(EvSpeedUpBonusEffect ev)
         {
             var sync = EventManager.SyncBroadcast(new SyncLightning(0, MatchReason.TileBonus));
             if(sync.executed)            
