@@ -93,11 +93,9 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
 
         private Tuple2<Tile, Tile> SelectCurrentMatchingPair()
         {
-            var ret = field.SelectCurrentMatchingPair(
+            return field.SelectCurrentMatchingPair(
                 field.GetAvailableTiles().Shuffle().ToArray(),
                 field.GetVisibleBlockedTiles().Shuffle().ToArray());
-
-            return ret;
         }
 
         private bool LightningPairRecursive(TimerType timerType, MatchReason reason)

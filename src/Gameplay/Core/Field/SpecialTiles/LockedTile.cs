@@ -59,8 +59,7 @@ namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
         private void InitState(bool firstInit)
         {
             var coord = Self.CellCoord;
-            var ev = EventManager.SyncBroadcast(new SyncTilesAroundCount(coord));
-            var tilesAroundCount = ev.count;
+            var tilesAroundCount = EventManager.SyncBroadcast(new SyncTilesAroundCount(coord)).count;
             effectDurationInTurns = Math.Min(effectDurationInTurns, tilesAroundCount);
 
             if(!firstInit)

@@ -39,8 +39,7 @@ namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
 
             if(matched)
             {
-                var ev = EventManager.SyncBroadcast(new SyncLevelTimer());
-                var timerView = ev.view;
+                var timerView = EventManager.SyncBroadcast(new SyncLevelTimer()).view;
                 if(timerView)
                 {
                     CreateTimeBonusEffect(Self.transform, timerView.gameObject, timeBonus);
