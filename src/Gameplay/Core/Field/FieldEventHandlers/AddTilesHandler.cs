@@ -11,11 +11,11 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
     public struct EvAddPairs
     {
         public int pairsCount;
-        public TileType optionType;
+        public TileType tileType;
 
-        public EvAddPairs(TileType optionType, int pairsCount)
+        public EvAddPairs(TileType tileType, int pairsCount)
         {
-            this.optionType = optionType;
+            this.tileType = tileType;
             this.pairsCount = pairsCount;
         }
     }
