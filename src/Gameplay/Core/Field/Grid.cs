@@ -98,7 +98,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
 
             for (int x = Math.Min(x1, x2); x <= Math.Max(x1, x2); x++)
             {
-                bool tileExist = true;
+                bool columnIsFree = true;
 
                 for (int y = Math.Min(y1, y2); y <= Math.Max(y1, y2) + t1.Size.height; y++)
                 {
@@ -106,11 +106,11 @@ namespace Assets.Scripts.Gameplay.Core.Field
 
                     if (GetTile(coord) != null)
                     {
-                        tileExist = false;
+                        columnIsFree = false;
                     }
                 }
 
-                if (tileExist)
+                if (columnIsFree)
                 {
                     return true;
                 }

@@ -201,9 +201,9 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 
 		public Tuple2<Tile, Tile>[] GeneratePairsAndAddSpecial(IEnumerable<Tile> tiles
 			, SharedSpecialTilesConfig specials, ChapterModel chapterModel, int puzzleElementsCount) {
-			var tuple2s = GeneratePairs(tiles, specials, puzzleElementsCount);
+			var pairs = GeneratePairs(tiles, specials, puzzleElementsCount);
 			AddSpecialBehaviours(tiles, chapterModel);
-			return tuple2s;
+			return pairs;
 		}
 
 		private Tile[] CreateTiles(VectorInt3 fieldSize, int predefinedLayoutIndex, ChapterModel chapterModel) {

@@ -466,7 +466,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
             textCounter.SetActive(false);
             if (enabled)
             {
-                var item = Array.Find(specialTileDesc, last => last.type == type);
+                var item = Array.Find(specialTileDesc, desc => desc.type == type);
                 if (item != null)
                 {
                     overlayIcon.gameObject.SetActive(item.overlayIcon != null);

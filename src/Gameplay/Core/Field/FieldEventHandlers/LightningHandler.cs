@@ -178,8 +178,8 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
             tile.LightningEffect();
             
             // Schedule next lightning
-            var w = field.Level.gameObject.AddComponent<DisposableWraper>();
-            w.Init(new Timer(timerType, (int)(GameplaySettings.Instance.lightningInterval * 1000), action + w.Destroy, null));
+            var wrapper = field.Level.gameObject.AddComponent<DisposableWraper>();
+            wrapper.Init(new Timer(timerType, (int)(GameplaySettings.Instance.lightningInterval * 1000), action + wrapper.Destroy, null));
         }
     }
 }

@@ -127,8 +127,8 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
 
             activityTimer = new Timer(TimerType.GameLogic, GameplaySettings.Instance.shuffleParametersAway.duration + GameplaySettings.Instance.shuffleParametersBack.duration, OnComplete, null);
 
-            var pe = @field.Level.gameObject.AddComponent<ParticleEffectPlayer>();
-            pe.Init(GameplaySettings.Instance.shuffleEffectPrefab, @field.Level.transform, center + Level.tileUnityEffectOffset);
+            var effectPlayer = @field.Level.gameObject.AddComponent<ParticleEffectPlayer>();
+            effectPlayer.Init(GameplaySettings.Instance.shuffleEffectPrefab, @field.Level.transform, center + Level.tileUnityEffectOffset);
             ev.executed = true;
 
             EventManager.Broadcast(new EvPowerUpCooldownStart(ConsumableType.Shuffle));

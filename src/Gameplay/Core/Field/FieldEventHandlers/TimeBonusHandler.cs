@@ -50,8 +50,8 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
             var view = EventManager.SyncBroadcast(new SyncLevelTimer()).view;
             if (view != null)
             {
-                var pe = view.gameObject.AddComponent<ParticleEffectPlayer>();
-                pe.Init(GameplaySettings.Instance.timerEffectPrefab, view.transform, Vector3.zero);
+                var effectPlayer = view.gameObject.AddComponent<ParticleEffectPlayer>();
+                effectPlayer.Init(GameplaySettings.Instance.timerEffectPrefab, view.transform, Vector3.zero);
                 EventManager.Subscribe<EvSpeedUpBonusEffect>(OnSpeedUpBonusEffect);
             }
         }

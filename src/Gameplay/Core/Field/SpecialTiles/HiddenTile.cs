@@ -91,10 +91,10 @@ namespace Assets.Scripts.Gameplay.Core.Field.SpecialTiles
 
         private void ValidateView()
         {
-            var newValue = !Self.Selected && !prepareToRemove;
-            if(newValue != Self.Hidden)
+            var hidden = !Self.Selected && !prepareToRemove;
+            if(hidden != Self.Hidden)
             {
-                Self.Hidden = newValue;
+                Self.Hidden = hidden;
                 Self.IsEffectScheduled = true;
             }
         }
