@@ -139,7 +139,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 		        tile.AddSpecialBehaviourComponent(predefinedInfo.tileType, chapterModel, predefinedInfo.turnsCount);
 		    }
 		    else {
-			    tile.pairingInfo.pairingIndex = -1;
+			    tile.pairingInfo.pairingIndex = PairingInfo.defaultPairingIndex;
 		    }
 
 		    return tile;
