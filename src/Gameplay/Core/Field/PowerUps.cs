@@ -33,9 +33,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
         }
 
         private void OnUsePowerUp(EvUsePowerUp ev) {
-            var settings = ev.settings;
-
-            var count = EventManager.SyncBroadcast(new SyncConsumable(settings.type)).count;
+            var count = EventManager.SyncBroadcast(new SyncConsumable(ev.settings.type)).count;
             if (count > 0) {
                 UsePowerUp(ev);
             }
@@ -86,8 +84,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
             }
 
             if (executed) {
-                var settings = ev.settings;
-                EventManager.Broadcast(new EvPlaySound(settings.soundId));
+                EventManager.Broadcast(new EvPlaySound(ev.settings.soundId));
                 EventManager.Broadcast(
                     new EvSpendConsumable(ev.settings.type
                         , 1
