@@ -26,9 +26,9 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 		public float randomPairPossibility;
 
 		public void InitTilesCount(int tilesCount) {
-			var quadPairsCount = tilesCount / 2 - 1;
-			activeOpenSequenceDepth.InitScale(quadPairsCount);
-			activeLayersCount.InitScale(quadPairsCount);
+			var lastPairIndex = tilesCount / 2 - 1;
+			activeOpenSequenceDepth.InitScale(lastPairIndex);
+			activeLayersCount.InitScale(lastPairIndex);
 		}
 
 		public void InitFieldSize(VectorInt3 maxCellCoord) {

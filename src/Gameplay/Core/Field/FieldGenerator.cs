@@ -59,16 +59,16 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 
 		public int Count { get; private set; }
 		public void Add(T value, BasketElement<T> parent) {
-			var basket = parent == null ? 0 : parent.BasketIndex + 1;
+			var basketIndex = parent == null ? 0 : parent.BasketIndex + 1;
 
-			if (baskets.Count == basket) {
+			if (baskets.Count == basketIndex) {
 				baskets.Add(new List<BasketElement<T>>());
 			}
 
-			baskets[basket].Add(new BasketElement<T>(value, basket));
+			baskets[basketIndex].Add(new BasketElement<T>(value, basketIndex));
 			Count += 1;
-			if (basket < currentFirstQueueIndex) {
-				currentFirstQueueIndex = basket;
+			if (basketIndex < currentFirstQueueIndex) {
+				currentFirstQueueIndex = basketIndex;
 			}
 		}
 

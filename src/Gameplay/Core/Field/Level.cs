@@ -45,8 +45,8 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 
 		public static VectorInt3 ToCellCoord(Vector3 localCoord, int layerIndex) {
 			Vector2 planeCoord = (Vector2)localCoord - layerShift * layerIndex;
-			VectorInt2 tileIndex2 = VectorInt2.InverseScale(planeCoord, cellWorldSize);
-			return new VectorInt3(tileIndex2.x, tileIndex2.y, layerIndex);
+			VectorInt2 planeCell = VectorInt2.InverseScale(planeCoord, cellWorldSize);
+			return new VectorInt3(planeCell.x, planeCell.y, layerIndex);
 		}
 
 		public static Vector3 ToLocalCoord(VectorInt3 cellCoord) {

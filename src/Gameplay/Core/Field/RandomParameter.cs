@@ -22,10 +22,10 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 			float[] tileWeights = new float[count];
 			float summ = items.Select((t,i) => { return tileWeights[i] = wheight(t);}).Sum();
  
-			float val = UnityEngine.Random.Range(0, summ); 
+			float remainingWeight = UnityEngine.Random.Range(0, summ); 
 			for( int i = 0; i < count; i++ ) {
-				val -= tileWeights[i];
-				if(val < 0) {
+				remainingWeight -= tileWeights[i];
+				if(remainingWeight < 0) {
 					return items[i];
 				}
 			}
@@ -43,11 +43,11 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 				return 0;
 			}
 
-			var val = values[Mathf.Clamp(param, 0, values.Length - 1)];
+			var value = values[Mathf.Clamp(param, 0, values.Length - 1)];
 			if (dispersion > Mathf.Epsilon) {
-				return UnityEngine.Random.Range(val - dispersion, val + dispersion);
+				return UnityEngine.Random.Range(value - dispersion, value + dispersion);
 			}
-			return val;
+			return value;
 		}
 
 		private void CalcValues() {

@@ -305,10 +305,10 @@ namespace Assets.Scripts.Gameplay.Core.Field
 
         public bool IsNeighborOf(Tile tile)
         {
-            var distrVect = CellCoord - tile.CellCoord;
+            var offset = CellCoord - tile.CellCoord;
 
             return CellCoord.z == tile.CellCoord.z
-                   && VectorInt2.Dot((VectorInt2)distrVect, (VectorInt2)distrVect) <= VectorInt2.Dot((VectorInt2)Size, (VectorInt2)Size);
+                   && VectorInt2.Dot((VectorInt2)offset, (VectorInt2)offset) <= VectorInt2.Dot((VectorInt2)Size, (VectorInt2)Size);
         }
 
         #endregion

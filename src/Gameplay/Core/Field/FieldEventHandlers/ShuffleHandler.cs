@@ -95,14 +95,14 @@ namespace Assets.Scripts.Gameplay.Core.Field.FieldEventHandlers
             }
 
             var center = (max + min)/2f;
-            var newPositions = @field.Level.GeneratePairs(tiles,
+            var newPairs = @field.Level.GeneratePairs(tiles,
                 new SharedSpecialTilesConfig(tiles), 0);
-            if (newPositions == null)
+            if (newPairs == null)
             {
                 return;
             }
 
-            var shufflePairsInfo = newPositions
+            var shufflePairsInfo = newPairs
                 .Select(p => new Tuple2<ShuffleTileInfo, ShuffleTileInfo>(new ShuffleTileInfo(p.Item1), new ShuffleTileInfo(p.Item2)))
                 .Shuffle()
                 .ToArray();
