@@ -45,8 +45,8 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 
 		public static VectorInt3 ToCellCoord(Vector3 localCoord, int layerIndex) {
 			Vector2 planeCoord = (Vector2)localCoord - layerShift * layerIndex;
-			VectorInt2 tileIndex2 = VectorInt2.InverseScale(planeCoord, cellWorldSize);
-			return new VectorInt3(tileIndex2.x, tileIndex2.y, layerIndex);
+			VectorInt2 planeCell = VectorInt2.InverseScale(planeCoord, cellWorldSize);
+			return new VectorInt3(planeCell.x, planeCell.y, layerIndex);
 		}
 
 		public static Vector3 ToLocalCoord(VectorInt3 cellCoord) {
@@ -139,7 +139,7 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 		        tile.AddSpecialBehaviourComponent(predefinedInfo.tileType, chapterModel, predefinedInfo.turnsCount);
 		    }
 		    else {
-			    tile.pairingInfo.pairingIndex = -1;
+			    tile.pairingInfo.pairingIndex = PairingInfo.defaultPairingIndex;
 		    }
 
 		    return tile;
@@ -201,9 +201,9 @@ namespace Assets.Scripts.Gameplay.Core.Field {
 
 		public Tuple2<Tile, Tile>[] GeneratePairsAndAddSpecial(IEnumerable<Tile> tiles
 			, SharedSpecialTilesConfig specials, ChapterModel chapterModel, int puzzleElementsCount) {
-			var tuple2s = GeneratePairs(tiles, specials, puzzleElementsCount);
+			var pairs = GeneratePairs(tiles, specials, puzzleElementsCount);
 			AddSpecialBehaviours(tiles, chapterModel);
-			return tuple2s;
+			return pairs;
 		}
 
 		private Tile[] CreateTiles(VectorInt3 fieldSize, int predefinedLayoutIndex, ChapterModel chapterModel) {

@@ -305,10 +305,10 @@ namespace Assets.Scripts.Gameplay.Core.Field
 
         public bool IsNeighborOf(Tile tile)
         {
-            var distrVect = CellCoord - tile.CellCoord;
+            var offset = CellCoord - tile.CellCoord;
 
             return CellCoord.z == tile.CellCoord.z
-                   && VectorInt2.Dot((VectorInt2)distrVect, (VectorInt2)distrVect) <= VectorInt2.Dot((VectorInt2)Size, (VectorInt2)Size);
+                   && VectorInt2.Dot((VectorInt2)offset, (VectorInt2)offset) <= VectorInt2.Dot((VectorInt2)Size, (VectorInt2)Size);
         }
 
         #endregion
@@ -466,7 +466,7 @@ namespace Assets.Scripts.Gameplay.Core.Field
             textCounter.SetActive(false);
             if (enabled)
             {
-                var item = Array.Find(specialTileDesc, last => last.type == type);
+                var item = Array.Find(specialTileDesc, desc => desc.type == type);
                 if (item != null)
                 {
                     overlayIcon.gameObject.SetActive(item.overlayIcon != null);
