@@ -188,7 +188,7 @@ namespace Assets.Scripts
 
         private void OnSyncLevelIndexInCase(SyncLevelIndexInCase ev)
         {
-            ev.levelIndexInCase = currentChapter.chapterIndex * 24 + ev.levelId.Index;
+            ev.levelIndexInCase = currentChapter.chapterIndex * GameplaySettings.levelsCountInChapter + ev.levelId.Index;
         }
 
         private void OnSwitchToGameMode(EvSwitchToGameMode ev)
