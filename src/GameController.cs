@@ -492,11 +492,11 @@ namespace Assets.Scripts
 
             if (state.storyPoint <= storyPoint || repeatPoints)
             {
-                int sp
+                int storyPointIndex
                     = Array.FindIndex(currentChapter.story.storyPoints,
                         (StoryPoint x) => x.id == storyPoint);
 
-                if (sp != -1 && !StoryPointWasShown(storyPoint))
+                if (storyPointIndex != -1 && !StoryPointWasShown(storyPoint))
                 {
                     executor.AddCommand(new CmdBroadcastEvent<EvTogglePins>(new EvTogglePins(false)));
                     executor.AddCommand(new CmdBroadcastEvent<EvToggleLocationScroll>(new EvToggleLocationScroll(false)));
@@ -512,17 +512,17 @@ namespace Assets.Scripts
 
                     executor.AddCommand(parallelCmd);
 
-                    var point = currentChapter.story.storyPoints[sp];
+                    var point = currentChapter.story.storyPoints[storyPointIndex];
                     var marker = point.InitialCameraPosition;
 
                     if (marker.MarkerId != CameraMarkerID.None)
                     {
                         if (storyPoint.StoryPoint == StoryPointType.A) 
                         {
-                            var p1 = new CmdParallel();
-                            p1.AddCommand(new CmdMoveCameraToMarker(marker, 2.0f));
-                            p1.AddCommand(new CmdToggleUI(UIVisibilityGroup.ScreenFader, false, false));
-                            executor.AddCommand(p1);
+                            var moveCameraCmd = new CmdParallel();
+                            moveCameraCmd.AddCommand(new CmdMoveCameraToMarker(marker, 2.0f));
+                            moveCameraCmd.AddCommand(new CmdToggleUI(UIVisibilityGroup.ScreenFader, false, false));
+                            executor.AddCommand(moveCameraCmd);
                         }
                         else
                         {
@@ -530,11 +530,11 @@ namespace Assets.Scripts
                         }
                     }
 
-                    var p = new CmdParallel();
-                    p.AddCommand(new CmdShowStoryPoint(storyPoint, point));
+                    var showPointCmd = new CmdParallel();
+                    showPointCmd.AddCommand(new CmdShowStoryPoint(storyPoint, point));
 
-                    p.AddCommand(new CmdToggleUI(UIVisibilityGroup.ScreenFader, false, false));
-                    executor.AddCommand(p);
+                    showPointCmd.AddCommand(new CmdToggleUI(UIVisibilityGroup.ScreenFader, false, false));
+                    executor.AddCommand(showPointCmd);
                     executor.AddCommand(new CmdBroadcastEvent<EvToggleLocationScroll>(new EvToggleLocationScroll(true)));
                 }
             }
