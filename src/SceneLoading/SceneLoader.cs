@@ -21,7 +21,7 @@ namespace Assets.Scripts.SceneLoading
         {
             get
             {
-                return (SceneName)PlayerPrefs.GetInt("LastLoadedScene", 10);
+                return (SceneName)PlayerPrefs.GetInt("LastLoadedScene", (int)SceneName.WDM_Ch01);
             }
             set
             {
