@@ -18,12 +18,12 @@ namespace Assets.Scripts.SceneLoading
 
 		void OnEnable ()
 		{
-			EventManager.Subscribe<SyncLoadingcompleted> (OnSyncLocationCompleted);
+			EventManager.Subscribe<SyncLoadingcompleted> (OnSyncLoadingCompleted);
 		}
 
 		void OnDisable ()
 		{
-			EventManager.Unsubscribe<SyncLoadingcompleted> (OnSyncLocationCompleted);
+			EventManager.Unsubscribe<SyncLoadingcompleted> (OnSyncLoadingCompleted);
 		}
 
 		void OnDestroy ()
@@ -37,7 +37,7 @@ namespace Assets.Scripts.SceneLoading
 			EventManager.Broadcast (new EvLoadingCompleted ());
 		}
 
-		void OnSyncLocationCompleted (SyncLoadingcompleted ev)
+		void OnSyncLoadingCompleted (SyncLoadingcompleted ev)
 		{
 			ev.completed = Completed;
 		}
