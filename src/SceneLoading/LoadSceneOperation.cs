@@ -10,7 +10,7 @@ namespace Assets.Scripts.SceneLoading
         float visualProgress;
         bool isDone;
 
-        private LoadSceneOperation(AsyncOperation _operation) : base(_operation)
+        private LoadSceneOperation(AsyncOperation operation) : base(operation)
         {
             Operation.allowSceneActivation = false;
         }
