@@ -175,11 +175,11 @@ namespace Assets.Scripts.Utils.RemoteLogger
             {
                 // The device id is fetched by a synchronous broadcast each time a request is
                 // built.
-                var d = EventManager.SyncBroadcast(new SyncUserID()).userId;
+                var userId = EventManager.SyncBroadcast(new SyncUserID()).userId;
                 // URL layout: script address, deviceId, encoded level start time, startIndex, then
                 // the pending records appended as they are.
                 requests.Enqueue(new StringBuilder(googleScriptUrl)
-                    .Append("?deviceId=").Append(d)
+                    .Append("?deviceId=").Append(userId)
                     .Append("&startTime=").Append(UrlEncode(levelStartTime.ToString()))
                     .Append("&startIndex=").Append(startIndex)
                     .Append(logs).ToString());
