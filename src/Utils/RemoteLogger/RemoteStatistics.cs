@@ -356,29 +356,29 @@ namespace Assets.Scripts.Utils.RemoteLogger
         /// Keeps ASCII letters and digits, turns a space into '+', and writes any other byte of the
         /// text's UTF-8 form as '%' plus its value in lowercase hex, e.g. "a b:é" becomes "a+b%3a%c3%a9".
         /// </summary>
-        private static string UrlEncode (string instring)
+        private static string UrlEncode (string text)
         {
-            var textReader = new MemoryStream(Encoding.UTF8.GetBytes(instring));
+            var textReader = new MemoryStream(Encoding.UTF8.GetBytes(text));
             var textWriter = new StringWriter();
             // ReadByte returns -1 at the end of the text, which ends the loop.
-            var num = textReader.ReadByte();
-            while (num != -1)
+            var nextByte = textReader.ReadByte();
+            while (nextByte != -1)
             {
-                if (num >= '0' && num <= '9'
-                    || num >= 'A' && num <= 'Z'
-                    || num >= 'a' && num <= 'z')
+                if (nextByte >= '0' && nextByte <= '9'
+                    || nextByte >= 'A' && nextByte <= 'Z'
+                    || nextByte >= 'a' && nextByte <= 'z')
                 {
-                    textWriter.Write((char) num);
+                    textWriter.Write((char) nextByte);
                 }
-                else if (num == ' ')
+                else if (nextByte == ' ')
                 {
                     textWriter.Write("+");
                 }
                 else
                 {
-                    textWriter.Write("%{0:x2}", num);
+                    textWriter.Write("%{0:x2}", nextByte);
                 }
-                num = textReader.ReadByte();
+                nextByte = textReader.ReadByte();
             }
             return textWriter.ToString();
         }
