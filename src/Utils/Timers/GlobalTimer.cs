@@ -47,7 +47,7 @@ namespace Assets.Scripts.Utils.Timers
         private void Awake()
         {
             for (int i = 0; i < actionsQueues.Length; ++i)
-                actionsQueues[i] = (IDictionary<long, TimerActions>) new SortedDictionary<long, TimerActions>();
+                actionsQueues[i] = new SortedDictionary<long, TimerActions>();
         }
 
         private void OnEnable()
