@@ -37,8 +37,7 @@ namespace Assets.Scripts.Utils.Tools
             if (timeLeftForNextUpdate <= 0)
             {
                 var fps = accum / frames;
-                var text = string.Format("{0:F2} FPS", fps);
-                this.text.text = text;
+                this.text.text = string.Format("{0:F2} FPS", fps);
                 if (fps < 10)
                     this.text.color = Color.red;
                 else if (fps < 30)
