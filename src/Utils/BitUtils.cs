@@ -7,7 +7,7 @@ namespace Assets.Scripts.Utils
 {
     public class BitUtils
     {
-        private const int byteValue = 0xFF;
+        private const int byteMask = 0xFF;
         
         public static int PackBytesToInt(byte byte3, byte byte2, byte byte1, byte byte0 = 0)
         {
@@ -18,13 +18,13 @@ namespace Assets.Scripts.Utils
         {
             // The 0xFF mask drops the sign bits that the arithmetic shift copies in when byte 3 is
             // 0x80 or more.
-            return (byte)((source >> (8 * byteIndex)) & byteValue);
+            return (byte)((source >> (8 * byteIndex)) & byteMask);
         }
 
         public static int SetByte(int source, int byteIndex, byte value)
         {
             var offset = byteIndex * 8;
-            var mask = ~(byteValue << offset);
+            var mask = ~(byteMask << offset);
             
             return (source & mask) | (value << offset);
         }
