@@ -207,10 +207,10 @@ namespace Assets.Scripts.Utils
 
 		public bool GetFlag(GameFlag flag)
 		{
-			bool val;
+			bool isSet;
 			// An unset flag reads as false.
-			flags.TryGetValue(flag, out val);
-			return val;
+			flags.TryGetValue(flag, out isSet);
+			return isSet;
 		}
 	}
 }
