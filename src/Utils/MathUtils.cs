@@ -8,11 +8,11 @@ namespace Assets.Scripts.Utils
 {
 	public class MathUtils
 	{
-		public static T Clamp<T>(T val, T min, T max) where T : IComparable<T>
+		public static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
 		{
-			if (val.CompareTo(min) < 0) return min;
-			else if (val.CompareTo(max) > 0) return max;
-			else return val;
+			if (value.CompareTo(min) < 0) return min;
+			else if (value.CompareTo(max) > 0) return max;
+			else return value;
 		}
 	}
 }
