@@ -38,7 +38,7 @@ namespace Assets.Scripts.Gameplay.Tutorial
       rectTransformOrNull = GetComponent<RectTransform>();
       box2d = GetComponent<BoxCollider2D>();
       boxColliderOrNull = GetComponent<BoxCollider>();
-      if (!(box2d == null) || !(boxColliderOrNull == null))
+      if (box2d != null || boxColliderOrNull != null)
         return;
       customAnchor = GetComponentInChildren<TutorialAnchorSize>();
     }

@@ -16,7 +16,7 @@ namespace Assets.Scripts.Story.CutScenes
 		{
 			GameObject marker = EventManager.SyncBroadcast(new SyncCameraMarker(cameraSettings.MarkerId)).marker;
 			float halfWidth = initialCameraSize * Camera.main.aspect;
-			Vector3 position = ((!(marker != null)) ? Vector3.zero : marker.transform.position);
+			Vector3 position = marker != null ? marker.transform.position : Vector3.zero;
 			position.x += halfWidth * cameraSettings.pivot;
 			position.y = (overrideCameraY ? cameraY : Camera.main.transform.position.y);
 			position.z = Camera.main.transform.position.z;
